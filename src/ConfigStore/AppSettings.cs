@@ -1,0 +1,398 @@
+using Microsoft.Win32;
+using System;
+using System.Collections;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace ConfigStore
+{
+    internal partial class AppSettings
+    {
+        /// <summary>
+        /// Keys are the element names under cfgReg, compared case-sensitively; values are strings
+        /// from the file or the objects last stored.
+        /// </summary>
+        private static Hashtable settingsCache;
+        private static XmlDocument settingsDocument;
+
+        internal static string GetAppName()
+        {
+            string chls = "SolidWorkTool";
+            return chls;
+        }
+
+        internal static string GetAssemblyDirectory()
+        {
+            string getAssemPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+            return getAssemPath;
+        }
+
+        internal static string GetDataDirectory()
+        {
+            string text;//数据目录
+            text = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + GetAppName();
+            if (System.IO.Directory.Exists(text) == false)
+            {//如果没有创建
+                // Created on demand so callers can write into the folder directly.
+                System.IO.Directory.CreateDirectory(text);
+            }
+            return text;
+        }
+
+        internal static string GetSettingsFilePath()
+        {
+            // This is the default copy beside the add-in, not the user's file; it is created if
+            // absent.
+            string text = GetAssemblyDirectory() + sfile;
+            if (System.IO.File.Exists(text) == false)
+            {//配置文件不存在，构造新参数文件
+                CreateSettingsFile(text);
+            }
+            return text;
+        }
+
+        private static string PrepareSettingsFile()
+        {
+            string text1;//数据文件
+            string text2;//默认数据
+            text1 = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + GetAppName() + sfile;
+            // Only a missing file is seeded, so File.Copy never meets an existing target. If no
+            // default copy sits beside the add-in, an empty file is built instead.
+            if (System.IO.File.Exists(text1) == false)
+            {
+                string folder = System.IO.Path.GetDirectoryName(text1);
+                if (System.IO.Directory.Exists(folder) == false)
+                {
+                    System.IO.Directory.CreateDirectory(folder);
+                }
+                text2 = GetAssemblyDirectory() + sfile;
+                if (System.IO.File.Exists(text2))
+                {//拷贝默认数据
+                    File.Copy(text2, text1);
+                }
+                if (System.IO.File.Exists(text1) == false)
+                {//构造新参数文件
+                    CreateSettingsFile(text1);
+                }
+            }
+            return text1;
+        }
+
+        private static void CreateSettingsFile(object path)
+        {
+            string text = (string)path;//配置文件路径
+            System.IO.FileStream stream = null;
+            // Failures are swallowed; the later XmlDocument.Load then fails and LoadSettingsCache
+            // reports it.
+            try
+            {
+                string content = "#";
+                content += Environment.NewLine;
+                content += (string)ResourceLoader.ResourceLookup.p3or5y2nBp(2870);
+                string folder = System.IO.Path.GetDirectoryName(text);
+                if (System.IO.Directory.Exists(folder) == false)
+                {
+                    System.IO.Directory.CreateDirectory(folder);
+                }
+                // FileMode.Create truncates any file already at this path.
+                stream = (FileStream)System.IO.File.Open(text, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+                using (System.IO.TextWriter sW = new System.IO.StreamWriter(stream, System.Text.Encoding.UTF8))
+                {
+                    sW.WriteLine(content);
+                    sW.Close();
+                }
+                stream.Close();
+                stream.Dispose();
+            }
+            catch
+            {
+            }
+        }
+
+        internal static Hashtable LoadSettingsCache()
+        {
+            string key = null;
+            if (AppSettings.settingsCache == null)//第一次读取
+            {
+                // The cache is assigned before loading, so a failed load leaves it empty and is
+                // never retried; every later read then gives "".
+                AppSettings.settingsCache = new Hashtable();
+                AppSettings.settingsDocument = new XmlDocument();//分配空间
+                try
+                {
+                    AppSettings.settingsDocument.Load(PrepareSettingsFile());//从文件导入
+                    XmlElement documentElement = AppSettings.settingsDocument.DocumentElement;//设置根节点
+                    // Expects a cfgReg element under the root; without it the loop throws and the
+                    // error box is shown.
+                    XmlNode selectSingleNode = documentElement.SelectSingleNode("cfgReg");
+                    foreach (object obj in selectSingleNode.ChildNodes)
+                    {//循环读取子节点
+                        XmlNode xmlNode = (XmlNode)obj;
+                        key = xmlNode.Name;//Name数据从子节点中获取
+                        // The first element of a name wins; a later duplicate is only shown, never
+                        // cached. GetDebugEnabled reads this same half-filled cache, so the box
+                        // appears only if the Debug element came before the duplicate.
+                        if (AppSettings.settingsCache.ContainsKey(key))
+                        {
+                            if (GetDebugEnabled())
+                            {
+                                MessageBox.Show(key.ToString() + ":" + xmlNode.InnerText);
+                            }
+                        }
+                        else
+                        {
+                            AppSettings.settingsCache.Add(key, xmlNode.InnerText);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("读取配置文件：" + ex.Message);
+                }
+            }
+            return AppSettings.settingsCache;
+        }
+
+        internal static bool SaveSettingsCache()
+        {
+            // Needs a document loaded with a cfgReg element; before the first LoadSettingsCache,
+            // or after a failed load, this throws.
+            XmlElement xmlDateRootNode = AppSettings.settingsDocument.DocumentElement;
+            XmlNode cfgReg = xmlDateRootNode.SelectSingleNode("cfgReg");
+            string name;
+            foreach (object obj in LoadSettingsCache().Keys)
+            {
+                object key = obj;
+                name = key.ToString();
+                XmlNode Msg = cfgReg.SelectSingleNode(name);
+                if (Msg != null)
+                {
+                    Msg.InnerText = AppSettings.settingsCache[key].ToString();
+                }
+                else
+                {
+                    XmlElement xmlElement = AppSettings.settingsDocument.CreateElement(name);
+                    xmlElement.InnerText = AppSettings.settingsCache[key].ToString();
+                    cfgReg.AppendChild(xmlElement);
+                }
+            }
+            // Resolves the user file again, so a deleted file is re-seeded before being
+            // overwritten.
+            AppSettings.settingsDocument.Save(PrepareSettingsFile());
+            return true;
+        }
+
+        internal static bool SetNamedValue(ZalneVel.cfgNames o, object t, bool @as)
+        {
+            return StoreSettingValue(o.ToString(), t, @as);
+        }
+
+        internal static bool StoreSettingValue(object o, object t, bool @as)
+        {
+            string name;
+            // XML element names cannot start with a digit, so such keys carry a prefix, e.g. "3D"
+            // becomes "iKYC3D". The key must be a non-empty string, else the cast or the index
+            // throws.
+            if (char.IsNumber((string)o, 0))
+            {
+                o = "iKYC" + o;
+            }
+            if (LoadSettingsCache().ContainsKey(o))
+            {
+                LoadSettingsCache()[o] = t;
+            }
+            else
+            {
+                LoadSettingsCache().Add(o, t);
+            }
+            // Without @as only the cache changes. The file gets this value on the next
+            // SaveSettingsCache, not on another key's single save, which writes just its own
+            // element.
+            if (@as)
+            {
+                XmlElement xmlDateRootNode = AppSettings.settingsDocument.DocumentElement;
+                XmlNode cfgReg = xmlDateRootNode.SelectSingleNode("cfgReg");
+                name = o.ToString();
+                XmlNode selectSingleNode2 = cfgReg.SelectSingleNode(name);
+                if (selectSingleNode2 != null)
+                {//找到命令，进行修改
+                    // Stored objects are written through ToString, so a bool true becomes "True".
+                    selectSingleNode2.InnerText = AppSettings.settingsCache[o].ToString();
+                }
+                else
+                {
+                    XmlElement xmlElement = AppSettings.settingsDocument.CreateElement(name);
+                    xmlElement.InnerText = AppSettings.settingsCache[o].ToString();
+                    cfgReg.AppendChild(xmlElement);
+                }
+                AppSettings.settingsDocument.Save(PrepareSettingsFile());//写入
+            }
+            return true;
+        }
+
+        internal static string GetConfigKey(ZalneVel.cfgNames o)
+        {
+            string result = AppSettings.GetSettingValue(o.ToString());
+            return result;
+        }
+
+        internal static string GetSettingValue(object o)
+        {
+            if (char.IsNumber((string)o, 0))
+            {
+                o = "iKYC" + o;
+            }
+            if (LoadSettingsCache().ContainsKey(o))
+            {
+                return AppSettings.settingsCache[o].ToString();
+            }
+            return "";
+        }
+
+        internal static string GetRecentFile()
+        {
+            string text = AppSettings.GetSettingValue("KYCommandNameAXIDLL");//命令名称
+            return text;
+        }
+
+        internal static void SetRecentFile(object o)
+        {
+            AppSettings.StoreSettingValue("KYCommandNameAXIDLL", o.ToString(), true);
+        }
+
+        internal static string GetRecentFolder()
+        {
+            string text = AppSettings.GetSettingValue("KYCommandNameAXIDLL_1");//命令名称
+            return text;
+        }
+
+        internal static void SetRecentFolder(object o)
+        {
+            AppSettings.StoreSettingValue("KYCommandNameAXIDLL_1", o.ToString(), true);
+        }
+
+        internal static bool GetDebugEnabled()
+        {
+            string text = AppSettings.GetConfigKey(ZalneVel.cfgNames.Debug);
+            // True only when the stored text is "0"; a missing key gives "" and so false.
+            return text.ToLower() == "0";
+        }
+
+        internal static void SetDebugEnabled(bool o)
+        {
+            AppSettings.SetNamedValue(ZalneVel.cfgNames.Debug, o, false);
+        }
+
+        internal static bool GetAutoSaveAsDrawing()
+        {
+            string text = AppSettings.GetConfigKey(ZalneVel.cfgNames.autoSaveAsDrawing);
+            return text.ToLower() == "0";
+        }
+
+        internal static void SetAutoSaveAsDrawing(bool o)
+        {
+            AppSettings.SetNamedValue(ZalneVel.cfgNames.autoSaveAsDrawing, o, true);
+        }
+
+        internal static bool GetStartupHidden()
+        {
+            string text = AppSettings.GetSettingValue("bModelSync");
+            // Any text other than "0", including the "" of a missing key, gives true.
+            return text.ToLower() != "0";
+        }
+
+        internal static void SetStartupHidden(bool o)
+        {
+            AppSettings.StoreSettingValue("bModelSync", o, true);
+        }
+
+        internal static bool GetRenameInAssembly()
+        {
+            string text = AppSettings.GetSettingValue("bShowPropertyMnager");
+            return text.ToLower() == "0";
+        }
+
+        internal static void SetRenameInAssembly(bool o)
+        {
+            AppSettings.StoreSettingValue("bShowPropertyMnager", o, true);
+        }
+
+        internal static string GetCustomPath()
+        {
+            string text;
+            text = AppSettings.GetSettingValue("KYCommandCN");
+            // An empty stored caption falls back to the built-in one.
+            if (text.Length == 0)
+            {
+                // The ampersand marks the menu access key.
+                text = "&快易工具";
+            }
+            return text;
+        }
+
+        internal static void SetCustomPath(object o)
+        {
+            AppSettings.StoreSettingValue("KYCommandCN", o, true);
+        }
+
+        internal static string GetTemplatePath()
+        {
+            string text;
+            text = AppSettings.GetSettingValue("KYCommandEN");
+            // An empty stored value falls back to the computed default.
+            if (text.Length == 0)
+            {
+                text = (string)MnVLnoDPs6rpg4rtMe.OwlCJkeIuPS7i1V6I1.LCQObJokFm();
+            }
+            return text;
+        }
+
+        internal static void SetTemplatePath(object o)
+        {
+            AppSettings.StoreSettingValue("KYCommandEN", o, true);
+        }
+
+        internal static bool GetUpdateCheck()
+        {
+            string text = AppSettings.GetSettingValue("MajorVer");
+            return text.ToLower() != "0";
+        }
+
+        internal static void SetUpdateCheck(bool o)
+        {
+            AppSettings.SetNamedValue(ZalneVel.cfgNames.ReNameInAsm, o, true);
+        }
+
+        internal static bool bAddKYCommandBar
+        {
+            get
+            {
+                string text = AppSettings.GetSettingValue("bAddKYCommandBar");
+                return text.ToLower() != "0";
+            }
+        }
+
+        internal static bool bAddZalneVelBar
+        {
+            get
+            {
+                string text = AppSettings.GetSettingValue("bAddZalneVelBar");
+                return text.ToLower() == "0";
+            }
+        }
+
+        internal static bool bOldAPI
+        {
+            get
+            {
+                string text = AppSettings.GetSettingValue("OldAPIVer");
+                return text.ToLower() == "0";
+            }
+            set
+            {
+                AppSettings.StoreSettingValue("OldAPIVer", value, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,634 @@
+namespace SettingsStore
+{
+    using System;
+    using System.IO;
+    using System.Reflection;
+    using System.Text;
+    using System.Resources;
+
+    internal partial class AppSettingsHelper
+    {
+        internal static string GetAppDirectory()
+        {
+            return (string) GetDirectoryOfPath(GetAssemblyLocation(GetExecutingAssembly()));
+        }
+
+        /// <summary>
+        /// The folder under Documents is created whenever it is missing. Calling this again after
+        /// it exists has no further effect.
+        /// </summary>
+        internal static string GetDataDirectory()
+        {
+            string path = (string) ConcatStrings(GetSpecialFolderPath(Environment.SpecialFolder.Personal), GetStringResource(7972));
+            if (!DirectoryExists(path))
+            {
+                CreateDirectoryAt(path);
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The path is worked out once and kept in settingsFilePath. An empty string means it has
+        /// not been computed yet. The default content is written only when the file does not exist,
+        /// so an existing file is never overwritten here.
+        /// </summary>
+        internal static string GetSettingsFilePath()
+        {
+            if (GetStringLength(settingsFilePath) == 0)
+            {
+                settingsFilePath = ConcatStrings(GetDataDirectoryValue(), GetStringResource(7990));
+                if (!FileExists(settingsFilePath))
+                {
+                    string defaultContent = (string) GetStringResource(8010);
+                    WriteTextFile(settingsFilePath, defaultContent, GetUtf8Encoding());
+                }
+            }
+            return (string) settingsFilePath;
+        }
+
+        internal static string GetTextSettingOne()
+        {
+            string result = (string) ReadSettingText(GetStringResource(8146));
+            return result;
+        }
+
+        internal static void SetTextSettingOne(object o)
+        {
+            WriteSettingText(GetStringResource(8146), o.ToString(), true);
+        }
+
+        internal static string GetTextSettingTwo()
+        {
+            string result = (string) ReadSettingText(GetStringResource(8170));
+            return result;
+        }
+
+        internal static void SetTextSettingTwo(object o)
+        {
+            WriteSettingText(GetStringResource(8170), o.ToString(), true);
+        }
+
+        /// <summary>
+        /// The stored text is lowercased before it is compared. Writes store bool.ToString(), which
+        /// gives "True" or "False", so the comparison has to ignore case to read them back.
+        /// </summary>
+        internal static bool GetBoolSettingThree()
+        {
+            string wname = (string) ReadSettingText(GetStringResource(8192));
+            return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+        }
+
+        internal static void SetBoolSettingThree(bool o)
+        {
+            WriteSettingText(GetStringResource(8192), o.ToString(), true);
+        }
+
+        internal static bool bAfterUpdate
+        {
+            get
+            {
+                string wname = (string) ReadSettingText(GetStringResource(8218));
+                return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+            }
+            set
+            {
+                WriteSettingText(GetStringResource(8218), value.ToString(), true);
+            }
+        }
+
+        internal static bool GetBoolSettingFour()
+        {
+            string wname = (string) ReadSettingText(GetStringResource(8246));
+            return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+        }
+
+        internal static void SetBoolSettingFour(bool o)
+        {
+            WriteSettingText(GetStringResource(8246), o, true);
+        }
+
+        /// <summary>
+        /// An empty stored value falls back to a fixed default text. The fallback is not written
+        /// back, so the stored value stays empty.
+        /// </summary>
+        internal static string GetTextSettingFive()
+        {
+            string result = (string) ReadSettingText(GetStringResource(8276));
+            if (GetStringLength(result) == 0)
+            {
+                result = (string) GetStringResource(8322);
+            }
+            return result;
+        }
+
+        internal static void SetTextSettingFive(object o)
+        {
+            WriteSettingText(GetStringResource(8276), o, true);
+        }
+
+        /// <summary>
+        /// An empty stored value falls back to the value from the default provider. That value is
+        /// computed on every call and is not saved.
+        /// </summary>
+        internal static string GetTextSettingSix()
+        {
+            string result = (string) ReadSettingText(GetStringResource(8330));
+            if (GetStringLength(result) == 0)
+            {
+                result = (string) GetDefaultSource();
+            }
+            return result;
+        }
+
+        internal static void SetTextSettingSix(object o)
+        {
+            WriteSettingText(GetStringResource(8330), o, true);
+        }
+
+        /// <summary>
+        /// Returns the flag row with one character per option. If the stored row is shorter than
+        /// the default row, the whole stored row is replaced by the defaults, so all saved flags
+        /// are lost, not only the missing tail. A longer stored row is kept as it is.
+        /// </summary>
+        private static string LoadFlagString()
+        {
+            string defaults = (string) GetStringResource(8378);
+            string result = (string) ReadSettingText(GetStringResource(8406));
+            if (GetStringLength(result) < GetStringLength(defaults))
+            {
+                result = defaults;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Reads the single character at index o. If the index is past the end of the row, it
+        /// reports the problem and returns the same value that the flag getters treat as on, so a
+        /// missing position reads as set.
+        /// </summary>
+        private static string GetFlagChar(int o)
+        {
+            if (o >= GetStringLength(GetLongestLine()))
+            {
+                ShowMessage(GetStringResource(8424));
+                return (string) GetStringResource(5050);
+            }
+            return (string) SubstringOf(GetLongestLine(), o, 1);
+        }
+
+        /// <summary>
+        /// True writes the same character that the flag getters compare against, and false writes a
+        /// different one. Each call rewrites the whole row through ReplaceFlagChar.
+        /// </summary>
+        private static void ApplyFlagBit(int o, bool t)
+        {
+            if (t)
+            {
+                WrapText(o, GetStringResource(5050));
+            }
+            else
+            {
+                WrapText(o, GetStringResource(100));
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the row as the text before index o, then t, then the text after o, and stores
+        /// it. For example, the row "1010" with o = 2 and t = "x" becomes "10" + "x" + "0" =
+        /// "10x0". Only a single character is accepted. Anything else is reported and nothing is
+        /// written.
+        /// </summary>
+        private static void ReplaceFlagChar(int o, object t)
+        {
+            if (GetStringLength(t) != 1)
+            {
+                ShowMessage(GetStringResource(8424));
+                return;
+            }
+            string text = (string) GetLongestLine();
+            string text2 = "";
+            if (o > 0)
+            {
+                text2 = (string) RemoveTail(text, o);
+            }
+            text2 = (string) ConcatStrings(text2, t);
+            if (o < GetStringLength(text))
+            {
+                text2 = (string) ConcatStrings(text2, SubstringFrom(text, o + 1));
+            }
+            WriteSettingText(GetStringResource(8406), text2, true);
+        }
+
+        /// <summary>
+        /// Each flag getter reads one fixed index in the row. The indexes 0 to 10 are the on/off
+        /// flags and must not overlap index 11, which holds the decimal count.
+        /// </summary>
+        internal static bool GetFlag0()
+        {
+            return StringEquals(ReadFlagChar(0), GetStringResource(5050));
+        }
+
+        internal static void SetFlag0(bool o)
+        {
+            SetFlagBit(0, o);
+        }
+
+        internal static bool GetFlag1()
+        {
+            return StringEquals(ReadFlagChar(1), GetStringResource(5050));
+        }
+
+        internal static void SetFlag1(bool o)
+        {
+            SetFlagBit(1, o);
+        }
+
+        internal static bool GetFlag2()
+        {
+            return StringEquals(ReadFlagChar(2), GetStringResource(5050));
+        }
+
+        internal static void SetFlag2(bool o)
+        {
+            SetFlagBit(2, o);
+        }
+
+        internal static bool GetFlag3()
+        {
+            return StringEquals(ReadFlagChar(3), GetStringResource(5050));
+        }
+
+        internal static void SetFlag3(bool o)
+        {
+            SetFlagBit(3, o);
+        }
+
+        internal static bool GetFlag4()
+        {
+            return StringEquals(ReadFlagChar(4), GetStringResource(5050));
+        }
+
+        internal static void SetFlag4(bool o)
+        {
+            SetFlagBit(4, o);
+        }
+
+        internal static bool GetFlag5()
+        {
+            return StringEquals(ReadFlagChar(5), GetStringResource(5050));
+        }
+
+        internal static void SetFlag5(bool o)
+        {
+            SetFlagBit(5, o);
+        }
+
+        internal static bool GetFlag6()
+        {
+            return StringEquals(ReadFlagChar(6), GetStringResource(5050));
+        }
+
+        internal static void SetFlag6(bool o)
+        {
+            SetFlagBit(6, o);
+        }
+
+        internal static bool GetFlag7()
+        {
+            return StringEquals(ReadFlagChar(7), GetStringResource(5050));
+        }
+
+        internal static void SetFlag7(bool o)
+        {
+            SetFlagBit(7, o);
+        }
+
+        internal static bool GetFlag8()
+        {
+            return StringEquals(ReadFlagChar(8), GetStringResource(5050));
+        }
+
+        internal static void SetFlag8(bool o)
+        {
+            SetFlagBit(8, o);
+        }
+
+        internal static bool GetFlag9()
+        {
+            return StringEquals(ReadFlagChar(9), GetStringResource(5050));
+        }
+
+        internal static void SetFlag9(bool o)
+        {
+            SetFlagBit(9, o);
+        }
+
+        internal static bool GetFlag10()
+        {
+            return StringEquals(ReadFlagChar(10), GetStringResource(5050));
+        }
+
+        internal static void SetFlag10(bool o)
+        {
+            SetFlagBit(10, o);
+        }
+
+        /// <summary>
+        /// Index 11 of the flag row holds the decimal count as one digit. If the digit cannot be
+        /// parsed, the count stays 2. Values outside 2 to 5 also come back as 2. For example, "4"
+        /// gives 4, while "1", "7" or a letter give 2.
+        /// </summary>
+        internal static int ReadDecimalCount()
+        {
+            int num = 2;
+            try
+            {
+                num = ParseShortValue(ReadFlagChar(11));
+            }
+            catch
+            {
+            }
+            if (num <= 1 || num >= 6)
+            {
+                return 2;
+            }
+            return num;
+        }
+
+        /// <summary>
+        /// The value is stored as its decimal text in the single slot at index 11. Because
+        /// ReplaceFlagChar accepts only one character, any value from 10 up, and any negative
+        /// value, is reported and not stored.
+        /// </summary>
+        internal static void WriteDecimalCount(int o)
+        {
+            WrapText(11, o.ToString());
+        }
+
+        /// <summary>
+        /// The settings below come from the application settings object, not from the settings
+        /// file. Any exception while reading gives the fallback value: an empty path here, 3
+        /// decimals in GetDecimalsSetting, and true in GetShowGcd.
+        /// </summary>
+        internal static string GetLastSelectedPath()
+        {
+            string result;
+            try
+            {
+                result = (string) GetLastSelPathValue(GetSettingsDefault());
+            }
+            catch
+            {
+                result = "";
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The new path is saved right away. If setting or saving throws, the exception is
+        /// swallowed and the caller is not told.
+        /// </summary>
+        internal static void SetLastSelectedPath(object o)
+        {
+            try
+            {
+                SetLastSelPathValue(GetSettingsDefault(), o);
+                SaveSettings(GetSettingsDefault());
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// This decimals value is separate from the one-digit count in the flag row, and the two
+        /// fallbacks differ: 3 here and 2 in ReadDecimalCount.
+        /// </summary>
+        internal static int GetDecimalsSetting()
+        {
+            int result;
+            try
+            {
+                result = GetDecimalsValue(GetSettingsDefault());
+            }
+            catch
+            {
+                result = 3;
+            }
+            return result;
+        }
+
+        internal static bool GetShowGcd()
+        {
+            bool result;
+            try
+            {
+                result = GetShowGcdValue(GetSettingsDefault());
+            }
+            catch
+            {
+                result = true;
+            }
+            return result;
+        }
+
+        public AppSettingsHelper()
+        {
+            InitializeSettingsCache();
+            bgxG5bH6kqa3eP62RMw(this);
+        }
+
+        /// <summary>
+        /// The static field is reset to empty after the startup initializer runs, so the first
+        /// GetSettingsFilePath call always builds the path.
+        /// </summary>
+        static AppSettingsHelper()
+        {
+            InitializeSettingsCache();
+            settingsFilePath = "";
+        }
+
+        internal static object GetExecutingAssembly()
+        {
+            return Assembly.GetExecutingAssembly();
+        }
+
+        internal static object GetAssemblyLocation(object o)
+        {
+            return ((Assembly) o).Location;
+        }
+
+        internal static object GetDirectoryOfPath(object o)
+        {
+            return Path.GetDirectoryName((string) o);
+        }
+
+        internal static bool AlwaysTrue()
+        {
+            return true;
+        }
+
+        internal static bool AlwaysFalse()
+        {
+            return false;
+        }
+
+        internal static object GetSpecialFolderPath(Environment.SpecialFolder o)
+        {
+            return Environment.GetFolderPath(o);
+        }
+
+        internal static object GetStringResource(int o)
+        {
+            return global::ResourceLookup.StringResources.a3nWegmOJ6(o);
+        }
+
+        internal static object ConcatStrings(object o, object t)
+        {
+            return string.Concat((string) o, (string) t);
+        }
+
+        internal static bool DirectoryExists(object o)
+        {
+            return Directory.Exists((string) o);
+        }
+
+        internal static object CreateDirectoryAt(object o)
+        {
+            return Directory.CreateDirectory((string) o);
+        }
+
+        internal static int GetStringLength(object o)
+        {
+            return ((string) o).Length;
+        }
+
+        internal static object GetDataDirectoryValue()
+        {
+            return GetDataDirectory();
+        }
+
+        internal static bool FileExists(object o)
+        {
+            return File.Exists((string) o);
+        }
+
+        internal static object GetUtf8Encoding()
+        {
+            return Encoding.UTF8;
+        }
+
+        internal static bool WriteTextFile(object o, object t, object @as)
+        {
+            return global::TextUtilities.TextHelpers.WriteTextWithEncoding(o, t, @as);
+        }
+
+        internal static object ReadSettingText(object o)
+        {
+            return global::ConfigPersistence.SettingsStore2.FormatValue(o);
+        }
+
+        internal static bool WriteSettingText(object o, object t, bool @as)
+        {
+            return global::ConfigPersistence.SettingsStore2.StoreValue(o, t, @as);
+        }
+
+        internal static object ToLowerText(object o)
+        {
+            return ((string) o).ToLower();
+        }
+
+        internal static bool StringEquals(object o, object t)
+        {
+            return (string) o == (string) t;
+        }
+
+        internal static object GetDefaultSource()
+        {
+            return global::enkDogiwg4EaBfxpSQ.DefaultValueProvider.Tped6ZbAeF();
+        }
+
+        internal static object GetLongestLine()
+        {
+            return LoadFlagString();
+        }
+
+        internal static void ShowMessage(object o)
+        {
+            global::ErrorReporter.Logger.KZIGqmuFMK(o);
+        }
+
+        internal static object SubstringOf(object o, int t, int @as)
+        {
+            return ((string) o).Substring(t, @as);
+        }
+
+        internal static void WrapText(int o, object t)
+        {
+            ReplaceFlagChar(o, t);
+        }
+
+        internal static object RemoveTail(object o, int t)
+        {
+            return ((string) o).Remove(t);
+        }
+
+        internal static object SubstringFrom(object o, int t)
+        {
+            return ((string) o).Substring(t);
+        }
+
+        internal static object ReadFlagChar(int o)
+        {
+            return GetFlagChar(o);
+        }
+
+        internal static void SetFlagBit(int o, bool t)
+        {
+            ApplyFlagBit(o, t);
+        }
+
+        internal static short ParseShortValue(object o)
+        {
+            return Convert.ToInt16((string) o);
+        }
+
+        internal static object GetSettingsDefault()
+        {
+            return global::ZalneVel.Properties.Settings.Default;
+        }
+
+        internal static object GetLastSelPathValue(object o)
+        {
+            return ((global::ZalneVel.Properties.Settings) o).KY_LastSelPath;
+        }
+
+        internal static void SetLastSelPathValue(object o, object t)
+        {
+            ((global::ZalneVel.Properties.Settings) o).KY_LastSelPath = (string) t;
+        }
+
+        internal static void SaveSettings(object o)
+        {
+            ((global::System.Configuration.SettingsBase) o).Save();
+        }
+
+        internal static int GetDecimalsValue(object o)
+        {
+            return ((global::ZalneVel.Properties.Settings) o).KY_iDecimals;
+        }
+
+        internal static bool GetShowGcdValue(object o)
+        {
+            return ((global::ZalneVel.Properties.Settings) o).GC_ShowGCD;
+        }
+
+        internal static void InitializeSettingsCache()
+        {
+            global::Startup.StartupInitializer.wDqSEgHzJRD2u();
+        }
+
+        private static object settingsFilePath;
+    }
+
+}

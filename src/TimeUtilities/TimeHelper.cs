@@ -1,0 +1,94 @@
+using System;
+using System.Runtime.CompilerServices;
+using ResourceLookup;
+using TextUtilities;
+using Startup;
+
+namespace TimeUtilities
+{
+    partial class TimeHelper
+    {
+        
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string GetLabeledTimestamp()
+        {
+            // The current local time is formatted with the pattern stored under resource 1620, and
+            // that text is passed with resource 1606 to ReplaceTokens1, which decides how the two
+            // are joined.
+            return (string)CombineValues((string)GetStringResource(1606), GetCurrentDateTime().ToString((string)GetStringResource(1620)));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string FormatCurrentTime()
+        {
+            // The output depends only on the stored pattern, and a pattern that DateTime cannot
+            // parse throws FormatException.
+            return GetCurrentDateTime().ToString((string)GetStringResource(1630));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static string FormatCurrentDate()
+        {
+            return GetCurrentDateTime().ToString((string)GetStringResource(1654));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static int GetTimeOfDayIndex()
+        {
+            DateTime time = GetCurrentDateTime();
+            var ret = time.Hour * 3600 * 2 + GetCurrentDateTime().Minute * 60 + GetCurrentDateTime().Second;
+            return ret;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public TimeHelper()
+        {
+            InitializeDependencies();
+            // InitializeDependencies runs first, so shared start-up setup is complete before this
+            // instance is registered.
+            RegisterInstance(this);   
+        }
+
+
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetStringResource(int o)
+        {
+            return StringResources.GetString(o);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static DateTime GetCurrentDateTime()
+        {
+            // This is local time, not UTC, so every stamp follows the machine's time zone and
+            // daylight-saving changes.
+            return DateTime.Now;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object CombineValues(object o, object t)
+        {
+            return TextHelpers.ReplaceTokens1(o, t);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsAlwaysEnabled()
+        {
+            // The result is fixed, so every call returns the same value.
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsDisabled()
+        {
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void InitializeDependencies()
+        {
+            StartupInitializer.Initialize();
+        }
+    }
+}
