@@ -28,7 +28,6 @@ namespace ConfigEditor
             // formId is set to 1 during setup, before the caller's id replaces it at the end of
             // the constructor.
             this.formId = 1;
-            PrepareForm(this);
             this.InitializeComponent();
             this.formId = id;
         }
@@ -117,7 +116,7 @@ namespace ConfigEditor
             {
                 StatusLogging.StatusLogger.LogMessage(LookupString(2436));
             }
-            string configPath = (string)SettingsStore.AppSettingsHelper.itlluObCY7() + LookupString(2462);
+            string configPath = (string)ConfigStore.AppSettings.GetDataDirectory() + LookupString(2462);
             ConfigStore.ConfigFile config = new ConfigStore.ConfigFile(configPath);
             config.SetDefaultValue(this.SettingKey, toolId.ToString());
             this.Close();
@@ -176,12 +175,12 @@ namespace ConfigEditor
 
         internal static void StartSession()
         {
-            Startup.StartupInitializer.wDqSEgHzJRD2u();
+            Startup.StartupInitializer.Initialize();
         }
 
         private static string LookupString(int id)
         {
-            return (string)ResourceLookup.StringResources.a3nWegmOJ6(id);
+            return (string)ResourceLookup.StringResources.GetString(id);
         }
     }
 }

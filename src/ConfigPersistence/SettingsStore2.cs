@@ -973,7 +973,7 @@ namespace ConfigPersistence
 
         internal static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.a3nWegmOJ6(id);
+            return (string)ResourceLookup.StringResources.GetString(id);
         }
 
         internal static bool CanRetry()
@@ -988,12 +988,12 @@ namespace ConfigPersistence
 
         internal static void ReportError(object message)
         {
-            ErrorReporter.Logger.MuPGSqj246(message);
+            ErrorReporter.Logger.Error(message);
         }
 
         internal static void LogError(object message)
         {
-            ErrorReporter.Logger.L2hGmcP2q2(message);
+            ErrorReporter.Logger.Error(message);
         }
     }
 }

@@ -16,6 +16,12 @@ namespace ConfigStore
         private static Hashtable settingsCache;
         private static XmlDocument settingsDocument;
 
+        /// <summary>
+        /// The settings file's name: a default copy beside the add-in, and the user's copy in the
+        /// data folder.
+        /// </summary>
+        internal static string sfile = "\\ZalneVel.xml";
+
         internal static string GetAppName()
         {
             string chls = "SolidWorkTool";
@@ -89,7 +95,7 @@ namespace ConfigStore
             {
                 string content = "#";
                 content += Environment.NewLine;
-                content += (string)ResourceLoader.ResourceLookup.p3or5y2nBp(2870);
+                content += (string)ResourceLookup.StringResources.GetString(2870);
                 string folder = System.IO.Path.GetDirectoryName(text);
                 if (System.IO.Directory.Exists(folder) == false)
                 {
@@ -343,7 +349,7 @@ namespace ConfigStore
             // An empty stored value falls back to the computed default.
             if (text.Length == 0)
             {
-                text = (string)MnVLnoDPs6rpg4rtMe.OwlCJkeIuPS7i1V6I1.LCQObJokFm();
+                text = (string)SettingsStore.DefaultValueProvider.GetAssemblyName();
             }
             return text;
         }
@@ -379,6 +385,22 @@ namespace ConfigStore
             {
                 string text = AppSettings.GetSettingValue("bAddZalneVelBar");
                 return text.ToLower() == "0";
+            }
+        }
+
+        internal static string bAutoAddAuthorPPTName
+        {
+            get
+            {
+                return AppSettings.GetSettingValue("bAutoAddAuthorPPTName");
+            }
+        }
+
+        internal static string bAutoAddAuthorPPTValue
+        {
+            get
+            {
+                return AppSettings.GetSettingValue("bAutoAddAuthorPPTValue");
             }
         }
 

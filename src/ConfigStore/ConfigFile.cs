@@ -335,13 +335,13 @@ namespace ConfigStore
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void TriggerFailure()
         {
-            Startup.StartupInitializer.wDqSEgHzJRD2u();
+            Startup.StartupInitializer.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.a3nWegmOJ6(id);
+            return (string)ResourceLookup.StringResources.GetString(id);
         }
     }
 }

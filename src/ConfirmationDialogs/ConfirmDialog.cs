@@ -184,18 +184,17 @@ namespace ConfirmationDialogs
 		internal ConfirmDialog()
 		{
 			InvokeStartupHook();
-			PrepareForm(this);
 			InitializeComponent();
 		}
 
 		static string GetLocalizedText(int id)
 		{
-			return ResourceLoader.ResourceLookup.GetString(id);
+			return ResourceLookup.StringResources.GetString(id);
 		}
 
 		static void InvokeStartupHook()
 		{
-			Startup.AppRunner.Run();
+			Startup.StartupInitializer.Initialize();
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace DocumentProperties
     /// </summary>
     internal class DocumentPropertyUpdater
     {
-        internal static object CachedEmptyText;
-        internal static object EmptyText;
-        internal static object FallbackEmptyText;
+        internal static string CachedEmptyText;
+        internal static string SourcePath;
+        internal static string FallbackEmptyText;
         internal static bool IsInitialized;
         internal static int UnsetIndex;
 
@@ -188,7 +188,7 @@ namespace DocumentProperties
         {
             InitializeLibrary();
             CachedEmptyText = "";
-            EmptyText = "";
+            SourcePath = "";
             FallbackEmptyText = "";
             IsInitialized = false;
             UnsetIndex = -1;
@@ -225,7 +225,7 @@ namespace DocumentProperties
         }
         internal static object GetResourceString(int id)  //取字符串
         {
-            return ResourceLoader.ResourceLookup.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
         internal static object ConcatFour(object first, object second, object third, object fourth)
         { //连接字符串
@@ -269,7 +269,7 @@ namespace DocumentProperties
         }
         internal static void InitializeLibrary()
         {
-            Startup.AppRunner.Initialize();
+            Startup.StartupInitializer.Initialize();
         }
     }
 }

@@ -435,7 +435,6 @@ namespace SettingsStore
         public AppSettingsHelper()
         {
             InitializeSettingsCache();
-            bgxG5bH6kqa3eP62RMw(this);
         }
 
         /// <summary>
@@ -480,7 +479,7 @@ namespace SettingsStore
 
         internal static object GetStringResource(int o)
         {
-            return global::ResourceLookup.StringResources.a3nWegmOJ6(o);
+            return global::ResourceLookup.StringResources.GetString(o);
         }
 
         internal static object ConcatStrings(object o, object t)
@@ -545,7 +544,7 @@ namespace SettingsStore
 
         internal static object GetDefaultSource()
         {
-            return global::enkDogiwg4EaBfxpSQ.DefaultValueProvider.Tped6ZbAeF();
+            return global::SettingsStore.DefaultValueProvider.GetAssemblyName();
         }
 
         internal static object GetLongestLine()
@@ -555,7 +554,7 @@ namespace SettingsStore
 
         internal static void ShowMessage(object o)
         {
-            global::ErrorReporter.Logger.KZIGqmuFMK(o);
+            global::ErrorReporter.Logger.Warning(o);
         }
 
         internal static object SubstringOf(object o, int t, int @as)
@@ -625,7 +624,7 @@ namespace SettingsStore
 
         internal static void InitializeSettingsCache()
         {
-            global::Startup.StartupInitializer.wDqSEgHzJRD2u();
+            global::Startup.StartupInitializer.Initialize();
         }
 
         private static object settingsFilePath;

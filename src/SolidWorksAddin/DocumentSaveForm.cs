@@ -35,7 +35,6 @@ namespace SolidWorksAddin
             TargetTitle = "";
             PendingPath = "";
             FilePath = "";
-            WYwZiaEGXl0eLnoR3uD(this);
             // The timer only exists after InitializeComponent, so enabling and starting it must
             // come after this call.
             InitializeComponent();
@@ -178,7 +177,7 @@ namespace SolidWorksAddin
             ResumeControlLayout(this, false);
         }
 
-        internal static void InitializeInterop() => Startup.StartupInitializer.wDqSEgHzJRD2u();
+        internal static void InitializeInterop() => Startup.StartupInitializer.Initialize();
 
         internal static void SetTimerEnabled(Object timer, bool enabled) => ((System.Windows.Forms.Timer)timer).Enabled = enabled;
 
@@ -192,7 +191,7 @@ namespace SolidWorksAddin
 
         internal static object RemoveFrom(object text, int startIndex) => ((string)text).Remove(startIndex);
 
-        internal static object LoadStringResource(int id) => ResourceLookup.StringResources.a3nWegmOJ6(id);
+        internal static object LoadStringResource(int id) => ResourceLookup.StringResources.GetString(id);
 
         internal static object ConcatStrings(object first, object second) => string.Concat((string)first, (string)second);
 

@@ -162,7 +162,6 @@ namespace SolidWorksCustomProperties
             public AuthorPropertyWriter()
             {
                   EnsureInitialized();
-                  cR92GbEfw0DgtfPp7Zj(this);
             }
 
             /// <summary>
@@ -180,7 +179,7 @@ namespace SolidWorksCustomProperties
 
             static internal object GetAuthorValue()
             {
-                  return AppSettingsHelper.bAutoAddAuthorPPTValue;
+                  return ConfigStore.AppSettings.bAutoAddAuthorPPTValue;
             }
 
             static internal void ApplyAuthorProperty(object document, object value)
@@ -205,7 +204,7 @@ namespace SolidWorksCustomProperties
 
             static internal object GetAuthorName()
             {
-                  return AppSettingsHelper.bAutoAddAuthorPPTName;
+                  return ConfigStore.AppSettings.bAutoAddAuthorPPTName;
             }
 
             static internal bool SaveCustomProperty(object manager, object name, object value)
@@ -225,7 +224,7 @@ namespace SolidWorksCustomProperties
 
             static internal object GetResourceString(int id)
             {
-                  return ResourceLookup.StringResources.a3nWegmOJ6(id);
+                  return ResourceLookup.StringResources.GetString(id);
             }
 
             static internal object ConcatStrings(object first, object second, object third, object fourth)
@@ -283,7 +282,7 @@ namespace SolidWorksCustomProperties
 
             static internal void EnsureInitialized()
             {
-                  Startup.StartupInitializer.wDqSEgHzJRD2u();
+                  Startup.StartupInitializer.Initialize();
             }
       }
 }

@@ -350,7 +350,6 @@ namespace StatusLogging
 		public StatusLogger()
 		{
 			Initialize();
-			bePmIJmVVKg8jhNVmAh(this);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static StatusLogger()
@@ -368,7 +367,7 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool LogToWriter(object text, bool showMessage, bool writeLog)
 		{
-			return WindowRestore.WindowController.RestoreWindow(text, showMessage, writeLog);
+			return ErrorReporter.Logger.Write(text, showMessage, writeLog, false);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static int GetProcessId()
@@ -383,7 +382,7 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object LookupString(int index)
 		{
-			return ResourceLookup.StringResources.a3nWegmOJ6(index);
+			return ResourceLookup.StringResources.GetString(index);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void SetFileName(object startInfo, object fileName)
@@ -553,12 +552,12 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void WriteTrace(object text, bool showMessage, bool writeLog, bool addTime)
 		{
-			ErrorReporter.Logger.JkLGb5gn6M(text, showMessage, writeLog, addTime);
+			ErrorReporter.Logger.Write(text, showMessage, writeLog, addTime);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void Initialize()
 		{
-			Startup.StartupInitializer.wDqSEgHzJRD2u();
+			Startup.StartupInitializer.Initialize();
 		}
 	}
 }

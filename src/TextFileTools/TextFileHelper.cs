@@ -154,7 +154,7 @@ namespace TextFileTools
             if (encoding == null)
             {
                 // A null encoding is replaced by the encoding named by lookup string 0.
-                encoding = Encoding.GetEncoding(ResourceLoader.ResourceLookup.p3or5y2nBp(0));
+                encoding = Encoding.GetEncoding(ResourceLookup.StringResources.GetString(0));
             }
             FileStream stream = File.Open((string)path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             TextReader reader = new StreamReader(stream, (Encoding)encoding);
@@ -638,7 +638,7 @@ namespace TextFileTools
                 // comparison.
                 while (key.Length < 10)
                 {
-                    key = ResourceLoader.ResourceLookup.p3or5y2nBp(88) + key;
+                    key = ResourceLookup.StringResources.GetString(88) + key;
                 }
                 keys.Add(key);
                 // Hashtable.Add throws ArgumentException when two paths produce the same key, so
@@ -696,7 +696,7 @@ namespace TextFileTools
             List<string> tokens = new List<string>();
             foreach (string part in parts)
             {
-                string wrapped = string.Concat(ResourceLoader.ResourceLookup.p3or5y2nBp(338), part, ResourceLoader.ResourceLookup.p3or5y2nBp(344));
+                string wrapped = string.Concat(ResourceLookup.StringResources.GetString(338), part, ResourceLookup.StringResources.GetString(344));
                 // A part counts as a token only if it appears in the original text wrapped by the
                 // two lookup strings, so text outside brackets is dropped.
                 if (((string)text).IndexOf(wrapped) != -1)
@@ -716,7 +716,7 @@ namespace TextFileTools
             List<string> tokens = new List<string>();
             foreach (string part in parts)
             {
-                string wrapped = string.Concat(ResourceLoader.ResourceLookup.p3or5y2nBp(350), part, ResourceLoader.ResourceLookup.p3or5y2nBp(356));
+                string wrapped = string.Concat(ResourceLookup.StringResources.GetString(350), part, ResourceLookup.StringResources.GetString(356));
                 if (((string)text).IndexOf(wrapped) != -1)
                 {
                     tokens.Add(part);
@@ -734,7 +734,7 @@ namespace TextFileTools
             List<string> tokens = new List<string>();
             foreach (string part in parts)
             {
-                string wrapped = string.Concat(ResourceLoader.ResourceLookup.p3or5y2nBp(362), part, ResourceLoader.ResourceLookup.p3or5y2nBp(368));
+                string wrapped = string.Concat(ResourceLookup.StringResources.GetString(362), part, ResourceLookup.StringResources.GetString(368));
                 if (((string)text).IndexOf(wrapped) != -1)
                 {
                     tokens.Add(part);
@@ -752,7 +752,7 @@ namespace TextFileTools
             List<string> tokens = new List<string>();
             foreach (string part in parts)
             {
-                string wrapped = string.Concat(ResourceLoader.ResourceLookup.p3or5y2nBp(374), part, ResourceLoader.ResourceLookup.p3or5y2nBp(380));
+                string wrapped = string.Concat(ResourceLookup.StringResources.GetString(374), part, ResourceLookup.StringResources.GetString(380));
                 if (((string)text).IndexOf(wrapped) != -1)
                 {
                     tokens.Add(part);
@@ -1164,7 +1164,7 @@ namespace TextFileTools
         {
             if (paths == null)
             {
-                WindowLogger.WindowTextLauncher.AppendLogLine(ResourceLoader.ResourceLookup.p3or5y2nBp(622));
+                WindowLogger.WindowTextLauncher.AppendLogLine(ResourceLookup.StringResources.GetString(622));
                 return "";
             }
             char[] trimChars = new char[1];
@@ -1198,9 +1198,9 @@ namespace TextFileTools
                         while (prefix.IndexOf('\\') != -1)
                         {
                             prefix = prefix.Remove(prefix.LastIndexOf('\\'));
-                            if (path.StartsWith(prefix + ResourceLoader.ResourceLookup.p3or5y2nBp(590)))
+                            if (path.StartsWith(prefix + ResourceLookup.StringResources.GetString(590)))
                             {
-                                prefix += ResourceLoader.ResourceLookup.p3or5y2nBp(590);
+                                prefix += ResourceLookup.StringResources.GetString(590);
                                 break;
                             }
                         }
@@ -1209,7 +1209,7 @@ namespace TextFileTools
             }
             catch (Exception ex)
             {
-                WindowLogger.WindowTextLauncher.LaunchMessage(ResourceLoader.ResourceLookup.p3or5y2nBp(692) + ex.Message);
+                WindowLogger.WindowTextLauncher.LaunchMessage(ResourceLookup.StringResources.GetString(692) + ex.Message);
             }
             // A result of two characters or fewer, such as a bare drive, counts as having no
             // common folder.
@@ -1429,7 +1429,7 @@ namespace TextFileTools
 
         internal static object LookupString(int index)
         {
-            return ResourceLoader.ResourceLookup.p3or5y2nBp(index);
+            return ResourceLookup.StringResources.GetString(index);
         }
 
         internal static object GetExceptionMessage(object exception)

@@ -134,7 +134,6 @@ namespace TextFormatting
         public StringRewriter()
         {
             InitializeDependencies();
-            InitializeInstance(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -21,10 +21,8 @@ namespace TextUtilities
 
         internal TextHelpers()
         {
-            // Repeats the startup call of the static constructor on every construction, then runs
-            // InitializeInstance for this object.
+            // Repeats the startup call of the static constructor on every construction.
             InitializeSubsystem();
-            InitializeInstance(this);
         }
 
         #region

@@ -45,9 +45,6 @@ namespace TimeUtilities
         public TimeHelper()
         {
             InitializeDependencies();
-            // InitializeDependencies runs first, so shared start-up setup is complete before this
-            // instance is registered.
-            RegisterInstance(this);   
         }
 
 

@@ -154,7 +154,7 @@ namespace UserNameApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object LookupText(int id)
         {
-            return ResourceLookup.StringResources.a3nWegmOJ6((int)id);
+            return ResourceLookup.StringResources.GetString((int)id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -286,7 +286,7 @@ namespace UserNameApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void InitializeRuntime()
         {
-            Startup.StartupInitializer.wDqSEgHzJRD2u();
+            Startup.StartupInitializer.Initialize();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -407,7 +407,6 @@ namespace UserNameApp
             // This runs before InitializeComponent, which reads every caption and name through
             // LookupText.
             InitializeRuntime();
-            InitializeInstance(this);
             InitializeComponent();
         }
 

@@ -16,7 +16,6 @@ namespace UserNameDialog
 
         internal UserNameForm()
         {
-            RegisterInstance(this);
             this.InitializeComponent();
         }
 
@@ -124,7 +123,7 @@ namespace UserNameDialog
 
         private static string GetResourceString(int id)
         {
-            return (string)ResourceLoader.ResourceLookup.GetString(id);
+            return (string)ResourceLookup.StringResources.GetString(id);
         }
     }
 }

@@ -259,7 +259,6 @@ internal partial class WindowTextLauncher
 	public WindowTextLauncher()
 	{
 		InitializeHelpers();
-		InitializeInstance(this);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -283,7 +282,7 @@ internal partial class WindowTextLauncher
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static object GetResourceString(int id)
 	{
-		return ResourceLoader.ResourceLookup.p3or5y2nBp(id);
+		return ResourceLookup.StringResources.GetString(id);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -433,6 +432,6 @@ internal partial class WindowTextLauncher
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static void InitializeHelpers()
 	{
-		Startup.AppRunner.ayOXlIhzvjWkl();
+		Startup.StartupInitializer.Initialize();
 	}
 }

@@ -23,9 +23,44 @@ namespace ZalneVel
         public SwAddin513 swAddin;
 
         ModelDoc2 newDoc;
+
+        public AssemblyEventHandler(ModelDoc2 modDoc, SwAddin513 addin) : base(modDoc, addin)
+        {
+            doc = (AssemblyDoc)modDoc;
+            swAddin = addin;
+        }
+
+        public override bool AttachEventHandlers()
+        {
+            doc.FileSaveAsNotify2 += doc_FileSaveAsNotify2;
+            doc.FileSaveAsNotify += doc_FileSaveAsNotify;
+            doc.FileSavePostNotify += doc_FileSavePostNotify;
+            doc.DestroyNotify += OnDestroy;
+            doc.NewSelectionNotify += OnNewSelection;
+            doc.ComponentStateChangeNotify2 += ComponentStateChangeNotify2;
+            doc.ComponentStateChangeNotify += ComponentStateChangeNotify;
+            doc.ComponentDisplayStateChangeNotify += ComponentDisplayStateChangeNotify;
+            doc.ComponentVisualPropertiesChangeNotify += ComponentVisualPropertiesChangeNotify;
+            return true;
+        }
+
+        public override bool DetachEventHandlers()
+        {
+            doc.FileSaveAsNotify2 -= doc_FileSaveAsNotify2;
+            doc.FileSaveAsNotify -= doc_FileSaveAsNotify;
+            doc.FileSavePostNotify -= doc_FileSavePostNotify;
+            doc.DestroyNotify -= OnDestroy;
+            doc.NewSelectionNotify -= OnNewSelection;
+            doc.ComponentStateChangeNotify2 -= ComponentStateChangeNotify2;
+            doc.ComponentStateChangeNotify -= ComponentStateChangeNotify;
+            doc.ComponentDisplayStateChangeNotify -= ComponentDisplayStateChangeNotify;
+            doc.ComponentVisualPropertiesChangeNotify -= ComponentVisualPropertiesChangeNotify;
+            return base.DetachEventHandlers();
+        }
+
         /// <summary>
         /// Records the document's current path before a save-as. FileSaveAsNotify and
-        /// doc_FileSavePostNotify read FbTO4bugtR and CachedEmptyText from here, so this must have
+        /// doc_FileSavePostNotify read SourcePath and CachedEmptyText from here, so this must have
         /// run first in the same save-as.
         /// </summary>
         public int doc_FileSaveAsNotify2(string FileName)
@@ -50,12 +85,12 @@ namespace ZalneVel
 
                 if (isNewFile)
                 {
-                    DocumentPropertyUpdater.FbTO4bugtR = "";
+                    DocumentPropertyUpdater.SourcePath = "";
                     DocumentPropertyUpdater.CachedEmptyText = "";
                 }
                 else
                 {
-                    DocumentPropertyUpdater.FbTO4bugtR = FileName;
+                    DocumentPropertyUpdater.SourcePath = FileName;
                     DocumentPropertyUpdater.CachedEmptyText = FileName;
 
                     if (DocumentPropertyUpdater.CachedEmptyText.IndexOf('\\') != -1)
@@ -102,7 +137,7 @@ namespace ZalneVel
                 // Old path with its last extension swapped for resource 1066, e.g. "dir\asm.x"
                 // gives "dir\asm" plus that text. With no '.' Remove throws, the empty catch takes
                 // it, and the method returns 0.
-                newFile = DocumentPropertyUpdater.FbTO4bugtR.Remove(DocumentPropertyUpdater.FbTO4bugtR.LastIndexOf('.')) + GetResourceString(1066);
+                newFile = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + GetResourceString(1066);
                 if (!File.Exists(newFile))
                 {
                     // Clearing IsInitialized makes doc_FileSavePostNotify return early.
@@ -217,7 +252,7 @@ namespace ZalneVel
                     {
                         // When the old path ends with resource 2576, resource 2454 is used as the
                         // extension in place of resource 1066.
-                        visable = DocumentPropertyUpdater.FbTO4bugtR.EndsWith(GetResourceString(2576));
+                        visable = DocumentPropertyUpdater.SourcePath.EndsWith(GetResourceString(2576));
 
                         extension = GetResourceString(1066);
                         if (visable)
@@ -225,7 +260,7 @@ namespace ZalneVel
                             extension = GetResourceString(2454);
                         }
 
-                        oldFile = DocumentPropertyUpdater.FbTO4bugtR.Remove(DocumentPropertyUpdater.FbTO4bugtR.LastIndexOf('.')) + extension;
+                        oldFile = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + extension;
                         newFile = FileName.Remove(FileName.LastIndexOf('.')) + extension;
 
                         if (!File.Exists(oldFile))
@@ -268,7 +303,7 @@ namespace ZalneVel
                                 SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
                                 // Points the new file's reference from the old assembly path to
                                 // the new assembly name.
-                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.FbTO4bugtR, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
                             }
                         }
 
@@ -280,7 +315,7 @@ namespace ZalneVel
 
                             if (File.Exists(newFile))
                             {
-                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.FbTO4bugtR, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
                             }
                             else
                             {
@@ -373,7 +408,7 @@ namespace ZalneVel
 
         private static string GetResourceString(int id)
         {
-            return (string)ResourceLoader.ResourceLookup.p3or5y2nBp(id);
+            return (string)ResourceLookup.StringResources.GetString(id);
         }
 
     }   //EO_Class

@@ -16,6 +16,38 @@ namespace ZalneVel
         PartDoc swPart;
         ModelDoc2 swModel;
 
+        public PartEventHandler(ModelDoc2 modDoc, SwAddin513 addin) : base(modDoc, addin)
+        {
+            swPart = (PartDoc)modDoc;
+        }
+
+        public override bool AttachEventHandlers()
+        {
+            swPart.FileSaveAsNotify2 += doc_FileSaveAsNotify2;
+            swPart.FileSaveAsNotify += doc_FileSaveAsNotify;
+            swPart.FileSavePostNotify += doc_FileSavePostNotify;
+            swPart.ChangeCustomPropertyNotify += doc_ChangeCustomPropertyNotify;
+            swPart.DestroyNotify += OnDestroy;
+            swPart.NewSelectionNotify += OnNewSelection;
+            return true;
+        }
+
+        public override bool DetachEventHandlers()
+        {
+            swPart.FileSaveAsNotify2 -= doc_FileSaveAsNotify2;
+            swPart.FileSaveAsNotify -= doc_FileSaveAsNotify;
+            swPart.FileSavePostNotify -= doc_FileSavePostNotify;
+            swPart.ChangeCustomPropertyNotify -= doc_ChangeCustomPropertyNotify;
+            swPart.DestroyNotify -= OnDestroy;
+            swPart.NewSelectionNotify -= OnNewSelection;
+            return base.DetachEventHandlers();
+        }
+
+        public int doc_ChangeCustomPropertyNotify(string propName, string Configuration, string oldValue, string NewValue, int valueType)
+        {
+            return 0;
+        }
+
         public int doc_FileSaveAsNotify2(string FileName)
         {
             try

@@ -14,9 +14,9 @@ using StatusLogging;
 using SettingsStore;
 using ConfigEditor;
 using TextUtilities;
-using t3dbUBp2ItUybn3IXS;
-using yiO5thOPbVKil01FSh;
-using me3rk1fDLM1Q17hAf;
+using FormCatalog;
+using ErrorReporter;
+using ConfigStore;
 
 namespace ZalneVel
 {
@@ -144,7 +144,6 @@ namespace ZalneVel
             UserCadVersion = -1;
             BFIndex = new Dictionary<string, int>();
             lastFormId = -1;
-            InitializeAddin(this);
         }
         #endregion
 
@@ -183,7 +182,7 @@ namespace ZalneVel
                 CommandManagerHandle = iSwApp.GetCommandManager(cookie);
 
                 #region Setup the Command Manager 设置命令管理
-                if (AppSettingsHelper.GetFlag3())
+                if (AppSettings.bOldAPI)
                 {
                     AddCommandMgr_Old();
                 }
@@ -192,9 +191,6 @@ namespace ZalneVel
                     AddCommandMgr();
                 }
                 #endregion
-
-                PrepareApplication(iSwApp);
-                PrepareEventSource(SwEventPtr);
 
                 #region Setup Sample Data
                 // This must be created before AttachEventHandlers runs. Every attach and detach
@@ -205,7 +201,7 @@ namespace ZalneVel
                 #region Setup the Event Handlers 设置事件处理
                 // DisconnectFromSW tests this same pair of settings, so handlers are detached only
                 // when they were attached here.
-                if (AppSettingsHelper.GetBoolSettingFour() || AppSettingsHelper.GetFlag2())
+                if (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing())
                 {
                     AttachEventHandlers();
                 }
@@ -258,7 +254,7 @@ namespace ZalneVel
             RemoveCommandMgr();
             // This must match the condition in ConnectToSW. Otherwise handlers would be detached
             // that were never attached, or left attached.
-            if (AppSettingsHelper.GetBoolSettingFour() || AppSettingsHelper.GetFlag2())
+            if (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing())
             {
                 DetachEventHandlers();
             }
@@ -347,7 +343,7 @@ namespace ZalneVel
             iBmp.Dispose();
             #endregion
 
-            if (!AppSettingsHelper.GetFlag6())
+            if (!AppSettings.GetUpdateCheck())
             {
                 return;
             }
@@ -515,7 +511,7 @@ namespace ZalneVel
             #endregion
 
             bool ignorePrevious = false;
-            if (GetSwMajorVersion() >= 19 && AppSettingsHelper.GetFlag4())
+            if (GetSwMajorVersion() >= 19 && AppSettings.bAddKYCommandBar)
             {
                 if (DateTime.Now.Second < 7)
                 {
@@ -633,7 +629,7 @@ namespace ZalneVel
                 // Field 0 is the image index and must parse as a 16-bit integer. A non-numeric
                 // value throws, and the exception ends the whole setup in ConnectToSW's catch.
                 int imageIndex = Convert.ToInt16(parts[0].Trim());
-                string callback = VERSION_DATE + parts[1].Trim();
+                string callback = parts[1].Trim();
                 // Field 2 selects the enable callback by its text. Fields 4 and 5, when present
                 // and non-empty, override the hint and tooltip, which otherwise default to the
                 // name in field 3.
@@ -663,7 +659,7 @@ namespace ZalneVel
 
             #region 右键菜单的绘制
             // Both context menus are added only for components selected in an assembly.
-            if (AppSettingsHelper.GetFlag6())
+            if (AppSettings.GetUpdateCheck())
             {
                 int docType = (int)swDocumentTypes_e.swDocASSEMBLY;
                 int selectType = (int)swSelectType_e.swSelCOMPONENTS;
@@ -703,7 +699,7 @@ namespace ZalneVel
 
             // This is the same version and setting guard as the registry check above, so the tab
             // step runs only when that check also ran.
-            if (GetSwMajorVersion() >= 19 && AppSettingsHelper.GetFlag4())
+            if (GetSwMajorVersion() >= 19 && AppSettings.bAddKYCommandBar)
             {
                 if (!ignorePrevious)
                 {
@@ -727,7 +723,7 @@ namespace ZalneVel
                 addCommandMgrTab(cmdGroup, supportedItems.ToArray(), errorItems.ToArray(), ignorePrevious);
             }
 
-            if (AppSettingsHelper.GetFlag5())
+            if (AppSettings.bAddZalneVelBar)
             {
                 cmdGroup.SetToolbarVisibility(true, 14);
             }
@@ -741,6 +737,52 @@ namespace ZalneVel
             StatusLogger.WriteLinesToFile("加载菜单.log", true);
         }
         #endregion
+
+        /// <summary>
+        /// 创建命令标签页
+        /// </summary>
+        /// <param name="group">The command group; null means the one this add-in created under cmdGroupID.</param>
+        /// <param name="items">Command indexes returned by AddCommandItem2, in order.</param>
+        /// <param name="spacers">For each spacer, the number of commands added before it.</param>
+        /// <param name="reset">Removes an existing tab of this title and builds it again.</param>
+        public void addCommandMgrTab(ICommandGroup group, int[] items, int[] spacers, bool reset)
+        {
+            if (group == null)
+            {
+                group = CommandManagerHandle.GetCommandGroup(cmdGroupID);
+            }
+            int[] docTypes = new int[] { (int)swDocumentTypes_e.swDocPART, (int)swDocumentTypes_e.swDocASSEMBLY, (int)swDocumentTypes_e.swDocDRAWING };
+            foreach (int docType in docTypes)
+            {
+                CommandTab cmdTab = CommandManagerHandle.GetCommandTab(docType, cmdTitle);
+                if (cmdTab != null && reset)
+                {
+                    CommandManagerHandle.RemoveCommandTab(cmdTab);
+                    cmdTab = null;
+                }
+                if (cmdTab != null)
+                {
+                    continue;
+                }
+
+                cmdTab = CommandManagerHandle.AddCommandTab(docType, cmdTitle);
+                CommandTabBox cmdBox = cmdTab.AddCommandTabBox();
+                int[] cmdIDs = new int[items.Length];
+                for (int i = 0; i < items.Length; i++)
+                {
+                    cmdIDs[i] = group.get_CommandID(items[i]);
+                }
+                cmdBox.AddCommands(cmdIDs, new int[items.Length]);
+                // A spacer after n commands becomes a separator before command n.
+                foreach (int spacer in spacers)
+                {
+                    if (spacer > 0 && spacer < cmdIDs.Length)
+                    {
+                        cmdTab.AddSeparator(cmdBox, cmdIDs[spacer]);
+                    }
+                }
+            }
+        }
 
         #region 卸载
         public void RemoveCommandMgr()
@@ -834,7 +876,7 @@ namespace ZalneVel
             // for the group instead.
             if (Math.Abs(nowTime - lastTime) > 2)
             {
-                string configPath = AppSettingsHelper.GetConfigDirectory() + "\\FormConfig.ini";
+                string configPath = AppSettings.GetDataDirectory() + "\\FormConfig.ini";
                 if (System.IO.File.Exists(configPath))
                 {
                     ConfigFile config = new ConfigFile(configPath);
@@ -1680,6 +1722,26 @@ namespace ZalneVel
                 docHandler.DetachEventHandlers();
                 docHandler = null;
             }
+            return true;
+        }
+
+        public bool AttachSwEvents()
+        {
+            SwEventPtr.ActiveDocChangeNotify += OnDocChange;
+            SwEventPtr.DocumentLoadNotify2 += OnDocLoad;
+            SwEventPtr.FileNewNotify2 += OnFileNew;
+            SwEventPtr.ActiveModelDocChangeNotify += OnModelChange;
+            SwEventPtr.FileOpenPostNotify += FileOpenPostNotify;
+            return true;
+        }
+
+        public bool DetachSwEvents()
+        {
+            SwEventPtr.ActiveDocChangeNotify -= OnDocChange;
+            SwEventPtr.DocumentLoadNotify2 -= OnDocLoad;
+            SwEventPtr.FileNewNotify2 -= OnFileNew;
+            SwEventPtr.ActiveModelDocChangeNotify -= OnModelChange;
+            SwEventPtr.FileOpenPostNotify -= FileOpenPostNotify;
             return true;
         }
 
