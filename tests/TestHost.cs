@@ -30,6 +30,7 @@ namespace ZalneVel.Tests
                 AppSettings.StoreSettingValue(keyValues[i], keyValues[i + 1], false);
             }
             DocumentPropertyUpdater.UnsetIndex = -1;
+            DocumentPropertyUpdater.IsInitialized = false;
         }
 
         internal static SwAddin513 Connect(SldWorks host)
