@@ -197,7 +197,7 @@ namespace SolidWorks.Interop.sldworks
         public object CreatePropertyManagerPage(string Title, int Options, object Handler, ref int Errors)
         {
             Errors = 0;
-            PropertyManagerPage2 page = new PropertyManagerPage2(Title, Handler);
+            PropertyManagerPage2 page = new PropertyManagerPage2(Title);
             Pages.Add(page);
             return page;
         }
@@ -370,12 +370,6 @@ namespace SolidWorks.Interop.sldworks
         public ConfigurationManager ConfigurationManager
         {
             get { return new ConfigurationManager(type == 3 ? null : new Configuration("Default")); }
-        }
-
-        /// <summary>Selects something in the document, which the host announces.</summary>
-        public void Select()
-        {
-            NewSelectionNotify?.Invoke();
         }
 
         internal void SetPath(string newPath)
@@ -702,7 +696,7 @@ namespace SolidWorks.Interop.sldworks
         {
             Errors = 0;
             RemoveCommandGroup(UserID);
-            CommandGroup group = new CommandGroup(this, UserID, Title, ToolTip, IgnorePreviousVersion);
+            CommandGroup group = new CommandGroup(this, UserID, Title, IgnorePreviousVersion);
             Groups.Add(group);
             return group;
         }
@@ -796,20 +790,17 @@ namespace SolidWorks.Interop.sldworks
 
         public readonly List<CommandItem> Commands = new List<CommandItem>();
 
-        internal CommandGroup(CommandManager manager, int userId, string title, string toolTip, bool ignorePrevious)
+        internal CommandGroup(CommandManager manager, int userId, string title, bool ignorePrevious)
         {
             this.manager = manager;
             UserID = userId;
             Title = title;
-            ToolTip = toolTip;
             IgnorePrevious = ignorePrevious;
         }
 
         public int UserID { get; private set; }
 
         public string Title { get; private set; }
-
-        public string ToolTip { get; private set; }
 
         public bool IgnorePrevious { get; private set; }
 
@@ -972,15 +963,12 @@ namespace SolidWorks.Interop.sldworks
 
     public class PropertyManagerPage2
     {
-        internal PropertyManagerPage2(string title, object handler)
+        internal PropertyManagerPage2(string title)
         {
             Title = title;
-            Handler = handler;
         }
 
         public string Title { get; private set; }
-
-        public object Handler { get; private set; }
 
         public bool Shown { get; private set; }
 
