@@ -208,7 +208,7 @@ namespace SolidWorks.Interop.sldworks
         /// </summary>
         public bool RunCommand(string callback, string enableMethod)
         {
-            if (FindMethod(enableMethod) != null && Convert.ToInt32(Invoke(enableMethod)) == 0)
+            if (AskEnable(enableMethod) == 0)
             {
                 return false;
             }

@@ -751,6 +751,11 @@ namespace ZalneVel
             {
                 group = CommandManagerHandle.GetCommandGroup(cmdGroupID);
             }
+            int[] cmdIDs = new int[items.Length];
+            for (int i = 0; i < items.Length; i++)
+            {
+                cmdIDs[i] = group.get_CommandID(items[i]);
+            }
             int[] docTypes = new int[] { (int)swDocumentTypes_e.swDocPART, (int)swDocumentTypes_e.swDocASSEMBLY, (int)swDocumentTypes_e.swDocDRAWING };
             foreach (int docType in docTypes)
             {
@@ -767,11 +772,6 @@ namespace ZalneVel
 
                 cmdTab = CommandManagerHandle.AddCommandTab(docType, cmdTitle);
                 CommandTabBox cmdBox = cmdTab.AddCommandTabBox();
-                int[] cmdIDs = new int[items.Length];
-                for (int i = 0; i < items.Length; i++)
-                {
-                    cmdIDs[i] = group.get_CommandID(items[i]);
-                }
                 cmdBox.AddCommands(cmdIDs, new int[items.Length]);
                 // A spacer after n commands becomes a separator before command n.
                 foreach (int spacer in spacers)
