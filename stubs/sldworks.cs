@@ -933,11 +933,8 @@ namespace SolidWorks.Interop.sldworks
     /// <summary>One entry of a popup (context) menu.</summary>
     public class PopupEntry
     {
-        public int DocumentType;
-        public int SelectType;
         public string Hint;
         public string Callback;
-        public string Enable;
         public string Bitmap;
     }
 
@@ -954,8 +951,7 @@ namespace SolidWorks.Interop.sldworks
         {
             PopupEntries.Add(new PopupEntry
             {
-                DocumentType = DocumentType, SelectType = SelectType, Hint = HintString,
-                Callback = CallbackFcnAndModule, Enable = EnableMethod, Bitmap = BitmapFileName
+                Hint = HintString, Callback = CallbackFcnAndModule, Bitmap = BitmapFileName
             });
             return true;
         }

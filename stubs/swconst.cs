@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's constants (SolidWorks.Interop.swconst): only the values the add-in uses.
 namespace SolidWorks.Interop.swconst
 {
-    public enum swDocumentTypes_e { swDocNONE = 0, swDocPART = 1, swDocASSEMBLY = 2, swDocDRAWING = 3 }
+    public enum swDocumentTypes_e { swDocPART = 1, swDocASSEMBLY = 2, swDocDRAWING = 3 }
 
     public enum swDocTemplateTypes_e
     {

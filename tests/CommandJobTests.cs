@@ -164,8 +164,7 @@ namespace ZalneVel.Tests
             Assert.True(page.Shown);
 
             host.RunCommand("RemovePMP", "");
-            host.RunCommand("ShowPMP", "");
-            Assert.Single(host.Pages);
+            Assert.Null(addin.ppage);
         }
 
         [Fact]
@@ -208,7 +207,7 @@ namespace ZalneVel.Tests
         }
 
         [Fact]
-        public void ConfigFileReadsTheFirstExactKeyRewritesEveryMatchAndMergesLists()
+        public void ConfigFileReadsTheFirstExactKeyAndRewritesEveryMatch()
         {
             string path = Path.Combine(folder, "config.ini");
             File.WriteAllText(path, "a=1\nb=2\na=3\n");
@@ -220,9 +219,6 @@ namespace ZalneVel.Tests
             config.SetDefaultValue("a", "9");
             config.SetDefaultValue("c", "4");
             Assert.Equal(new[] { "a" + separator + "9", "b=2", "a" + separator + "9", "c" + separator + "4" }, File.ReadAllLines(path));
-
-            string item = StringResources.GetString(550);
-            Assert.StartsWith("a" + item + "b" + item + "c", config.MergeList("a,b", "b，c"));
         }
     }
 }

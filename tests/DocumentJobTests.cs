@@ -96,10 +96,12 @@ namespace ZalneVel.Tests
             using (Person person = new Person("No"))
             {
                 TestHost.SaveAs(part, PathOf("D.sldprt"));
+                Assert.False(File.Exists(PathOf("D.slddrw")));
+                File.WriteAllText(PathOf("D.slddrw"), "drawing of D.sldprt");
                 TestHost.SaveAs(part, PathOf("E.sldprt"));
                 Assert.Single(person.Seen);
             }
-            Assert.False(File.Exists(PathOf("D.slddrw")));
+            Assert.False(File.Exists(PathOf("E.slddrw")));
         }
 
         [Fact]

@@ -9,9 +9,11 @@ using ConfigStore;
 using DocumentProperties;
 using SolidWorks.Interop.sldworks;
 using Xunit;
+using Xunit.Sdk;
 using ZalneVel;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: ZalneVel.Tests.KeepsUserData]
 
 namespace ZalneVel.Tests
 {
@@ -72,6 +74,41 @@ namespace ZalneVel.Tests
         internal static void CloseWindows()
         {
             Windows().ForEach(form => form.Close());
+        }
+    }
+
+    /// <summary>
+    /// Puts the user's data back after each test as it was before it: the files of the add-in's data
+    /// folder (a file that was not there is deleted) and the saved user name.
+    /// </summary>
+    internal sealed class KeepsUserDataAttribute : BeforeAfterTestAttribute
+    {
+        private Dictionary<string, byte[]> files;
+
+        private string userName;
+
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            files = Directory.GetFiles(AppSettings.GetDataDirectory()).ToDictionary(file => file, File.ReadAllBytes);
+            userName = Properties.Settings.Default.Z_UserName;
+        }
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            foreach (string file in Directory.GetFiles(AppSettings.GetDataDirectory()).Where(file => !files.ContainsKey(file)))
+            {
+                File.Delete(file);
+            }
+            foreach (KeyValuePair<string, byte[]> file in files)
+            {
+                File.WriteAllBytes(file.Key, file.Value);
+            }
+            Properties.Settings.Default.Reload();
+            if (Properties.Settings.Default.Z_UserName != userName)
+            {
+                Properties.Settings.Default.Z_UserName = userName;
+                Properties.Settings.Default.Save();
+            }
         }
     }
 
