@@ -87,6 +87,7 @@ namespace ZalneVel.Tests
                 SwAddin513 addin = TestHost.Connect(host);
                 Assert.Empty(host.CommandManager.Groups);
                 Assert.Null(addin.OpenDocs);
+                Assert.True(addin.DisconnectFromSW());
             }
             finally
             {
@@ -103,9 +104,10 @@ namespace ZalneVel.Tests
             SldWorks host = new SldWorks();
             host.Revision = "31";
 
-            TestHost.Connect(host);
+            SwAddin513 addin = TestHost.Connect(host);
             Assert.Contains("凯元工具SE失败", File.ReadAllText(log));
             File.Delete(log);
+            Assert.True(addin.DisconnectFromSW());
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SolidWorks.Interop.sldworks;
@@ -67,12 +68,12 @@ namespace ZalneVel.Tests
             string folder = TestHost.NewFolder();
             SldWorks host = Host(folder);
             ModelDoc2 waiting = TestHost.Open(host, Path.Combine(folder, "A.sldprt"));
-            ModelDoc2 other = TestHost.Open(host, Path.Combine(folder, "C.sldprt"));
             TestHost.Open(host, Path.Combine(folder, "B.sldasm"));
+            ModelDoc2 other = TestHost.Open(host, Path.Combine(folder, "C.sldprt"));
 
             DocumentExport.DocumentSaveForm saving = new DocumentExport.DocumentSaveForm { ModelDoc = waiting, ExpectedTitle = "b.SLDASM", DocumentPath = waiting.GetPathName() };
-            DocumentExport.DocumentSaveForm passing = new DocumentExport.DocumentSaveForm { ModelDoc = other, ExpectedTitle = "D.sldasm", DocumentPath = other.GetPathName() };
-            RunUntilClosed(saving, passing);
+            DocumentExport.DocumentSaveForm passing = new DocumentExport.DocumentSaveForm { ModelDoc = other, ExpectedTitle = "D.sldasm", AlternateTitle = "B.sldasm", DocumentPath = other.GetPathName() };
+            RunUntilClosed(host, saving, passing);
 
             Assert.True(File.Exists(Path.Combine(folder, "A.SLDASM")));
             Assert.Null(Find(host, waiting.GetPathName()));
@@ -86,12 +87,12 @@ namespace ZalneVel.Tests
             string folder = TestHost.NewFolder();
             SldWorks host = Host(folder);
             ModelDoc2 waiting = TestHost.Open(host, Path.Combine(folder, "A.sldprt"));
-            ModelDoc2 other = TestHost.Open(host, Path.Combine(folder, "C.sldprt"));
             TestHost.Open(host, Path.Combine(folder, "B.sldasm"));
+            ModelDoc2 other = TestHost.Open(host, Path.Combine(folder, "C.sldprt"));
 
             SolidWorksAddin.DocumentSaveForm saving = new SolidWorksAddin.DocumentSaveForm { ModelDoc = waiting, ExcludedTitle = "X:\\Parts\\b.SLDASM", FilePath = waiting.GetPathName() };
-            SolidWorksAddin.DocumentSaveForm passing = new SolidWorksAddin.DocumentSaveForm { ModelDoc = other, ExcludedTitle = "D.sldasm", TargetTitle = "E.sldasm", FilePath = other.GetPathName() };
-            RunUntilClosed(saving, passing);
+            SolidWorksAddin.DocumentSaveForm passing = new SolidWorksAddin.DocumentSaveForm { ModelDoc = other, ExcludedTitle = "D.sldasm", TargetTitle = "B.sldasm", FilePath = other.GetPathName() };
+            RunUntilClosed(host, saving, passing);
 
             string saved = Path.Combine(folder, "A" + SolidWorksAddin.DocumentSaveForm.LoadStringResource(6158));
             Assert.True(File.Exists(saved));
@@ -123,18 +124,28 @@ namespace ZalneVel.Tests
             return null;
         }
 
-        /// <summary>Shows the forms and pumps messages until all have closed (8 s at most); none closes before the 3rd tick.</summary>
-        private static void RunUntilClosed(params Form[] forms)
+        /// <summary>
+        /// Shows the forms and pumps messages until all have closed (8 s at most); none closes before the
+        /// 3rd tick. C is active at that first check; B is activated once every form has made it.
+        /// </summary>
+        private static void RunUntilClosed(SldWorks host, params Form[] forms)
         {
             using (new Person())
             {
                 Stopwatch watch = Stopwatch.StartNew();
                 Array.ForEach(forms, form => form.Show());
+                bool checkedOnce = false;
                 while (forms.Any(form => !form.IsDisposed) && watch.Elapsed < TimeSpan.FromSeconds(8))
                 {
                     Application.DoEvents();
                     Thread.Sleep(20);
                     Assert.True(forms.All(form => !form.IsDisposed) || watch.Elapsed > TimeSpan.FromSeconds(1.9));
+                    if (!checkedOnce && forms.All(form => (int)form.GetType().GetField("tickCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form) >= 3))
+                    {
+                        checkedOnce = true;
+                        int errors = 0;
+                        host.ActivateDoc2("B.sldasm", false, ref errors);
+                    }
                 }
                 Assert.All(forms, form => Assert.True(form.IsDisposed));
             }

@@ -49,8 +49,7 @@ namespace DocumentExport
                 return;
             }
 
-            // Once an active document exists, every branch stops the timer and closes the form, so
-            // only one document is ever compared.
+            // While another document is active the timer keeps polling, until tick 20.
             if (checkURL(ActiveDocument.GetTitle(), ExpectedTitle))
             {
                 // DocumentPath must contain a '.', or Remove(-1) throws; for example
@@ -70,10 +69,6 @@ namespace DocumentExport
                 timer.Stop(); Close();
             }
             else if (checkURL(ActiveDocument.GetTitle(), AlternateTitle))
-            {
-                timer.Stop(); Close();
-            }
-            else
             {
                 timer.Stop(); Close();
             }

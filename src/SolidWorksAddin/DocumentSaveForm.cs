@@ -52,7 +52,7 @@ namespace SolidWorksAddin
 
         /// <summary>
         /// Runs once per timer interval (1000 ms) and compares the active document's title against
-        /// ExcludedTitle, then TargetTitle.
+        /// ExcludedTitle, then TargetTitle; while neither matches it keeps polling, until tick 20.
         /// </summary>
         private void OnSaveTimerTick(System.Object sender, System.EventArgs e)
         {
@@ -103,11 +103,6 @@ namespace SolidWorksAddin
                 CloseForm(this);
             }
             else if ((TitlesMatch(activeDoc.GetTitle(), (string)TargetTitle)))
-            {
-                StopTimer(saveTimer);
-                CloseForm(this);
-            }
-            else
             {
                 StopTimer(saveTimer);
                 CloseForm(this);

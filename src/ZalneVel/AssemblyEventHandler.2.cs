@@ -113,6 +113,7 @@ namespace ZalneVel
                 {
                     OptionsForm dialog = new OptionsForm();
                     DialogResult result = dialog.ShowDialog();
+                    dialog.Dispose();
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
                         AuthorPropertyWriter.UnsetIndex = 1;
@@ -136,8 +137,12 @@ namespace ZalneVel
                         return 0;
                     }
                 }
-                // This is reset on every save-as, so a document from an earlier save is never
-                // reused.
+                // This is closed and reset on every save-as, so a document from an earlier save is
+                // never reused.
+                if (this.originalParentDoc != null)
+                {
+                    SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
+                }
                 this.originalParentDoc = null;
                 if (!OptionsForm.defaultChoice)
                 {
@@ -145,7 +150,7 @@ namespace ZalneVel
                     int pWarnings = 0;
                     // The old drawing is opened before the save. ActivateDoc2 then switches back
                     // to the assembly, so the save goes on in the assembly window.
-                    iSwApp.OpenDoc6(FileName2, 3, 1, "", ref pError, ref pWarnings);
+                    this.originalParentDoc = iSwApp.OpenDoc6(FileName2, 3, 1, "", ref pError, ref pWarnings);
                     iSwApp.ActivateDoc2(activeDoc.GetTitle(), false, ref pError);
                 }
             }
@@ -198,10 +203,15 @@ namespace ZalneVel
                     return 0;
                 }
                 // An existing drawing under the new name is never overwritten. The user is told
-                // and nothing else happens.
+                // and the drawing opened for this save is closed.
                 if (File.Exists(NewFileName))
                 {
                     MessageBox.Show((string)StringResources.GetString(6448) + Environment.NewLine + NewFileName, (string)StringResources.GetString(6482));
+                    if (this.originalParentDoc != null)
+                    {
+                        SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
+                        this.originalParentDoc = null;
+                    }
                     return 0;
                 }
                 bool copyFile = OptionsForm.defaultChoice;
@@ -213,11 +223,12 @@ namespace ZalneVel
                     // without regard to case.
                     if (this.originalParentDoc != null && this.originalParentDoc.GetPathName().ToLower() != OldFileName.ToLower())
                     {
+                        SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
                         this.originalParentDoc = null;
                     }
                     if (this.originalParentDoc == null)
                     {
-                        iSwApp.OpenDoc6(OldFileName, 3, 1, "", ref pError, ref pWarnings);
+                        this.originalParentDoc = iSwApp.OpenDoc6(OldFileName, 3, 1, "", ref pError, ref pWarnings);
                     }
                     // When no open document is held, the code falls back to a plain file copy
                     // below.
@@ -229,6 +240,7 @@ namespace ZalneVel
                         docExtension.SaveAs(NewFileName, 0, 1, null, ref pError, ref pWarnings);
                         SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
                         iSwApp.ReplaceReferencedDocument(NewFileName, AuthorPropertyWriter.BlankTextSecond, AuthorPropertyWriter.BlankTextThird);
+                        this.originalParentDoc = null;
                     }
                     else
                     {

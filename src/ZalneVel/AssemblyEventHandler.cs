@@ -170,6 +170,7 @@ namespace ZalneVel
                 {
                     ConfirmDialog dialog = new ConfirmDialog();
                     DialogResult MsgResult = dialog.ShowDialog();
+                    dialog.Dispose();
 
                     if (MsgResult == DialogResult.OK)
                     {
@@ -195,8 +196,12 @@ namespace ZalneVel
                     }
                 }
 
-                // Cleared so doc_FileSavePostNotify does not reuse a document from an earlier
-                // save.
+                // Closed and cleared so doc_FileSavePostNotify does not reuse a document from an
+                // earlier save.
+                if (newDoc != null)
+                {
+                    SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
+                }
                 newDoc = null;
 
                 // With this setting on, nothing is opened here, and doc_FileSavePostNotify copies
@@ -209,7 +214,7 @@ namespace ZalneVel
                 int Errors = 0;
                 int Warnings = 0;
 
-                iSwApp.OpenDoc6(newFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                newDoc = iSwApp.OpenDoc6(newFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                 // Switches back to the assembly so it stays the active document for the rest of
                 // the save.
                 iSwApp.ActivateDoc2(thisModel.GetTitle(), false, ref Errors);
@@ -268,11 +273,16 @@ namespace ZalneVel
                             return 0;
                         }
 
-                        // An existing target is never overwritten. The user is told, and nothing
-                        // is copied.
+                        // An existing target is never overwritten. The user is told, the document
+                        // opened for this save is closed, and nothing is copied.
                         if (File.Exists(newFile))
                         {
                             MessageBox.Show(GetResourceString(2472) + Environment.NewLine + newFile, GetResourceString(2506));
+                            if (newDoc != null)
+                            {
+                                SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
+                                newDoc = null;
+                            }
                             return 0;
                         }
 
@@ -281,15 +291,16 @@ namespace ZalneVel
                         if (!copyFile)
                         {
                             // The path check ignores case, so a document for a different file is
-                            // dropped.
+                            // closed and dropped.
                             if (newDoc != null && newDoc.GetPathName().ToLower() != oldFile.ToLower())
                             {
+                                SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
                                 newDoc = null;
                             }
 
                             if (newDoc == null)
                             {
-                                iSwApp.OpenDoc6(oldFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                                newDoc = iSwApp.OpenDoc6(oldFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                             }
 
                             if (newDoc == null)
@@ -304,6 +315,7 @@ namespace ZalneVel
                                 // Points the new file's reference from the old assembly path to
                                 // the new assembly name.
                                 iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
+                                newDoc = null;
                             }
                         }
 

@@ -114,6 +114,7 @@ namespace ZalneVel
 				{
 					OptionsForm optionsForm = new OptionsForm();
 					DialogResult dialogResult = optionsForm.ShowDialog();
+					optionsForm.Dispose();
 					if (dialogResult == DialogResult.OK)
 					{
 						AuthorPropertyWriter.UnsetIndex = 1;
@@ -137,8 +138,12 @@ namespace ZalneVel
 						return 0;
 					}
 				}
-				// Cleared so a drawing from an earlier save is not reused by the post-save
-				// handler.
+				// Closed and cleared so a drawing from an earlier save is not reused by the
+				// post-save handler.
+				if (exportDoc != null)
+				{
+					SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
+				}
 				exportDoc = null;
 				if (OptionsForm.defaultChoice)
 				{
@@ -194,10 +199,15 @@ namespace ZalneVel
 					return 0;
 				}
 				// An existing drawing at the new name is never overwritten; the user is told
-				// instead.
+				// instead, and the drawing opened for this save is closed.
 				if (File.Exists(targetPath))
 				{
 					MessageBox.Show(GetResourceValue(6448) + Environment.NewLine + targetPath, GetResourceValue(6482));
+					if (exportDoc != null)
+					{
+						SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
+						exportDoc = null;
+					}
 					return 0;
 				}
 				bool copyFile = OptionsForm.defaultChoice;
@@ -205,9 +215,10 @@ namespace ZalneVel
 				{
 					int errors = 0;
 					int warnings = 0;
-					// A drawing left open for another path is dropped and the correct one opened.
+					// A drawing left open for another path is closed and the correct one opened.
 					if (exportDoc != null && exportDoc.GetPathName().ToLower() != sourcePath.ToLower())
 					{
+						SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
 						exportDoc = null;
 					}
 					if (exportDoc == null)

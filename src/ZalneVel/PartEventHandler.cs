@@ -134,6 +134,7 @@ namespace ZalneVel
                         ConfirmDialog dialog = new ConfirmDialog();
                         DialogResult span;
                         span = dialog.ShowDialog();
+                        dialog.Dispose();
                         if (span == System.Windows.Forms.DialogResult.OK)
                         {
                             DocumentPropertyUpdater.UnsetIndex = 1;
@@ -158,6 +159,11 @@ namespace ZalneVel
                         }
                     }
 
+                    // A drawing still open from an earlier save-as is closed before it is dropped.
+                    if (swModel != null)
+                    {
+                        SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
+                    }
                     swModel = null;
 
                     // With this setting the drawing is not opened here. The post-save step then
@@ -231,10 +237,15 @@ namespace ZalneVel
                         }
 
                         // An existing drawing under the new name is never overwritten. The user is
-                        // warned and nothing is changed.
+                        // warned, the drawing opened for this save is closed, and nothing is changed.
                         if (File.Exists(target))
                         {
                             MessageBox.Show("找不到是否有无同名的零件：" + Environment.NewLine + target, "保存图纸");
+                            if (swModel != null)
+                            {
+                                SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
+                                swModel = null;
+                            }
                             return 0;
                         }
 
@@ -244,10 +255,11 @@ namespace ZalneVel
                             int Errors = 0;
                             int Warnings = 0;
 
-                            // A handle left from another file is discarded, and the right drawing
-                            // is opened instead.
+                            // A handle left from another file is closed and discarded, and the right
+                            // drawing is opened instead.
                             if (swModel != null && swModel.GetPathName().ToLower() != text.ToLower())
                             {
+                                SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
                                 swModel = null;
                             }
 

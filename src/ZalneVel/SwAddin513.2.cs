@@ -253,8 +253,9 @@ namespace ZalneVel
         {
             RemoveCommandMgr();
             // This must match the condition in ConnectToSW. Otherwise handlers would be detached
-            // that were never attached, or left attached.
-            if (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing())
+            // that were never attached, or left attached. openDocs is still null when the connect
+            // stopped before its handlers were set up.
+            if (openDocs != null && (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing()))
             {
                 DetachEventHandlers();
             }
@@ -655,6 +656,7 @@ namespace ZalneVel
             cmdGroup.HasToolbar = true;
             cmdGroup.HasMenu = true;
             cmdGroup.Activate();
+            iBmp.Dispose();
             #endregion
 
             #region 右键菜单的绘制
@@ -787,7 +789,8 @@ namespace ZalneVel
         #region 卸载
         public void RemoveCommandMgr()
         {
-            CommandManagerHandle.RemoveCommandGroup(cmdGroupID);
+            // Null when disable.txt switched the add-in off at connect.
+            CommandManagerHandle?.RemoveCommandGroup(cmdGroupID);
         }
         #endregion
 

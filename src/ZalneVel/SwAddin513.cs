@@ -277,15 +277,19 @@ namespace ZalneVel
         public bool DisconnectFromSW()
         {
             // Order matters here. The command group and handlers are removed while iCmdMgr and
-            // iSwApp are still valid, and only then are the COM references released.
+            // iSwApp are still valid, and only then are the COM references released. iCmdMgr and
+            // openDocs are still null when the lock file or a failed step cut the connect short.
             RemoveCommandMgr();
-            if (ConfigStore.AppSettings.GetRenameInAssembly() || ConfigStore.AppSettings.GetAutoSaveAsDrawing())
+            if (openDocs != null && (ConfigStore.AppSettings.GetRenameInAssembly() || ConfigStore.AppSettings.GetAutoSaveAsDrawing()))
             {
                 DetachEventHandlers();//关闭
             }
             
             //Release COM objects
-            Marshal.ReleaseComObject(iCmdMgr);
+            if (iCmdMgr != null)
+            {
+                Marshal.ReleaseComObject(iCmdMgr);
+            }
             iCmdMgr = null;
             // Cleared together with iSwApp so the static copy never points at a released object.
             iswapp2 = null;
@@ -428,7 +432,7 @@ namespace ZalneVel
         /// </summary>
         public void RemoveCommandMgr()
         {
-            iCmdMgr.RemoveCommandGroup(cmdGroupID);
+            iCmdMgr?.RemoveCommandGroup(cmdGroupID);
         }
 
         /// <summary>
