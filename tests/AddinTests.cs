@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using ConfigStore;
 using Microsoft.Win32;
 using SolidWorks.Interop.sldworks;
 using Xunit;
@@ -73,6 +74,17 @@ namespace ZalneVel.Tests
             File.WriteAllText(Path.Combine(folder, "A.sldprt"), "part");
             TestHost.Open(host, Path.Combine(folder, "A.sldprt"));
             Assert.Empty(addin.OpenDocs);
+        }
+
+        [Fact]
+        public void UpdateCheckTurnedOffLeavesOutThePopupMenus()
+        {
+            TestHost.Settings();
+            AppSettings.SetUpdateCheck(false);
+            SldWorks host = new SldWorks();
+            TestHost.Connect(host);
+            Assert.Empty(host.MainFrame.PopupEntries);
+            Assert.True(TestHost.Group(host).Active);
         }
 
         [Fact]

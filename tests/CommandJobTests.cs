@@ -219,6 +219,21 @@ namespace ZalneVel.Tests
             config.SetDefaultValue("a", "9");
             config.SetDefaultValue("c", "4");
             Assert.Equal(new[] { "a" + separator + "9", "b=2", "a" + separator + "9", "c" + separator + "4" }, File.ReadAllLines(path));
+            config.AddListItemToDefault("d", "x,y");
+            Assert.StartsWith("d" + separator + "x", File.ReadAllLines(path).Last());
+
+            string bareName = "a-name-of-twenty-or-more.ini";
+            string currentDirectory = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                new ConfigFile(bareName).SetDefaultValue("a", "1");
+            }
+            finally
+            {
+                Environment.CurrentDirectory = currentDirectory;
+            }
+            Assert.True(File.Exists(Path.Combine(folder, bareName)));
         }
     }
 }

@@ -114,6 +114,14 @@ namespace ZalneVel.Tests
         }
 
         [Fact]
+        public void TimeOfDayIndexCountsTheSecondsSinceMidnight()
+        {
+            int before = (int)DateTime.Now.TimeOfDay.TotalSeconds;
+            int index = TimeUtilities.TimeHelper.GetTimeOfDayIndex();
+            Assert.InRange(index, before, (int)DateTime.Now.TimeOfDay.TotalSeconds);
+        }
+
+        [Fact]
         public void ReadLinesStartsWithAnEmptyEntryAndDropsEmptyLinesUnlessAsked()
         {
             string path = Path.Combine(TestHost.NewFolder(), "lines.txt");

@@ -62,9 +62,12 @@ namespace ConfigEditor
                 {
                     continue;
                 }
-                // Convert.ToInt32 throws on a non-numeric id field, so one malformed line aborts
-                // the whole load rather than being skipped.
-                int toolId = Convert.ToInt32(parts[1].Trim());
+                // A line whose id field is not a number is skipped.
+                int toolId;
+                if (!int.TryParse(parts[1].Trim(), out toolId))
+                {
+                    continue;
+                }
                 string toolName = parts[2].Trim();
                 if (toolId >= 200)
                 {
@@ -94,10 +97,13 @@ namespace ConfigEditor
             int toolId = -2;
             string selection = this.toolComboBox.Text.Trim();
             // Typed digits are taken as the id directly, with no check against the listed tools or
-            // the 200 limit applied on load.
+            // the 200 limit applied on load; digits that make no int stay unresolved.
             if (TextUtilities.TextHelpers.IsDigitString(selection))
             {
-                toolId = Convert.ToInt32(selection);
+                if (!int.TryParse(selection, out toolId))
+                {
+                    toolId = -2;
+                }
             }
             else
             {

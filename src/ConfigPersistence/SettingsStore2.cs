@@ -669,6 +669,7 @@ namespace ConfigPersistence
                 string[] parts = value.Split(new char[] { '∴' });
 
                 ((System.Windows.Forms.ComboBox)comboBox).Items.AddRange(parts);
+                count = parts.Length;
             }
 
             return count;
@@ -716,6 +717,7 @@ namespace ConfigPersistence
                 string[] parts = value.Split(new char[] { '∴' });
 
                 ((System.Windows.Forms.ListBox)listBox).Items.AddRange(parts);
+                count = parts.Length;
             }
 
             return count;

@@ -367,7 +367,8 @@ namespace ConfigStore
 
         internal static void SetUpdateCheck(bool o)
         {
-            AppSettings.SetNamedValue(ZalneVel.cfgNames.ReNameInAsm, o, true);
+            // Stored as GetUpdateCheck reads it: "0" is off.
+            AppSettings.StoreSettingValue("MajorVer", o ? "1" : "0", true);
         }
 
         internal static bool bAddKYCommandBar

@@ -70,7 +70,7 @@ namespace ConfigStore
 
             string value = "";
             // FileShare.ReadWrite lets other handles keep the file open while it is read.
-            FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+            FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             TextReader reader = new StreamReader(stream, Encoding.UTF8);
 
             string line;
@@ -110,7 +110,7 @@ namespace ConfigStore
                 return settings;
             }
 
-            FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+            FileStream stream = File.Open(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             TextReader reader = new StreamReader(stream, Encoding.UTF8);
 
             string line;
@@ -157,8 +157,9 @@ namespace ConfigStore
             bool exists = File.Exists(filePath);
             if (!exists)
             {
-                // The folder is created first so that File.Open can create the file inside it.
-                string directory = Path.GetDirectoryName(filePath);
+                // The folder is created first so that File.Open can create the file inside it. A
+                // bare name's folder is the current directory.
+                string directory = Path.GetDirectoryName(Path.GetFullPath(filePath));
                 if (!Directory.Exists(directory))
                 {
                     Directory.CreateDirectory(directory);
@@ -292,9 +293,9 @@ namespace ConfigStore
         internal string MergeList(string existing, string added)
         {
             // Both the ASCII comma and the fullwidth comma split items. Items are compared
-            // exactly, with no trimming, so "a" and " a" stay separate. An empty string splits
-            // into one empty item, which is then kept as the first entry.
-            string[] existingItems = existing.Split(new char[] { ',', '，' });
+            // exactly, with no trimming, so "a" and " a" stay separate. An empty existing string
+            // holds no items.
+            string[] existingItems = existing.Length == 0 ? new string[0] : existing.Split(new char[] { ',', '，' });
             string[] addedItems = added.Split(new char[] { ',', '，' });
             ArrayList items = new ArrayList();
 

@@ -31,13 +31,17 @@ namespace StatusLogging
 			int status = -1;
 			Process process = StartHelperProcess(ref windowHandle, ref status);
 			// Status 1 with a live process sends the text to the helper; otherwise the text goes
-			// to the writer with a message and a log entry.
-			if (status != 0 && process != null)
+			// to the writer with a message and a log entry. The handles held for the helper are
+			// released either way; the helper keeps running.
+			using (process)
 			{
-				SendMessage(windowHandle, 12u, 0, (string)text);
-				return;
+				if (status != 0 && process != null)
+				{
+					SendMessage(windowHandle, 12u, 0, (string)text);
+					return;
+				}
+				LogToWriter(text, true, true);
 			}
-			LogToWriter(text, true, true);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static Process StartHelperProcess(ref IntPtr windowHandle, ref int status)
@@ -61,8 +65,8 @@ namespace StatusLogging
 				SetRedirectStandardError(GetStartInfo(process), true);
 				StartProcess(process);
 				// MainWindowHandle stays zero until the helper shows its main window, and Refresh
-				// is needed to read it again; if no window ever appears, this loop does not end.
-				while (IntPtrEquals(GetMainWindowHandle(process), IntPtr.Zero))
+				// is needed to read it again; the loop also ends when the helper exits first.
+				while (IntPtrEquals(GetMainWindowHandle(process), IntPtr.Zero) && !process.HasExited)
 				{
 					RefreshProcess(process);
 				}
@@ -261,12 +265,12 @@ namespace StatusLogging
 		internal static string JoinLines(object text)
 		{
 			// With nothing collected, text that contains the marker string still goes on to the
-			// count check, which throws on the null list and reaches the caller's catch.
+			// count check, which gives "" as for an empty collection.
 			if (pendingLines == null && IndexOfText(text, LookupString(2356)) == -1)
 			{
 				return "";
 			}
-			if (GetLineCount(pendingLines) <= 0)
+			if (pendingLines == null || GetLineCount(pendingLines) <= 0)
 			{
 				return "";
 			}
@@ -297,7 +301,7 @@ namespace StatusLogging
 				}
 				// Rows written: one empty row, the time range, the optional text, then the lines,
 				// all in column 0.
-				if (GetLineCount(pendingLines) > 0)
+				if (pendingLines != null && GetLineCount(pendingLines) > 0)
 				{
 					dataRow = (DataRow)NewDataRow(table);
 					AddRow(GetRows(table), dataRow);

@@ -37,7 +37,7 @@ namespace TimeUtilities
         internal static int GetTimeOfDayIndex()
         {
             DateTime time = GetCurrentDateTime();
-            var ret = time.Hour * 3600 * 2 + GetCurrentDateTime().Minute * 60 + GetCurrentDateTime().Second;
+            var ret = time.Hour * 3600 + time.Minute * 60 + time.Second;
             return ret;
         }
 

@@ -120,8 +120,9 @@ internal partial class WindowTextLauncher
 			return;
 		}
 		// MainWindowHandle stays zero until the editor has created its window, and Process caches
-		// it, so Refresh is needed on each pass. The caller is blocked until a window appears.
-		while (HandlesEqual(GetMainWindowHandle(process), IntPtr.Zero))
+		// it, so Refresh is needed on each pass. The caller is blocked until a window appears or
+		// the editor exits.
+		while (HandlesEqual(GetMainWindowHandle(process), IntPtr.Zero) && !process.HasExited)
 		{
 			RefreshProcess(process);
 		}
@@ -131,6 +132,8 @@ internal partial class WindowTextLauncher
 		// Message 12 is WM_SETTEXT, so the control's whole text is replaced by this string rather
 		// than appended to.
 		SendMessage(editHandle, 12u, 0, text);
+		// Releases the handles held for the editor, which keeps running.
+		process.Dispose();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -219,12 +222,13 @@ internal partial class WindowTextLauncher
 	{
 		try
 		{
-			// With no list, flushing is skipped unless the header contains the 6930 text.
+			// With no list, flushing is skipped unless the header contains the 6930 text; then,
+			// as with an empty list, nothing is shown and only the reset is done.
 			if (logEntries == null && IndexOfText(header, GetResourceString(6930)) == -1)
 			{
 				return;
 			}
-			if (GetLineCount(logEntries) > 0)
+			if (logEntries != null && GetLineCount(logEntries) > 0)
 			{
 				// Output layout: start time, separator, current time, then the header line if it
 				// is non-empty, then one line per entry.
