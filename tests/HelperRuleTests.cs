@@ -143,6 +143,28 @@ namespace ZalneVel.Tests
         }
 
         [Fact]
+        public void TextHelpersAppendReadAndSortWithoutLosingData()
+        {
+            string path = Path.Combine(TestHost.NewFolder(), "a.txt");
+            TextHelpers helpers = new TextHelpers();
+            helpers.WriteTextWithMode(path, "a", false, Encoding.UTF8);
+            helpers.WriteTextWithMode(path, "b", true, Encoding.UTF8);
+            Assert.Equal(new[] { "a", "b" }, File.ReadAllLines(path));
+            Assert.Null(helpers.ReadFileBytes(""));
+
+            List<string> paths = new List<string> { "a\\x.txt", "b\\x.txt", "c\\w.txt" };
+            Assert.Equal(new[] { "c\\w.txt", "a\\x.txt", "b\\x.txt" }, helpers.SortPathsByName(paths));
+            Assert.Equal(new[] { "c\\w.txt", "a\\x.txt", "b\\x.txt" }, new TextFileTools.TextFileHelper().SortPathsByFileName(paths));
+        }
+
+        [Fact]
+        public void NumbersKeepTheirWholePartWhenShiftedOrRounded()
+        {
+            Assert.Equal("100", TextFileTools.TextFileHelper.ExpandBracedTemplate("99", 1));
+            Assert.Equal("100000", new TextFileTools.TextFileHelper().RoundNumericString("100000", 2));
+        }
+
+        [Fact]
         public void ReplaceTokensFillsThePlaceholdersInOrderAndBreaksLines()
         {
             string[] marks = new[] { 632, 642, 652, 662, 620 }.Select(id => (string)TextHelpers.LookupString(id)).ToArray();

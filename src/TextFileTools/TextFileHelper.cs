@@ -20,11 +20,13 @@ namespace TextFileTools
             try
             {
                 // FileMode.Create truncates an existing file. A null array, or any I/O error,
-                // returns false.
-                Stream stream = (Stream)OpenFileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                WriteStreamBytes(stream, data, 0, data.Length);
-                FlushStream(stream);
-                DisposeStream(stream);
+                // returns false, and the file is closed either way.
+                using (Stream stream = (Stream)OpenFileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    WriteStreamBytes(stream, data, 0, data.Length);
+                    FlushStream(stream);
+                    DisposeStream(stream);
+                }
                 return true;
             }
             catch
@@ -40,11 +42,13 @@ namespace TextFileTools
         {
             try
             {
-                Stream stream = (Stream)OpenFileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                // A count larger than the array throws inside the try, so the result is false.
-                WriteStreamBytes(stream, data, 0, count);
-                FlushStream(stream);
-                DisposeStream(stream);
+                using (Stream stream = (Stream)OpenFileStream(path, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    // A count larger than the array throws inside the try, so the result is false.
+                    WriteStreamBytes(stream, data, 0, count);
+                    FlushStream(stream);
+                    DisposeStream(stream);
+                }
                 return true;
             }
             catch
@@ -63,23 +67,23 @@ namespace TextFileTools
                 FileInfo fileInfo = new FileInfo(path);
                 if (!FileInfoExists(fileInfo))
                 {
-                    // A missing file gives null, but any exception gives a one-byte array, so
-                    // callers must check for both.
+                    // A missing file gives null, and so does any exception below.
                     return null;
                 }
                 // Files over int.MaxValue bytes make the conversion throw; here that lands in the
                 // catch.
                 int length = ConvertLongToInt(GetFileLength(fileInfo));
-                FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                byte[] data = new byte[length];
-                length = ReadStreamBytes(stream, data, 0, data.Length);
-                DisposeStream(stream);
-                return data;
+                using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    byte[] data = new byte[length];
+                    length = ReadStreamBytes(stream, data, 0, data.Length);
+                    DisposeStream(stream);
+                    return data;
+                }
             }
             catch
             {
-                byte[] fallback = new byte[1];
-                return fallback;
+                return null;
             }
         }
 
@@ -105,16 +109,18 @@ namespace TextFileTools
             {
                 return "";
             }
-            FileStream stream = (FileStream)OpenFileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            // Encoding.Default is the system ANSI code page. This StreamReader constructor still
-            // honours a byte-order mark when one is present.
-            TextReader reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
-            string content = (string)ReadTextToEnd(reader);
-            CloseTextReader(reader);
-            DisposeTextReader(reader);
-            CloseStream(stream);
-            DisposeStream(stream);
-            return content;
+            using (FileStream stream = (FileStream)OpenFileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                // Encoding.Default is the system ANSI code page. This StreamReader constructor still
+                // honours a byte-order mark when one is present.
+                TextReader reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
+                string content = (string)ReadTextToEnd(reader);
+                CloseTextReader(reader);
+                DisposeTextReader(reader);
+                CloseStream(stream);
+                DisposeStream(stream);
+                return content;
+            }
         }
 
         /// <summary>
@@ -297,7 +303,8 @@ namespace TextFileTools
             // throws ArgumentException. That is why the access level follows the mode.
             FileAccess access = mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite;
             FileStream stream = (FileStream)OpenFileStream(path, mode, access, FileShare.ReadWrite);
-            TextWriter writer = new StreamWriter(stream, encoding);
+            // As in WriteTextWithEncoding, no encoding means UTF-8 without a byte-order mark.
+            TextWriter writer = encoding == null ? new StreamWriter(stream) : new StreamWriter(stream, encoding);
             WriteLineToWriter(writer, text);
             CloseTextWriter(writer);
             DisposeTextWriter(writer);
@@ -386,9 +393,12 @@ namespace TextFileTools
                     try
                     {
                         // The cut relies on '.' as the decimal separator in the current culture.
-                        // When the cut index is past the end, the empty catch keeps the uncut
-                        // string.
-                        result = (string)RemoveFromIndex(result, IndexOfChar(result, '.') + 3);
+                        // A whole number has none and stays as it is; when the cut index is past
+                        // the end, the empty catch keeps the uncut string.
+                        if (IndexOfChar(result, '.') != -1)
+                        {
+                            result = (string)RemoveFromIndex(result, IndexOfChar(result, '.') + 3);
+                        }
                     }
                     catch
                     {
@@ -402,7 +412,10 @@ namespace TextFileTools
                     string result = value.ToString();
                     try
                     {
-                        result = (string)RemoveFromIndex(result, IndexOfChar(result, '.') + 2);
+                        if (IndexOfChar(result, '.') != -1)
+                        {
+                            result = (string)RemoveFromIndex(result, IndexOfChar(result, '.') + 2);
+                        }
                     }
                     catch
                     {
@@ -640,16 +653,19 @@ namespace TextFileTools
                 {
                     key = ResourceLookup.StringResources.GetString(88) + key;
                 }
-                keys.Add(key);
-                // Hashtable.Add throws ArgumentException when two paths produce the same key, so
-                // file names that filter to the same text cannot be sorted together.
-                pathByKey.Add(key, path);
+                // Paths whose names filter to the same key stay together, in the order given.
+                if (!pathByKey.ContainsKey(key))
+                {
+                    keys.Add(key);
+                    pathByKey.Add(key, new List<string>());
+                }
+                ((List<string>)pathByKey[key]).Add(path);
             }
             List<string> sorted = new List<string>();
             keys.Sort();
             for (int i = 0; i < keys.Count; i++)
             {
-                sorted.Add(pathByKey[keys[i]].ToString());
+                sorted.AddRange((List<string>)pathByKey[keys[i]]);
             }
             return sorted;
         }
@@ -861,9 +877,10 @@ namespace TextFileTools
             FileAccess access = mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite;
             FileStream stream = (FileStream)OpenFileStream(path, mode, access, FileShare.ReadWrite);
             TextWriter writer = new StreamWriter(stream);
+            bool written = true;
             try
             {
-                // The lines argument must be a string[]. A failure part way through is swallowed
+                // The lines argument must be a string[]. A failure part way through gives false,
                 // and the lines already written stay in the file.
                 string[] lineArray = (string[])lines;
                 for (int i = 0; i < lineArray.Length; i++)
@@ -874,12 +891,13 @@ namespace TextFileTools
             }
             catch
             {
+                written = false;
             }
             CloseTextWriter(writer);
             DisposeTextWriter(writer);
             CloseStream(stream);
             DisposeStream(stream);
-            return true;
+            return written;
         }
 
         internal static bool WriteSingleLineToFile(object path, object line)
@@ -954,10 +972,12 @@ namespace TextFileTools
                 char[] newChars = (char[])ToCharArray2(valueText);
                 char[] resultChars = (char[])ToCharArray2(text);
                 int fromEnd = 0;
+                int firstDigit = -1;
                 // Walks the digits of the text from the right and overwrites each one with the
                 // digit at the same distance from the end of the new value. Digits beyond the new
-                // value's length are left as they are. Worked example: new value "130" over
-                // "A12B5" gives 5→0, 2→3, 1→1, so the result is "A13B0".
+                // value's length are left as they are; digits the new value has beyond the text's
+                // go in front of its first digit. Worked example: new value "130" over "A12B5"
+                // gives 5→0, 2→3, 1→1, so the result is "A13B0"; "100" over "A99" gives "A100".
                 for (int i = resultChars.Length - 1; i >= 0; i--)
                 {
                     if (!IsDigitChar(resultChars[i]))
@@ -965,6 +985,7 @@ namespace TextFileTools
                         continue;
                     }
                     fromEnd++;
+                    firstDigit = i;
                     if (newChars.Length - fromEnd < 0)
                     {
                         continue;
@@ -973,6 +994,10 @@ namespace TextFileTools
                     {
                         resultChars[i] = newChars[newChars.Length - fromEnd];
                     }
+                }
+                if (firstDigit != -1 && newChars.Length > fromEnd)
+                {
+                    return new string(resultChars).Insert(firstDigit, valueText.Substring(0, newChars.Length - fromEnd));
                 }
                 return new string(resultChars);
             }
@@ -1049,6 +1074,11 @@ namespace TextFileTools
             if (IndexOfChar(fileName, '?') != -1)
             {
                 fileName = ReplaceChar(fileName, '?', '？');
+            }
+
+            if (IndexOfChar(fileName, '|') != -1)
+            {
+                fileName = ReplaceChar(fileName, '|', '｜');
             }
 
             return (string)fileName;

@@ -37,11 +37,13 @@ namespace TextUtilities
             try
             {
                 // FileMode.Create truncates an existing file. Any exception, including from null
-                // bytes, gives false.
-                Stream stream = (Stream)OpenFile(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                WriteBytes(stream, bytes, 0, bytes.Length);
-                FlushStream(stream);
-                DisposeStream(stream);
+                // bytes, gives false, and the file is closed either way.
+                using (Stream stream = (Stream)OpenFile(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    WriteBytes(stream, bytes, 0, bytes.Length);
+                    FlushStream(stream);
+                    DisposeStream(stream);
+                }
                 return true;
             }
             catch
@@ -61,12 +63,14 @@ namespace TextUtilities
         {
             try
             {
-                Stream stream = (Stream)OpenFile(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                // count bytes from index 0 are written, and a count beyond the array ends in
-                // false.
-                WriteBytes(stream, bytes, 0, count);
-                FlushStream(stream);
-                DisposeStream(stream);
+                using (Stream stream = (Stream)OpenFile(fileName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    // count bytes from index 0 are written, and a count beyond the array ends in
+                    // false.
+                    WriteBytes(stream, bytes, 0, count);
+                    FlushStream(stream);
+                    DisposeStream(stream);
+                }
                 return true;
             }
             catch
@@ -88,22 +92,23 @@ namespace TextUtilities
                 FileInfo info = new FileInfo(fileName);
                 if (!FileExists(info))
                 {
-                    // A missing file gives null, but any exception below gives a one-byte array,
-                    // so callers see two different failure results.
+                    // A missing file gives null, and so does any exception below.
                     return null;
                 }
                 // Convert.ToInt32 throws OverflowException above int.MaxValue bytes, which ends in
-                // the one-byte result.
+                // the null result.
                 int length = ConvertLengthToInt(GetFileLength(info));
-                FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                byte[] buffer = new byte[length];
-                ReadBytes(stream, buffer, 0, buffer.Length);
-                DisposeStream(stream);
-                result = buffer;
+                using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    byte[] buffer = new byte[length];
+                    ReadBytes(stream, buffer, 0, buffer.Length);
+                    DisposeStream(stream);
+                    result = buffer;
+                }
             }
             catch
             {
-                result = new byte[1];
+                result = null;
             }
             return result;
         }
@@ -138,16 +143,18 @@ namespace TextUtilities
             {
                 return "";
             }
-            FileStream stream = (FileStream)OpenFile(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            // Reads with Encoding.Default, the system ANSI code page. The StreamReader still
-            // switches encoding when the file starts with a byte order mark.
-            TextReader reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
-            string text = (string)ReadToEnd2(reader);
-            CloseReader(reader);
-            DisposeReader(reader);
-            CloseStream(stream);
-            DisposeStream(stream);
-            return text;
+            using (FileStream stream = (FileStream)OpenFile(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            {
+                // Reads with Encoding.Default, the system ANSI code page. The StreamReader still
+                // switches encoding when the file starts with a byte order mark.
+                TextReader reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
+                string text = (string)ReadToEnd2(reader);
+                CloseReader(reader);
+                DisposeReader(reader);
+                CloseStream(stream);
+                DisposeStream(stream);
+                return text;
+            }
         }
 
         /// <summary>
@@ -389,9 +396,10 @@ namespace TextUtilities
                 {
                     mode = FileMode.Create;
                 }
-                FileStream stream = (FileStream)OpenFile(fileName, mode, FileAccess.ReadWrite, FileShare.ReadWrite);
-                // encoding is used as given, with no null fallback to DefaultEncoding.
-                TextWriter writer = new StreamWriter(stream, encoding);
+                // Append mode is only valid with write-only access.
+                FileStream stream = (FileStream)OpenFile(fileName, mode, mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite, FileShare.ReadWrite);
+                // A null encoding falls back to DefaultEncoding.
+                TextWriter writer = new StreamWriter(stream, encoding ?? (Encoding)DefaultEncoding);
                 WriteLine2(writer, text);
                 CloseWriter(writer);
                 DisposeWriter(writer);
@@ -941,9 +949,13 @@ namespace TextUtilities
                 {
                     key = ResourceLookup.StringResources.GetString(100) + key;
                 }
-                keys.Add(key);
-                // Hashtable.Add throws ArgumentException when two paths produce the same key.
-                hashtable.Add(key, path);
+                // Paths with the same key stay together, in the order given.
+                if (!hashtable.ContainsKey(key))
+                {
+                    keys.Add(key);
+                    hashtable.Add(key, new List<string>());
+                }
+                ((List<string>)hashtable[key]).Add(path);
             }
             List<string> result = new List<string>();
             // List.Sort uses the culture-sensitive string comparer.
@@ -951,8 +963,7 @@ namespace TextUtilities
             for (int i = 0; i < keys.Count; i++)
             {
                 string key = keys[i];
-                string value = hashtable[key].ToString();
-                result.Add(value);
+                result.AddRange((List<string>)hashtable[key]);
             }
             return result;
         }
@@ -1257,13 +1268,15 @@ namespace TextUtilities
             {
                 mode = FileMode.Create;
             }
-            FileStream stream = (FileStream)OpenFile(fileName, mode, FileAccess.ReadWrite, FileShare.ReadWrite);
+            // Append mode is only valid with write-only access.
+            FileStream stream = (FileStream)OpenFile(fileName, mode, mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite, FileShare.ReadWrite);
             // A StreamWriter without an encoding writes UTF-8 without a byte order mark.
             TextWriter writer = new StreamWriter(stream);
+            bool written = true;
             try
             {
-                // lines must be a string array. Any exception while writing is swallowed, and true
-                // is still returned.
+                // lines must be a string array. An exception while writing gives false, and the
+                // lines already written stay in the file.
                 string[] items = (string[])lines;
                 for (int i = 0; i < items.Length; i++)
                 {
@@ -1273,12 +1286,13 @@ namespace TextUtilities
             }
             catch
             {
+                written = false;
             }
             CloseWriter(writer);
             DisposeWriter(writer);
             CloseStream(stream);
             DisposeStream(stream);
-            return true;
+            return written;
         }
         #endregion
 
