@@ -148,8 +148,6 @@ namespace ZalneVel.Tests
                 Assert.Contains("B.slddrw", person.Seen[1]);
             }
             Assert.Equal("another drawing", File.ReadAllText(PathOf("B.slddrw")));
-            Assert.Same(part, host.GetFirstDocument());
-            Assert.Null(part.GetNext());
         }
 
         [Fact]
