@@ -139,11 +139,7 @@ namespace ZalneVel
                 }
                 // This is closed and reset on every save-as, so a document from an earlier save is
                 // never reused.
-                if (this.originalParentDoc != null)
-                {
-                    SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
-                }
-                this.originalParentDoc = null;
+                CloseDrawing(ref this.originalParentDoc);
                 if (!OptionsForm.defaultChoice)
                 {
                     int pError = 0;
@@ -207,11 +203,7 @@ namespace ZalneVel
                 if (File.Exists(NewFileName))
                 {
                     MessageBox.Show((string)StringResources.GetString(6448) + Environment.NewLine + NewFileName, (string)StringResources.GetString(6482));
-                    if (this.originalParentDoc != null)
-                    {
-                        SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
-                        this.originalParentDoc = null;
-                    }
+                    CloseDrawing(ref this.originalParentDoc);
                     return 0;
                 }
                 bool copyFile = OptionsForm.defaultChoice;
@@ -223,8 +215,7 @@ namespace ZalneVel
                     // without regard to case.
                     if (this.originalParentDoc != null && this.originalParentDoc.GetPathName().ToLower() != OldFileName.ToLower())
                     {
-                        SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
-                        this.originalParentDoc = null;
+                        CloseDrawing(ref this.originalParentDoc);
                     }
                     if (this.originalParentDoc == null)
                     {

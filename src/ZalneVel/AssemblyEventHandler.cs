@@ -198,11 +198,7 @@ namespace ZalneVel
 
                 // Closed and cleared so doc_FileSavePostNotify does not reuse a document from an
                 // earlier save.
-                if (newDoc != null)
-                {
-                    SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
-                }
-                newDoc = null;
+                CloseDrawing(ref newDoc);
 
                 // With this setting on, nothing is opened here, and doc_FileSavePostNotify copies
                 // the file on disk instead.
@@ -278,11 +274,7 @@ namespace ZalneVel
                         if (File.Exists(newFile))
                         {
                             MessageBox.Show(GetResourceString(2472) + Environment.NewLine + newFile, GetResourceString(2506));
-                            if (newDoc != null)
-                            {
-                                SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
-                                newDoc = null;
-                            }
+                            CloseDrawing(ref newDoc);
                             return 0;
                         }
 
@@ -294,8 +286,7 @@ namespace ZalneVel
                             // closed and dropped.
                             if (newDoc != null && newDoc.GetPathName().ToLower() != oldFile.ToLower())
                             {
-                                SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
-                                newDoc = null;
+                                CloseDrawing(ref newDoc);
                             }
 
                             if (newDoc == null)

@@ -23,6 +23,16 @@ namespace ZalneVel
             return true;
         }
 
+        /// <summary>Closes a drawing the handler opened for a save-as, if it holds one, and drops it.</summary>
+        protected static void CloseDrawing(ref ModelDoc2 drawing)
+        {
+            if (drawing != null)
+            {
+                SwAddin513.iswapp2.CloseDoc(drawing.GetPathName());
+                drawing = null;
+            }
+        }
+
         /// <summary>
         /// Takes the document out of the add-in's table; overrides unhook their events first.
         /// </summary>

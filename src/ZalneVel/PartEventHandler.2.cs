@@ -140,11 +140,7 @@ namespace ZalneVel
 				}
 				// Closed and cleared so a drawing from an earlier save is not reused by the
 				// post-save handler.
-				if (exportDoc != null)
-				{
-					SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
-				}
-				exportDoc = null;
+				CloseDrawing(ref exportDoc);
 				if (OptionsForm.defaultChoice)
 				{
 					return 0;
@@ -203,11 +199,7 @@ namespace ZalneVel
 				if (File.Exists(targetPath))
 				{
 					MessageBox.Show(GetResourceValue(6448) + Environment.NewLine + targetPath, GetResourceValue(6482));
-					if (exportDoc != null)
-					{
-						SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
-						exportDoc = null;
-					}
+					CloseDrawing(ref exportDoc);
 					return 0;
 				}
 				bool copyFile = OptionsForm.defaultChoice;
@@ -218,8 +210,7 @@ namespace ZalneVel
 					// A drawing left open for another path is closed and the correct one opened.
 					if (exportDoc != null && exportDoc.GetPathName().ToLower() != sourcePath.ToLower())
 					{
-						SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
-						exportDoc = null;
+						CloseDrawing(ref exportDoc);
 					}
 					if (exportDoc == null)
 					{

@@ -160,11 +160,7 @@ namespace ZalneVel
                     }
 
                     // A drawing still open from an earlier save-as is closed before it is dropped.
-                    if (swModel != null)
-                    {
-                        SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
-                    }
-                    swModel = null;
+                    CloseDrawing(ref swModel);
 
                     // With this setting the drawing is not opened here. The post-save step then
                     // copies the file instead.
@@ -241,11 +237,7 @@ namespace ZalneVel
                         if (File.Exists(target))
                         {
                             MessageBox.Show("找不到是否有无同名的零件：" + Environment.NewLine + target, "保存图纸");
-                            if (swModel != null)
-                            {
-                                SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
-                                swModel = null;
-                            }
+                            CloseDrawing(ref swModel);
                             return 0;
                         }
 
@@ -259,8 +251,7 @@ namespace ZalneVel
                             // drawing is opened instead.
                             if (swModel != null && swModel.GetPathName().ToLower() != text.ToLower())
                             {
-                                SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
-                                swModel = null;
+                                CloseDrawing(ref swModel);
                             }
 
                             if (swModel == null)
