@@ -42,7 +42,7 @@ namespace ConfigEditor
 
         private void MainForm_Load(object sender, EventArgs e)
         {
-            string listPath = (string)SettingsStore.AppSettingsHelper.GetAppDirectory() + LookupString(2374);
+            string listPath = SettingsStore.AppSettingsHelper.GetAppDirectory() + LookupString(2374);
             List<string> lines = TextUtilities.TextHelpers.ReadLines(listPath, Encoding.UTF8, false);
             this.toolIds = new Hashtable();
             foreach (string line in lines)
@@ -122,7 +122,7 @@ namespace ConfigEditor
             {
                 StatusLogging.StatusLogger.LogMessage(LookupString(2436));
             }
-            string configPath = (string)ConfigStore.AppSettings.GetDataDirectory() + LookupString(2462);
+            string configPath = ConfigStore.AppSettings.GetDataDirectory() + LookupString(2462);
             ConfigStore.ConfigFile config = new ConfigStore.ConfigFile(configPath);
             config.SetDefaultValue(this.SettingKey, toolId.ToString());
             this.Close();
@@ -186,7 +186,7 @@ namespace ConfigEditor
 
         private static string LookupString(int id)
         {
-            return (string)ResourceLookup.StringResources.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
     }
 }

@@ -49,19 +49,19 @@ namespace ConfigPersistence
                 {
                     settingsDocument.Load(GetSettingsPath());
 
-                    System.Xml.XmlElement root = (System.Xml.XmlElement)settingsDocument.DocumentElement;
+                    System.Xml.XmlElement root = settingsDocument.DocumentElement;
 
-                    System.Xml.XmlNode section = (System.Xml.XmlNode)root.SelectSingleNode(GetResourceString(6720));
+                    System.Xml.XmlNode section = root.SelectSingleNode(GetResourceString(6720));
 
                     // Each child element name becomes a key and its inner text the value. If a
                     // name repeats, the first element wins.
                     foreach (System.Xml.XmlNode node in section.ChildNodes)
                     {
-                        string name = (string)node.Name;
+                        string name = node.Name;
 
-                        if (!((System.Collections.Hashtable)settingsCache).ContainsKey((object)name))
+                        if (!settingsCache.ContainsKey(name))
                         {
-                            ((System.Collections.Hashtable)settingsCache).Add((object)name, (object)node.InnerText);
+                            settingsCache.Add(name, node.InnerText);
                         }
                         else if (CanRetry())
                         {
@@ -76,7 +76,7 @@ namespace ConfigPersistence
                 }
             }
 
-            return (System.Collections.Hashtable)settingsCache;
+            return settingsCache;
         }
         
         /// <summary>
@@ -85,7 +85,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static bool SaveSettings()
         {
-            System.Xml.XmlElement root = (System.Xml.XmlElement)settingsDocument.DocumentElement;
+            System.Xml.XmlElement root = settingsDocument.DocumentElement;
 
             // After a failed load the document has no root. Nothing is written, and the method
             // returns false.
@@ -96,17 +96,17 @@ namespace ConfigPersistence
 
             try
             {
-                System.Xml.XmlNode section = (System.Xml.XmlNode)root.SelectSingleNode(GetResourceString(6720));
+                System.Xml.XmlNode section = root.SelectSingleNode(GetResourceString(6720));
                 
                 foreach (System.Object key in LoadSettings().Keys)
                 {
                     string name = key.ToString();
 
-                    System.Xml.XmlNode node = (System.Xml.XmlNode)section.SelectSingleNode(name);
+                    System.Xml.XmlNode node = section.SelectSingleNode(name);
 
                     if (node == null)
                     {
-                        System.Xml.XmlElement element = (System.Xml.XmlElement)settingsDocument.CreateElement(name);
+                        System.Xml.XmlElement element = settingsDocument.CreateElement(name);
 
                         element.InnerText = (settingsCache[key]).ToString();
 
@@ -124,9 +124,9 @@ namespace ConfigPersistence
             {    
                 // A read-only file gets an extra message before the exception text. The flag is
                 // not cleared here.
-                if (File.Exists((string)GetSettingsPath()))
+                if (File.Exists(GetSettingsPath()))
                 {
-                    System.IO.FileInfo fileInfo = new System.IO.FileInfo((string)GetSettingsPath());
+                    System.IO.FileInfo fileInfo = new System.IO.FileInfo(GetSettingsPath());
                    
                     if (fileInfo.IsReadOnly) 
                     {
@@ -154,16 +154,16 @@ namespace ConfigPersistence
             // FormatValue adds the same prefix, so reads and writes use the same name.
             if (char.IsNumber((string)key, 0))
             {
-                key = (string)GetResourceString(6812) + (string)key;
+                key = GetResourceString(6812) + (string)key;
             }
 
-            if (!((System.Collections.Hashtable)LoadSettings()).ContainsKey((object)key))
+            if (!LoadSettings().ContainsKey(key))
             {
-                ((System.Collections.Hashtable)LoadSettings()).Add((object)key, (object)value);
+                LoadSettings().Add(key, value);
             }
             else
             {
-                ((System.Collections.Hashtable)LoadSettings())[(object)key] = (object)value;
+                LoadSettings()[key] = value;
             }
 
             // Batch mode: the value stays only in the cache until SaveSettings runs.
@@ -176,34 +176,34 @@ namespace ConfigPersistence
             {
                 try
                 {
-                    System.Xml.XmlElement xmlElement = (System.Xml.XmlElement)settingsDocument.DocumentElement;
+                    System.Xml.XmlElement xmlElement = settingsDocument.DocumentElement;
 
-                    System.Xml.XmlNode section = (System.Xml.XmlNode)xmlElement.SelectSingleNode((string)GetResourceString(6720));
+                    System.Xml.XmlNode section = xmlElement.SelectSingleNode(GetResourceString(6720));
 
                     // The key is used as an XPath name, so it must be a valid element name after
                     // any prefix.
-                    System.Xml.XmlNode node = (System.Xml.XmlNode)section.SelectSingleNode((string)key);
+                    System.Xml.XmlNode node = section.SelectSingleNode((string)key);
 
                     if (node == null)
                     {
-                        System.Xml.XmlElement element = (System.Xml.XmlElement)settingsDocument.CreateElement((string)key);
+                        System.Xml.XmlElement element = settingsDocument.CreateElement((string)key);
                      
-                        element.InnerText = (settingsCache[(object)key]).ToString();
+                        element.InnerText = (settingsCache[key]).ToString();
                         
                         section.AppendChild(element);
                     }
                     else
                     {
-                        node.InnerText = (settingsCache[(object)key]).ToString();
+                        node.InnerText = (settingsCache[key]).ToString();
                     }
 
-                    settingsDocument.Save((string)GetSettingsPath());
+                    settingsDocument.Save(GetSettingsPath());
                 }
                 catch (System.Exception ex)
                 {
-                    if (File.Exists((string)GetSettingsPath()))
+                    if (File.Exists(GetSettingsPath()))
                     {
-                        System.IO.FileInfo fileInfo = new System.IO.FileInfo((string)GetSettingsPath());
+                        System.IO.FileInfo fileInfo = new System.IO.FileInfo(GetSettingsPath());
 
                         // Clearing the read-only flag lets a later save succeed. This value stays
                         // only in memory until then.
@@ -240,10 +240,10 @@ namespace ConfigPersistence
 
             if (char.IsNumber((string)key, 0))
             {
-                key = (string)GetResourceString(6812) + (string)key;
+                key = GetResourceString(6812) + (string)key;
             }
 
-            if (((System.Collections.Hashtable)LoadSettings()).ContainsKey(key))
+            if (LoadSettings().ContainsKey(key))
             {
                 return (settingsCache[key]).ToString();
             }
@@ -257,7 +257,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static string GetSplitPart(object key, int index)
         {
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             string[] parts = value.Split(new char[] { '∴' });
 
@@ -275,7 +275,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static int ParseIntOrDefault(object key)
         {
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             try
             {
@@ -309,27 +309,27 @@ namespace ConfigPersistence
             {
                 document.Load((string)path);
 
-                System.Xml.XmlElement root = (System.Xml.XmlElement)document.DocumentElement;
+                System.Xml.XmlElement root = document.DocumentElement;
 
-                System.Xml.XmlNode section = (System.Xml.XmlNode)root.SelectSingleNode((string)GetResourceString(6720));
+                System.Xml.XmlNode section = root.SelectSingleNode(GetResourceString(6720));
 
                 foreach (System.Xml.XmlNode node in section.ChildNodes)
                 {
-                    string name = (string)node.Name;
+                    string name = node.Name;
 
                     // The first element with a given name wins. Later duplicates are skipped
                     // without a message.
-                    if (values.ContainsKey((object)name))
+                    if (values.ContainsKey(name))
                     {
                         continue;
                     }
 
-                    ((System.Collections.Hashtable)values).Add((object)name, node.InnerText);
+                    values.Add(name, node.InnerText);
                 }
             }
             catch (System.Exception ex)
             {
-                ReportError((string)GetResourceString(6820)+(ex.Message));
+                ReportError(GetResourceString(6820) + (ex.Message));
             }
 
             return values;
@@ -348,7 +348,7 @@ namespace ConfigPersistence
             
             string text = ReadControlText(controls);
 
-            return (bool)(StoreValue(key, text, true));
+            return StoreValue(key, text, true);
         }
        
         /// <summary>
@@ -369,60 +369,60 @@ namespace ConfigPersistence
                 // separator is still added, which keeps the later controls on their own positions.
                 if (type == typeof(System.Windows.Forms.TextBox))
                 {
-                    text = (string)(text + ((System.Windows.Forms.TextBox)control).Text);
+                    text = text + ((System.Windows.Forms.TextBox)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.Label))
                 {
-                    text = (string)(text + ((System.Windows.Forms.Label)control).Text);
+                    text = text + ((System.Windows.Forms.Label)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.Button))
                 {
-                    text = (string)(text + ((System.Windows.Forms.Button)control).Text);
+                    text = text + ((System.Windows.Forms.Button)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.TabControl))
                 {
-                    text = (string)(text + ((System.Windows.Forms.TabControl)control).SelectedIndex.ToString());                    
+                    text = text + ((System.Windows.Forms.TabControl)control).SelectedIndex.ToString();                    
                 }
                 else if (type == typeof(System.Windows.Forms.CheckBox))
                 {
                     // Check states are stored as resource strings. ApplyControlValue treats any
                     // one-character value as this kind of flag.
-                    text = (string)(text + (((System.Windows.Forms.CheckBox)control).Checked ? (string)GetResourceString(5050) : (string)GetResourceString(100)));
+                    text = text + (((System.Windows.Forms.CheckBox)control).Checked ? GetResourceString(5050) : GetResourceString(100));
                 }
                 else if (type == typeof(System.Windows.Forms.ToolStripComboBox))
                 {
-                    text = (string)(text + ((System.Windows.Forms.ToolStripComboBox)control).Text);
+                    text = text + ((System.Windows.Forms.ToolStripComboBox)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.ComboBox))
                 {
-                    text = (string)(text + ((System.Windows.Forms.ComboBox)control).Text);
+                    text = text + ((System.Windows.Forms.ComboBox)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.LinkLabel))
                 {
-                    text = (string)(text + ((System.Windows.Forms.LinkLabel)control).Text);
+                    text = text + ((System.Windows.Forms.LinkLabel)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.RadioButton))
                 {
-                    text = (string)(text + (((System.Windows.Forms.RadioButton)control).Checked ? (string)GetResourceString(5050) : (string)GetResourceString(100)));
+                    text = text + (((System.Windows.Forms.RadioButton)control).Checked ? GetResourceString(5050) : GetResourceString(100));
                 }
                 else if (type == typeof(System.Windows.Forms.ToolStripTextBox))
                 {
-                    text = (string)(text + ((System.Windows.Forms.ToolStripTextBox)control).Text);
+                    text = text + ((System.Windows.Forms.ToolStripTextBox)control).Text;
                 }
                 else if (type == typeof(System.Windows.Forms.ToolStripMenuItem))
                 {
                     // Menu items store "True" or "False", which Convert.ToBoolean reads back.
-                    text = (string)(text + ((System.Windows.Forms.ToolStripMenuItem)control).Checked.ToString());
+                    text = text + ((System.Windows.Forms.ToolStripMenuItem)control).Checked.ToString();
                 }
                 else if (type == typeof(System.Windows.Forms.NumericUpDown))
                 {
-                    text = (string)(text + ((System.Windows.Forms.NumericUpDown)control).Value.ToString());
+                    text = text + ((System.Windows.Forms.NumericUpDown)control).Value.ToString();
                 }
 
                 // The separator goes between entries only, so n controls give n-1 separators.
                 if (index < ((System.Array)controls).Length - 1)
                 {
-                    text = (string)(text + (string)GetResourceString(112));
+                    text = text + GetResourceString(112);
                 }
             }
 
@@ -437,7 +437,7 @@ namespace ConfigPersistence
         {
             int count = 0;
             
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
                 
             if (value.Length == 0)
             {
@@ -459,7 +459,7 @@ namespace ConfigPersistence
                     if (index >= ((System.Array)controls).Length)
                         break;
                     
-                    bool applied = (bool)ApplyControlValue(((object[])controls)[index], parts[index]);
+                    bool applied = ApplyControlValue(((object[])controls)[index], parts[index]);
 
                     if (applied == false)
                         continue;
@@ -477,13 +477,13 @@ namespace ConfigPersistence
         /// </summary>
         internal static string[] SplitSettingValues(object key)
         {
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             if (value.Length == 0)
             {
                 string[] empty = new string[1];
 
-                empty[0] = (string)("");
+                empty[0] = "";
 
                 return empty;
             }
@@ -517,12 +517,12 @@ namespace ConfigPersistence
             string text = (string)((object[])values)[index];
 
             // A text that matches neither the true nor the false strings leaves value unchanged.
-            if (text == (string)GetResourceString(5050) || text.ToLower() == (string)GetResourceString(6872))
+            if (text == GetResourceString(5050) || text.ToLower() == GetResourceString(6872))
             {
                 value = true;
             }
 
-            if (text == (string)GetResourceString(100) || text.ToLower() == (string)GetResourceString(6884))
+            if (text == GetResourceString(100) || text.ToLower() == GetResourceString(6884))
             {
                 value = false;
             }
@@ -548,7 +548,7 @@ namespace ConfigPersistence
                     // are parsed as "True" or "False".
                     if (((string)value).Length == 1)
                     {
-                        (control as System.Windows.Forms.CheckBox).Checked = ((string)value) == (string)(GetResourceString(5050));
+                        (control as System.Windows.Forms.CheckBox).Checked = ((string)value) == GetResourceString(5050);
                     }
                     else
                     {
@@ -559,7 +559,7 @@ namespace ConfigPersistence
                 {
                     if (((string)value).Length == 1)
                     {
-                        (control as System.Windows.Forms.RadioButton).Checked = ((string)value) == (string)(GetResourceString(5050));
+                        (control as System.Windows.Forms.RadioButton).Checked = ((string)value) == GetResourceString(5050);
                     }
                     else
                     {
@@ -619,7 +619,7 @@ namespace ConfigPersistence
             }
             catch (System.Exception ex)
             {
-                ReportError((string)GetResourceString(6898)+(ex.Message));
+                ReportError(GetResourceString(6898) + (ex.Message));
                 
                 return false;
             }
@@ -640,17 +640,17 @@ namespace ConfigPersistence
 
             for (int index = 0; index < items.Count; index++)
             {
-                text = (string)(text + items[index].ToString());
+                text = text + items[index].ToString();
 
                 if (index == items.Count - 1)
                 {
                     continue;
                 }
 
-                text = (string)(text + (string)GetResourceString(112));
+                text = text + GetResourceString(112);
             }
 
-            return (bool)(StoreValue(key, text, true));
+            return StoreValue(key, text, true);
         }
 
         internal static int LoadComboItems(object comboBox, object key, bool clear)
@@ -662,7 +662,7 @@ namespace ConfigPersistence
                 ((System.Windows.Forms.ComboBox)comboBox).Items.Clear();
             }
 
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             if (value.Length > 0)
             {
@@ -688,17 +688,17 @@ namespace ConfigPersistence
 
             for (int index = 0; index < items.Count; index++)
             {
-                text = (string)(text + items[index].ToString());
+                text = text + items[index].ToString();
 
                 if (index == items.Count - 1)
                 {
                     continue;
                 }
 
-                text = (string)(text + (string)GetResourceString(112));
+                text = text + GetResourceString(112);
             }
 
-            return (bool)(StoreValue(key, text, true));
+            return StoreValue(key, text, true);
         }
         
         internal static int LoadListItems(object listBox, object key, bool clear)
@@ -710,7 +710,7 @@ namespace ConfigPersistence
                 ((System.Windows.Forms.ListBox)listBox).Items.Clear();
             }
 
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             if (value.Length > 0)
             {
@@ -729,11 +729,11 @@ namespace ConfigPersistence
         /// </summary>
         internal static void ApplyFormLocation(object form, object key)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
             try
             {
-                string value = (string)FormatValue(key);
+                string value = FormatValue(key);
 
                 string[] parts = value.Split(new char[] { ',', '，' });
 
@@ -811,7 +811,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static void StoreFormBounds(object form, object key, bool save)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
             if (((System.Windows.Forms.Form)form).WindowState != FormWindowState.Normal)
             {
@@ -824,15 +824,15 @@ namespace ConfigPersistence
 
             parts[0] = window.Left.ToString();
             
-            parts[1] = (string)GetResourceString(550);
+            parts[1] = GetResourceString(550);
             
             parts[2] = window.Top.ToString();
             
-            parts[3] = (string)GetResourceString(550);
+            parts[3] = GetResourceString(550);
 
             parts[4] = window.Width.ToString();
 
-            parts[5] = (string)GetResourceString(550);
+            parts[5] = GetResourceString(550);
 
             parts[6] = window.Height.ToString();
 
@@ -845,11 +845,11 @@ namespace ConfigPersistence
         /// </summary>
         internal static void RestoreFormLocation(object form, object key)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
             try
             {
-                string value = (string)FormatValue(key);
+                string value = FormatValue(key);
 
                 string[] parts = value.Split(new char[] { ',', '，' });
 
@@ -894,7 +894,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static void StoreFormState(object form, object key, bool save)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
             if (((System.Windows.Forms.Form)form).WindowState != FormWindowState.Normal)
             {
@@ -903,16 +903,16 @@ namespace ConfigPersistence
 
             int left = ((System.Windows.Forms.Control)form).Left;
 
-            string text = left.ToString() + (string)GetResourceString(550) + ((System.Windows.Forms.Control)form).Top.ToString();
+            string text = left.ToString() + GetResourceString(550) + ((System.Windows.Forms.Control)form).Top.ToString();
 
             StoreValue(key, text, save);
         }
 
         internal static void ApplyFormSize(object form, object key)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
-            string value = (string)FormatValue(key);
+            string value = FormatValue(key);
 
             // Three characters or fewer cannot hold two numbers with more than one digit each. For
             // example, "1,1" is skipped.
@@ -954,7 +954,7 @@ namespace ConfigPersistence
         /// </summary>
         internal static void StoreFormSize(object form, object key, bool save)
         {
-            key = (string)GetResourceString(6950) + (string)key;
+            key = GetResourceString(6950) + (string)key;
 
             if (((System.Windows.Forms.Form)form).WindowState != FormWindowState.Normal)
             {
@@ -963,19 +963,19 @@ namespace ConfigPersistence
 
             int width = ((System.Windows.Forms.Control)form).Width;
             
-            string text = width.ToString() + (string)GetResourceString(550) + ((System.Windows.Forms.Control)form).Height.ToString();
+            string text = width.ToString() + GetResourceString(550) + ((System.Windows.Forms.Control)form).Height.ToString();
 
             StoreValue(key, text, save);
         }
 
         internal static string GetSettingsPath()
         {
-            return (string)SettingsStore.AppSettingsHelper.GetSettingsFilePath();
+            return SettingsStore.AppSettingsHelper.GetSettingsFilePath();
         }
 
         internal static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
 
         internal static bool CanRetry()

@@ -95,14 +95,14 @@ namespace ConfigStore
             {
                 string content = "#";
                 content += Environment.NewLine;
-                content += (string)ResourceLookup.StringResources.GetString(2870);
+                content += ResourceLookup.StringResources.GetString(2870);
                 string folder = System.IO.Path.GetDirectoryName(text);
                 if (System.IO.Directory.Exists(folder) == false)
                 {
                     System.IO.Directory.CreateDirectory(folder);
                 }
                 // FileMode.Create truncates any file already at this path.
-                stream = (FileStream)System.IO.File.Open(text, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+                stream = System.IO.File.Open(text, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
                 using (System.IO.TextWriter sW = new System.IO.StreamWriter(stream, System.Text.Encoding.UTF8))
                 {
                     sW.WriteLine(content);
@@ -349,7 +349,7 @@ namespace ConfigStore
             // An empty stored value falls back to the computed default.
             if (text.Length == 0)
             {
-                text = (string)SettingsStore.DefaultValueProvider.GetAssemblyName();
+                text = SettingsStore.DefaultValueProvider.GetAssemblyName();
             }
             return text;
         }

@@ -342,7 +342,7 @@ namespace ConfigStore
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace ConfirmationDialogs
 			cancelButton.UseVisualStyleBackColor = false;
 			cancelButton.Click += CancelButton_Click;
 			messageLabel.AutoSize = true;
-			messageLabel.Font = new Font(GetLocalizedText(1978), 10f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
+			messageLabel.Font = new Font(GetLocalizedText(1978), 10f, FontStyle.Regular, GraphicsUnit.Point, 134);
 			messageLabel.Location = new Point(23, 17);
 			messageLabel.Name = GetLocalizedText(1990);
 			messageLabel.Size = new Size(184, 20);
@@ -110,7 +110,7 @@ namespace ConfirmationDialogs
 			disableLinkLabel.Text = GetLocalizedText(2132);
 			disableLinkLabel.LinkClicked += DisableLinkLabel_LinkClicked;
 			detailLabel.AutoSize = true;
-			detailLabel.Font = new Font(GetLocalizedText(1978), 10f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
+			detailLabel.Font = new Font(GetLocalizedText(1978), 10f, FontStyle.Regular, GraphicsUnit.Point, 134);
 			detailLabel.Location = new Point(25, 54);
 			detailLabel.Name = GetLocalizedText(896);
 			detailLabel.Size = new Size(79, 20);

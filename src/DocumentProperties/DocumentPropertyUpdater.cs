@@ -205,7 +205,7 @@ namespace DocumentProperties
         {
             // The cast makes this the API's IModelDoc2.GetType, which returns the document type
             // rather than the .NET type.
-            return (int)((IModelDoc2)model).GetType();
+            return ((IModelDoc2)model).GetType();
         }
         internal static object GetAuthorName() //获取“自动添加属性作者”属性名称
         {

@@ -75,7 +75,7 @@ namespace SettingsStore
         internal static bool GetBoolSettingThree()
         {
             string wname = (string) ReadSettingText(GetStringResource(8192));
-            return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+            return StringEquals(ToLowerText(wname), GetStringResource(6872));
         }
 
         internal static void SetBoolSettingThree(bool o)
@@ -88,7 +88,7 @@ namespace SettingsStore
             get
             {
                 string wname = (string) ReadSettingText(GetStringResource(8218));
-                return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+                return StringEquals(ToLowerText(wname), GetStringResource(6872));
             }
             set
             {
@@ -99,7 +99,7 @@ namespace SettingsStore
         internal static bool GetBoolSettingFour()
         {
             string wname = (string) ReadSettingText(GetStringResource(8246));
-            return StringEquals(ToLowerText((string) wname), GetStringResource(6872));
+            return StringEquals(ToLowerText(wname), GetStringResource(6872));
         }
 
         internal static void SetBoolSettingFour(bool o)

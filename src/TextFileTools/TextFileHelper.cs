@@ -798,7 +798,7 @@ namespace TextFileTools
                         List<string> more = ExtractQuotedStrings(rest);
                         if (more != null && more.Count > 0)
                         {
-                            values.AddRange((IEnumerable<string>)more.ToArray());
+                            values.AddRange(more.ToArray());
                         }
                     }
                 }

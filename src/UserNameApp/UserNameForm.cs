@@ -33,7 +33,7 @@ namespace UserNameApp
             UserNameBox = new TextBox();
             accountLabel = new Label();
             SuspendLayout();
-            SetFont(UserNameBox, new Font((string)LookupText(5928), (float)(11.0), FontStyle.Regular, GraphicsUnit.Point, (byte)(134)));
+            SetFont(UserNameBox, new Font((string)LookupText(5928), (float)(11.0), FontStyle.Regular, GraphicsUnit.Point, 134));
             SetDialogResult(okButton, DialogResult.OK);
             SetControlName(okButton, (string)LookupText(766));
             SetSize(okButton, new Size(75, 23));
@@ -154,7 +154,7 @@ namespace UserNameApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object LookupText(int id)
         {
-            return ResourceLookup.StringResources.GetString((int)id);
+            return ResourceLookup.StringResources.GetString(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -352,7 +352,7 @@ namespace UserNameApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object SubstringFrom(Object text, int startIndex)
         {
-            return ((string)text).Substring((int)startIndex);
+            return ((string)text).Substring(startIndex);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -92,7 +92,7 @@ namespace UserNameDialog
             this.UserNameLabel.Size = new Size(137, 12);
             this.UserNameLabel.TabIndex = 1;
             this.UserNameLabel.Text = GetResourceString(3434);
-            this.UserNameBox.Font = new Font(GetResourceString(3460), 11f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
+            this.UserNameBox.Font = new Font(GetResourceString(3460), 11f, FontStyle.Regular, GraphicsUnit.Point, 134);
             this.UserNameBox.Location = new Point(24, 85);
             this.UserNameBox.Name = GetResourceString(3468);
             this.UserNameBox.Size = new Size(304, 24);
@@ -123,7 +123,7 @@ namespace UserNameDialog
 
         private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
     }
 }

@@ -411,7 +411,7 @@ namespace ZalneVel
 
         private static string GetResourceString(int id)
         {
-            return (string)ResourceLookup.StringResources.GetString(id);
+            return ResourceLookup.StringResources.GetString(id);
         }
 
     }   //EO_Class

@@ -885,7 +885,7 @@ namespace ZalneVel
                     ConfigFile config = new ConfigFile(configPath);
                     // The key is "Form" plus the group number, for example "Form3" for group 3. A
                     // value that cannot be converted leaves formId at -1, so the editor is shown.
-                    string value = (string)config.ReadDefaultValue("Form" + group.ToString());
+                    string value = config.ReadDefaultValue("Form" + group.ToString());
                     try
                     {
                         formId = Convert.ToInt32(value);
