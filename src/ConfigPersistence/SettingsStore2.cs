@@ -295,13 +295,9 @@ namespace ConfigPersistence
         /// </summary>
         internal static System.Collections.Hashtable ParseSettingsXml(object path)
         {
-            System.Collections.Hashtable values = null;
+            System.Collections.Hashtable values = new System.Collections.Hashtable();
 
-            System.Xml.XmlDocument document = null;
-
-            values = new System.Collections.Hashtable();
-
-            document = new System.Xml.XmlDocument();
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
 
             document.XmlResolver = null;
 

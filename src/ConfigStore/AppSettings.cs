@@ -24,14 +24,12 @@ namespace ConfigStore
 
         internal static string GetAppName()
         {
-            string chls = "SolidWorkTool";
-            return chls;
+            return "SolidWorkTool";
         }
 
         internal static string GetAssemblyDirectory()
         {
-            string getAssemPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-            return getAssemPath;
+            return System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
         }
 
         internal static string GetDataDirectory()
@@ -239,8 +237,7 @@ namespace ConfigStore
 
         internal static string GetConfigKey(ZalneVel.cfgNames o)
         {
-            string result = AppSettings.GetSettingValue(o.ToString());
-            return result;
+            return AppSettings.GetSettingValue(o.ToString());
         }
 
         internal static string GetSettingValue(object o)

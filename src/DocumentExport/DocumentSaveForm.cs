@@ -60,8 +60,7 @@ namespace DocumentExport
                     string docPath = DocumentPath.Remove(DocumentPath.LastIndexOf('.')) + ".SLDASM";
                     int lErrors = 0;
                     int lWarnings = 0;
-                    ModelDocExtension swExt = null;
-                    swExt = ModelDoc.Extension;
+                    ModelDocExtension swExt = ModelDoc.Extension;
 
                     swExt.SaveAs(docPath, (int)swSaveAsVersion_e.swSaveAsCurrentVersion, (int)swSaveAsOptions_e.swSaveAsOptions_Silent, null, ref lErrors, ref lWarnings);
                     ZalneVel.SwAddin513.iswapp2.CloseDoc(ModelDoc.GetPathName());

@@ -48,8 +48,7 @@ namespace SettingsStore
 
         internal static string GetTextSettingOne()
         {
-            string result = (string) ReadSettingText(GetStringResource(8146));
-            return result;
+            return (string) ReadSettingText(GetStringResource(8146));
         }
 
         internal static void SetTextSettingOne(object o)
@@ -59,8 +58,7 @@ namespace SettingsStore
 
         internal static string GetTextSettingTwo()
         {
-            string result = (string) ReadSettingText(GetStringResource(8170));
-            return result;
+            return (string) ReadSettingText(GetStringResource(8170));
         }
 
         internal static void SetTextSettingTwo(object o)

@@ -37,8 +37,7 @@ namespace TimeUtilities
         internal static int GetTimeOfDayIndex()
         {
             DateTime time = GetCurrentDateTime();
-            var ret = time.Hour * 3600 + time.Minute * 60 + time.Second;
-            return ret;
+            return time.Hour * 3600 + time.Minute * 60 + time.Second;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
