@@ -77,10 +77,10 @@ namespace ZalneVel.Tests
         }
 
         [Fact]
-        public void UpdateCheckTurnedOffLeavesOutThePopupMenus()
+        public void PopupMenuSettingTurnedOffLeavesOutThePopupMenus()
         {
             TestHost.Settings();
-            AppSettings.SetUpdateCheck(false);
+            AppSettings.SetAddPopupMenus(false);
             SldWorks host = new SldWorks();
             TestHost.Connect(host);
             Assert.Empty(host.MainFrame.PopupEntries);

@@ -58,29 +58,29 @@ namespace ConfigStore
 
         private static string PrepareSettingsFile()
         {
-            string text1;//数据文件
-            string text2;//默认数据
-            text1 = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + GetAppName() + sfile;
+            string userFile;//数据文件
+            string defaultFile;//默认数据
+            userFile = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + GetAppName() + sfile;
             // Only a missing file is seeded, so File.Copy never meets an existing target. If no
             // default copy sits beside the add-in, an empty file is built instead.
-            if (System.IO.File.Exists(text1) == false)
+            if (System.IO.File.Exists(userFile) == false)
             {
-                string folder = System.IO.Path.GetDirectoryName(text1);
+                string folder = System.IO.Path.GetDirectoryName(userFile);
                 if (System.IO.Directory.Exists(folder) == false)
                 {
                     System.IO.Directory.CreateDirectory(folder);
                 }
-                text2 = GetAssemblyDirectory() + sfile;
-                if (System.IO.File.Exists(text2))
+                defaultFile = GetAssemblyDirectory() + sfile;
+                if (System.IO.File.Exists(defaultFile))
                 {//拷贝默认数据
-                    File.Copy(text2, text1);
+                    File.Copy(defaultFile, userFile);
                 }
-                if (System.IO.File.Exists(text1) == false)
+                if (System.IO.File.Exists(userFile) == false)
                 {//构造新参数文件
-                    CreateSettingsFile(text1);
+                    CreateSettingsFile(userFile);
                 }
             }
-            return text1;
+            return userFile;
         }
 
         private static void CreateSettingsFile(object path)
@@ -129,8 +129,8 @@ namespace ConfigStore
                     XmlElement documentElement = AppSettings.settingsDocument.DocumentElement;//设置根节点
                     // Expects a cfgReg element under the root; without it the loop throws and the
                     // error box is shown.
-                    XmlNode selectSingleNode = documentElement.SelectSingleNode("cfgReg");
-                    foreach (object obj in selectSingleNode.ChildNodes)
+                    XmlNode cfgReg = documentElement.SelectSingleNode("cfgReg");
+                    foreach (object obj in cfgReg.ChildNodes)
                     {//循环读取子节点
                         XmlNode xmlNode = (XmlNode)obj;
                         key = xmlNode.Name;//Name数据从子节点中获取
@@ -162,17 +162,17 @@ namespace ConfigStore
         {
             // Needs a document loaded with a cfgReg element; before the first LoadSettingsCache,
             // or after a failed load, this throws.
-            XmlElement xmlDateRootNode = AppSettings.settingsDocument.DocumentElement;
-            XmlNode cfgReg = xmlDateRootNode.SelectSingleNode("cfgReg");
+            XmlElement root = AppSettings.settingsDocument.DocumentElement;
+            XmlNode cfgReg = root.SelectSingleNode("cfgReg");
             string name;
             foreach (object obj in LoadSettingsCache().Keys)
             {
                 object key = obj;
                 name = key.ToString();
-                XmlNode Msg = cfgReg.SelectSingleNode(name);
-                if (Msg != null)
+                XmlNode node = cfgReg.SelectSingleNode(name);
+                if (node != null)
                 {
-                    Msg.InnerText = AppSettings.settingsCache[key].ToString();
+                    node.InnerText = AppSettings.settingsCache[key].ToString();
                 }
                 else
                 {
@@ -187,47 +187,47 @@ namespace ConfigStore
             return true;
         }
 
-        internal static bool SetNamedValue(ZalneVel.cfgNames o, object t, bool @as)
+        internal static bool SetNamedValue(ZalneVel.cfgNames name, object value, bool save)
         {
-            return StoreSettingValue(o.ToString(), t, @as);
+            return StoreSettingValue(name.ToString(), value, save);
         }
 
-        internal static bool StoreSettingValue(object o, object t, bool @as)
+        internal static bool StoreSettingValue(object key, object value, bool save)
         {
             string name;
             // XML element names cannot start with a digit, so such keys carry a prefix, e.g. "3D"
             // becomes "iKYC3D". The key must be a non-empty string, else the cast or the index
             // throws.
-            if (char.IsNumber((string)o, 0))
+            if (char.IsNumber((string)key, 0))
             {
-                o = "iKYC" + o;
+                key = "iKYC" + key;
             }
-            if (LoadSettingsCache().ContainsKey(o))
+            if (LoadSettingsCache().ContainsKey(key))
             {
-                LoadSettingsCache()[o] = t;
+                LoadSettingsCache()[key] = value;
             }
             else
             {
-                LoadSettingsCache().Add(o, t);
+                LoadSettingsCache().Add(key, value);
             }
-            // Without @as only the cache changes. The file gets this value on the next
+            // Without save only the cache changes. The file gets this value on the next
             // SaveSettingsCache, not on another key's single save, which writes just its own
             // element.
-            if (@as)
+            if (save)
             {
-                XmlElement xmlDateRootNode = AppSettings.settingsDocument.DocumentElement;
-                XmlNode cfgReg = xmlDateRootNode.SelectSingleNode("cfgReg");
-                name = o.ToString();
-                XmlNode selectSingleNode2 = cfgReg.SelectSingleNode(name);
-                if (selectSingleNode2 != null)
+                XmlElement root = AppSettings.settingsDocument.DocumentElement;
+                XmlNode cfgReg = root.SelectSingleNode("cfgReg");
+                name = key.ToString();
+                XmlNode node = cfgReg.SelectSingleNode(name);
+                if (node != null)
                 {//找到命令，进行修改
                     // Stored objects are written through ToString, so a bool true becomes "True".
-                    selectSingleNode2.InnerText = AppSettings.settingsCache[o].ToString();
+                    node.InnerText = AppSettings.settingsCache[key].ToString();
                 }
                 else
                 {
                     XmlElement xmlElement = AppSettings.settingsDocument.CreateElement(name);
-                    xmlElement.InnerText = AppSettings.settingsCache[o].ToString();
+                    xmlElement.InnerText = AppSettings.settingsCache[key].ToString();
                     cfgReg.AppendChild(xmlElement);
                 }
                 AppSettings.settingsDocument.Save(PrepareSettingsFile());//写入
@@ -235,93 +235,93 @@ namespace ConfigStore
             return true;
         }
 
-        internal static string GetConfigKey(ZalneVel.cfgNames o)
+        internal static string GetNamedValue(ZalneVel.cfgNames name)
         {
-            return AppSettings.GetSettingValue(o.ToString());
+            return AppSettings.GetSettingValue(name.ToString());
         }
 
-        internal static string GetSettingValue(object o)
+        internal static string GetSettingValue(object key)
         {
-            if (char.IsNumber((string)o, 0))
+            if (char.IsNumber((string)key, 0))
             {
-                o = "iKYC" + o;
+                key = "iKYC" + key;
             }
-            if (LoadSettingsCache().ContainsKey(o))
+            if (LoadSettingsCache().ContainsKey(key))
             {
-                return AppSettings.settingsCache[o].ToString();
+                return AppSettings.settingsCache[key].ToString();
             }
             return "";
         }
 
-        internal static string GetRecentFile()
+        internal static string GetCommandName()
         {
             string text = AppSettings.GetSettingValue("KYCommandNameAXIDLL");//命令名称
             return text;
         }
 
-        internal static void SetRecentFile(object o)
+        internal static void SetCommandName(object value)
         {
-            AppSettings.StoreSettingValue("KYCommandNameAXIDLL", o.ToString(), true);
+            AppSettings.StoreSettingValue("KYCommandNameAXIDLL", value.ToString(), true);
         }
 
-        internal static string GetRecentFolder()
+        internal static string GetSecondCommandName()
         {
             string text = AppSettings.GetSettingValue("KYCommandNameAXIDLL_1");//命令名称
             return text;
         }
 
-        internal static void SetRecentFolder(object o)
+        internal static void SetSecondCommandName(object value)
         {
-            AppSettings.StoreSettingValue("KYCommandNameAXIDLL_1", o.ToString(), true);
+            AppSettings.StoreSettingValue("KYCommandNameAXIDLL_1", value.ToString(), true);
         }
 
         internal static bool GetDebugEnabled()
         {
-            string text = AppSettings.GetConfigKey(ZalneVel.cfgNames.Debug);
+            string text = AppSettings.GetNamedValue(ZalneVel.cfgNames.Debug);
             // True only when the stored text is "0"; a missing key gives "" and so false.
             return text.ToLower() == "0";
         }
 
-        internal static void SetDebugEnabled(bool o)
+        internal static void SetDebugEnabled(bool value)
         {
-            AppSettings.SetNamedValue(ZalneVel.cfgNames.Debug, o, false);
+            AppSettings.SetNamedValue(ZalneVel.cfgNames.Debug, value, false);
         }
 
         internal static bool GetAutoSaveAsDrawing()
         {
-            string text = AppSettings.GetConfigKey(ZalneVel.cfgNames.autoSaveAsDrawing);
+            string text = AppSettings.GetNamedValue(ZalneVel.cfgNames.autoSaveAsDrawing);
             return text.ToLower() == "0";
         }
 
-        internal static void SetAutoSaveAsDrawing(bool o)
+        internal static void SetAutoSaveAsDrawing(bool value)
         {
-            AppSettings.SetNamedValue(ZalneVel.cfgNames.autoSaveAsDrawing, o, true);
+            AppSettings.SetNamedValue(ZalneVel.cfgNames.autoSaveAsDrawing, value, true);
         }
 
-        internal static bool GetStartupHidden()
+        internal static bool GetModelSync()
         {
             string text = AppSettings.GetSettingValue("bModelSync");
             // Any text other than "0", including the "" of a missing key, gives true.
             return text.ToLower() != "0";
         }
 
-        internal static void SetStartupHidden(bool o)
+        internal static void SetModelSync(bool value)
         {
-            AppSettings.StoreSettingValue("bModelSync", o, true);
+            AppSettings.StoreSettingValue("bModelSync", value, true);
         }
 
-        internal static bool GetRenameInAssembly()
+        internal static bool GetShowPropertyManager()
         {
             string text = AppSettings.GetSettingValue("bShowPropertyMnager");
             return text.ToLower() == "0";
         }
 
-        internal static void SetRenameInAssembly(bool o)
+        internal static void SetShowPropertyManager(bool value)
         {
-            AppSettings.StoreSettingValue("bShowPropertyMnager", o, true);
+            AppSettings.StoreSettingValue("bShowPropertyMnager", value, true);
         }
 
-        internal static string GetCustomPath()
+        internal static string GetCommandTitleCN()
         {
             string text;
             text = AppSettings.GetSettingValue("KYCommandCN");
@@ -334,12 +334,12 @@ namespace ConfigStore
             return text;
         }
 
-        internal static void SetCustomPath(object o)
+        internal static void SetCommandTitleCN(object value)
         {
-            AppSettings.StoreSettingValue("KYCommandCN", o, true);
+            AppSettings.StoreSettingValue("KYCommandCN", value, true);
         }
 
-        internal static string GetTemplatePath()
+        internal static string GetCommandTitleEN()
         {
             string text;
             text = AppSettings.GetSettingValue("KYCommandEN");
@@ -351,21 +351,21 @@ namespace ConfigStore
             return text;
         }
 
-        internal static void SetTemplatePath(object o)
+        internal static void SetCommandTitleEN(object value)
         {
-            AppSettings.StoreSettingValue("KYCommandEN", o, true);
+            AppSettings.StoreSettingValue("KYCommandEN", value, true);
         }
 
-        internal static bool GetUpdateCheck()
+        internal static bool GetAddPopupMenus()
         {
             string text = AppSettings.GetSettingValue("MajorVer");
             return text.ToLower() != "0";
         }
 
-        internal static void SetUpdateCheck(bool o)
+        internal static void SetAddPopupMenus(bool value)
         {
-            // Stored as GetUpdateCheck reads it: "0" is off.
-            AppSettings.StoreSettingValue("MajorVer", o ? "1" : "0", true);
+            // Stored as GetAddPopupMenus reads it: "0" is off.
+            AppSettings.StoreSettingValue("MajorVer", value ? "1" : "0", true);
         }
 
         internal static bool bAddKYCommandBar

@@ -126,7 +126,7 @@ namespace ZalneVel
                 // nothing to copy.
                 if (DocumentPropertyUpdater.CachedEmptyText.Length == 0)
                 {
-                    if (AppSettings.GetRenameInAssembly())
+                    if (AppSettings.GetShowPropertyManager())
                     {
                         thisModel = (ModelDoc2)iSwApp.ActiveDoc;
                         DocumentPropertyUpdater.ApplyAuthorProperty(thisModel);
@@ -202,7 +202,7 @@ namespace ZalneVel
 
                 // With this setting on, nothing is opened here, and doc_FileSavePostNotify copies
                 // the file on disk instead.
-                if (AppSettings.GetStartupHidden())
+                if (AppSettings.GetModelSync())
                 {
                     return 0;
                 }
@@ -278,7 +278,7 @@ namespace ZalneVel
                             return 0;
                         }
 
-                        copyFile = AppSettings.GetStartupHidden();
+                        copyFile = AppSettings.GetModelSync();
 
                         if (!copyFile)
                         {

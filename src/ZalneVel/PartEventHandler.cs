@@ -164,7 +164,7 @@ namespace ZalneVel
 
                     // With this setting the drawing is not opened here. The post-save step then
                     // copies the file instead.
-                    if (AppSettings.GetStartupHidden())
+                    if (AppSettings.GetModelSync())
                     {
                         return 0;
                     }
@@ -180,7 +180,7 @@ namespace ZalneVel
                 }
                 else
                 {
-                    if (AppSettings.GetRenameInAssembly())
+                    if (AppSettings.GetShowPropertyManager())
                     {
                         DocumentPropertyUpdater.ApplyAuthorProperty((ModelDoc2)iSwApp.ActiveDoc);
                     }
@@ -241,7 +241,7 @@ namespace ZalneVel
                             return 0;
                         }
 
-                        bool copyOnly = AppSettings.GetStartupHidden();
+                        bool copyOnly = AppSettings.GetModelSync();
                         if (!copyOnly)
                         {
                             int Errors = 0;

@@ -201,7 +201,7 @@ namespace ZalneVel
                 #region Setup the Event Handlers 设置事件处理
                 // DisconnectFromSW tests this same pair of settings, so handlers are detached only
                 // when they were attached here.
-                if (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing())
+                if (AppSettings.GetShowPropertyManager() || AppSettings.GetAutoSaveAsDrawing())
                 {
                     AttachEventHandlers();
                 }
@@ -255,7 +255,7 @@ namespace ZalneVel
             // This must match the condition in ConnectToSW. Otherwise handlers would be detached
             // that were never attached, or left attached. openDocs is still null when the connect
             // stopped before its handlers were set up.
-            if (openDocs != null && (AppSettings.GetRenameInAssembly() || AppSettings.GetAutoSaveAsDrawing()))
+            if (openDocs != null && (AppSettings.GetShowPropertyManager() || AppSettings.GetAutoSaveAsDrawing()))
             {
                 DetachEventHandlers();
             }
@@ -344,7 +344,7 @@ namespace ZalneVel
             iBmp.Dispose();
             #endregion
 
-            if (!AppSettings.GetUpdateCheck())
+            if (!AppSettings.GetAddPopupMenus())
             {
                 return;
             }
@@ -661,7 +661,7 @@ namespace ZalneVel
 
             #region 右键菜单的绘制
             // Both context menus are added only for components selected in an assembly.
-            if (AppSettings.GetUpdateCheck())
+            if (AppSettings.GetAddPopupMenus())
             {
                 int docType = (int)swDocumentTypes_e.swDocASSEMBLY;
                 int selectType = (int)swSelectType_e.swSelCOMPONENTS;

@@ -223,7 +223,7 @@ namespace ZalneVel
 
                 // Handlers attach only when either option is on. DisconnectFromSW tests the same
                 // two options, so both calls must see the same settings.
-                if (ConfigStore.AppSettings.GetRenameInAssembly() || ConfigStore.AppSettings.GetAutoSaveAsDrawing())
+                if (ConfigStore.AppSettings.GetShowPropertyManager() || ConfigStore.AppSettings.GetAutoSaveAsDrawing())
                 {
                     AttachEventHandlers();
                 }
@@ -280,7 +280,7 @@ namespace ZalneVel
             // iSwApp are still valid, and only then are the COM references released. iCmdMgr and
             // openDocs are still null when the lock file or a failed step cut the connect short.
             RemoveCommandMgr();
-            if (openDocs != null && (ConfigStore.AppSettings.GetRenameInAssembly() || ConfigStore.AppSettings.GetAutoSaveAsDrawing()))
+            if (openDocs != null && (ConfigStore.AppSettings.GetShowPropertyManager() || ConfigStore.AppSettings.GetAutoSaveAsDrawing()))
             {
                 DetachEventHandlers();//关闭
             }
@@ -384,7 +384,7 @@ namespace ZalneVel
 
             // The two menu popup icons are added only when update checking is on. The command
             // group above is built either way.
-            if (!ConfigStore.AppSettings.GetUpdateCheck())
+            if (!ConfigStore.AppSettings.GetAddPopupMenus())
             {
                 return;
             }
