@@ -92,7 +92,7 @@ namespace ZalneVel.Tests
             }
             Assert.Equal("drawing of C.sldprt", File.ReadAllText(PathOf("C.slddrw")));
 
-            DocumentPropertyUpdater.UnsetIndex = -1;
+            DocumentPropertyUpdater.SaveAsAnswer = -1;
             using (Person person = new Person("No"))
             {
                 TestHost.SaveAs(part, PathOf("D.sldprt"));

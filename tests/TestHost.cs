@@ -31,8 +31,8 @@ namespace ZalneVel.Tests
             {
                 AppSettings.StoreSettingValue(keyValues[i], keyValues[i + 1], false);
             }
-            DocumentPropertyUpdater.UnsetIndex = -1;
-            DocumentPropertyUpdater.IsInitialized = false;
+            DocumentPropertyUpdater.SaveAsAnswer = -1;
+            DocumentPropertyUpdater.CarryDrawing = false;
         }
 
         internal static SwAddin513 Connect(SldWorks host)

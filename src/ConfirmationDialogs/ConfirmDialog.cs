@@ -145,22 +145,22 @@ namespace ConfirmationDialogs
 		/// </summary>
 		void OkButton_Click(object sender, EventArgs e)
 		{
-			DocumentPropertyUpdater.UnsetIndex = 1;
+			DocumentPropertyUpdater.SaveAsAnswer = 1;
 		}
 
 		void CancelButton_Click(object sender, EventArgs e)
 		{
-			DocumentPropertyUpdater.UnsetIndex = 2;
+			DocumentPropertyUpdater.SaveAsAnswer = 2;
 		}
 
 		void YesButton_Click(object sender, EventArgs e)
 		{
-			DocumentPropertyUpdater.UnsetIndex = 3;
+			DocumentPropertyUpdater.SaveAsAnswer = 3;
 		}
 
 		void NoButton_Click(object sender, EventArgs e)
 		{
-			DocumentPropertyUpdater.UnsetIndex = 4;
+			DocumentPropertyUpdater.SaveAsAnswer = 4;
 		}
 
 		void EnableLinkLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)

@@ -12,11 +12,11 @@ namespace DocumentProperties
     /// </summary>
     internal class DocumentPropertyUpdater
     {
-        internal static string CachedEmptyText;
-        internal static string SourcePath;
-        internal static string FallbackEmptyText;
-        internal static bool IsInitialized;
-        internal static int UnsetIndex;
+        internal static string OldFileName;
+        internal static string OldFilePath;
+        internal static string NewFileName;
+        internal static bool CarryDrawing;
+        internal static int SaveAsAnswer;
 
         /// <summary>
         /// 自动填写创建者属性
@@ -187,11 +187,11 @@ namespace DocumentProperties
         static DocumentPropertyUpdater()
         {
             InitializeLibrary();
-            CachedEmptyText = "";
-            SourcePath = "";
-            FallbackEmptyText = "";
-            IsInitialized = false;
-            UnsetIndex = -1;
+            OldFileName = "";
+            OldFilePath = "";
+            NewFileName = "";
+            CarryDrawing = false;
+            SaveAsAnswer = -1;
         }
         internal static object GetAuthorValue() //获取"自动添加属性作者"属性值
         {

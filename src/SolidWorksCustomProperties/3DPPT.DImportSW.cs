@@ -9,11 +9,11 @@ namespace SolidWorksCustomProperties
 {
       internal partial class AuthorPropertyWriter
       {
-            static internal object BlankTextFirst;
-            static internal object BlankTextSecond;
-            static internal object BlankTextThird;
-            static internal bool IsInitialized;
-            static internal int UnsetIndex;
+            static internal object OldFileName;
+            static internal object OldFilePath;
+            static internal object NewFileName;
+            static internal bool CarryDrawing;
+            static internal int SaveAsAnswer;
 
             /// <summary>
             /// Writes the configured author value under the configured property name into the
@@ -165,16 +165,16 @@ namespace SolidWorksCustomProperties
             }
 
             /// <summary>
-            /// Sets the static defaults: three empty texts, the flag false and the index -1.
+            /// Sets the static defaults: empty file names, no carry-over and no answer (-1).
             /// </summary>
             static AuthorPropertyWriter()
             {
                   EnsureInitialized();
-                  BlankTextThird = "";
-                  BlankTextFirst = "";
-                  BlankTextSecond = "";
-                  IsInitialized = false;
-                  UnsetIndex = -1;
+                  NewFileName = "";
+                  OldFileName = "";
+                  OldFilePath = "";
+                  CarryDrawing = false;
+                  SaveAsAnswer = -1;
             }
 
             static internal object GetAuthorValue()

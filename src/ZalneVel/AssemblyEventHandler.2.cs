@@ -32,22 +32,22 @@ namespace ZalneVel
                 }
                 // The target name is always cleared here and filled in later by
                 // doc_FileSaveAsNotify, so an old target never carries over into this save.
-                AuthorPropertyWriter.BlankTextThird = "";
+                AuthorPropertyWriter.NewFileName = "";
                 if (flag)
                 {
-                    AuthorPropertyWriter.BlankTextSecond = "";
-                    AuthorPropertyWriter.BlankTextFirst = "";
+                    AuthorPropertyWriter.OldFilePath = "";
+                    AuthorPropertyWriter.OldFileName = "";
                 }
                 else
                 {
                     // For a save-as of an existing file, the second field keeps the full old path
                     // and the first keeps only the file name. For "C:\a\X.ext" that gives
                     // "C:\a\X.ext" and "X.ext".
-                    AuthorPropertyWriter.BlankTextSecond = FileName;
-                    AuthorPropertyWriter.BlankTextFirst = FileName;
-                    if (AuthorPropertyWriter.BlankTextFirst.IndexOf('\\') != -1)
+                    AuthorPropertyWriter.OldFilePath = FileName;
+                    AuthorPropertyWriter.OldFileName = FileName;
+                    if (AuthorPropertyWriter.OldFileName.IndexOf('\\') != -1)
                     {
-                        AuthorPropertyWriter.BlankTextFirst = AuthorPropertyWriter.BlankTextFirst.Substring(AuthorPropertyWriter.BlankTextFirst.LastIndexOf('\\') + 1);
+                        AuthorPropertyWriter.OldFileName = AuthorPropertyWriter.OldFileName.Substring(AuthorPropertyWriter.OldFileName.LastIndexOf('\\') + 1);
                     }
                 }
             }
@@ -62,16 +62,16 @@ namespace ZalneVel
         {
             // This stores only the new file name, without its folder; doc_FileSavePostNotify
             // compares it with the saved path through ArePathsEqual.
-            AuthorPropertyWriter.BlankTextThird = FileName;
-            if (AuthorPropertyWriter.BlankTextThird.IndexOf('\\') != -1)
+            AuthorPropertyWriter.NewFileName = FileName;
+            if (AuthorPropertyWriter.NewFileName.IndexOf('\\') != -1)
             {
-                AuthorPropertyWriter.BlankTextThird = AuthorPropertyWriter.BlankTextThird.Substring(AuthorPropertyWriter.BlankTextThird.LastIndexOf('\\') + 1);
+                AuthorPropertyWriter.NewFileName = AuthorPropertyWriter.NewFileName.Substring(AuthorPropertyWriter.NewFileName.LastIndexOf('\\') + 1);
             }
             try
             {
                 // An empty first field means FileSaveAsNotify2 saw a fresh save. Only the author
                 // stamp may apply then, and no drawing is handled.
-                if (AuthorPropertyWriter.BlankTextFirst.Length == 0)
+                if (AuthorPropertyWriter.OldFileName.Length == 0)
                 {
                     if (AppSettingsHelper.GetBoolSettingFour())
                     {
@@ -82,30 +82,30 @@ namespace ZalneVel
                 }
                 // This swaps the old path's extension for resource 6158. With no '.' in the path,
                 // Remove throws, the catch below swallows it, and the save goes on untouched.
-                string FileName2 = AuthorPropertyWriter.BlankTextSecond.Remove(AuthorPropertyWriter.BlankTextSecond.LastIndexOf('.')) + (string)StringResources.GetString(6158);
+                string FileName2 = AuthorPropertyWriter.OldFilePath.Remove(AuthorPropertyWriter.OldFilePath.LastIndexOf('.')) + (string)StringResources.GetString(6158);
                 if (!File.Exists(FileName2))
                 {
-                    // Without a drawing next to the old file, IsInitialized is cleared, and
+                    // Without a drawing next to the old file, CarryDrawing is cleared, and
                     // doc_FileSavePostNotify then does nothing.
-                    AuthorPropertyWriter.IsInitialized = false;
+                    AuthorPropertyWriter.CarryDrawing = false;
                     return 0;
                 }
-                if (!AuthorPropertyWriter.BlankTextThird.ToLower().EndsWith((string)StringResources.GetString(6140)))
+                if (!AuthorPropertyWriter.NewFileName.ToLower().EndsWith((string)StringResources.GetString(6140)))
                 {
                     return 0;
                 }
                 ModelDoc2 activeDoc = (ModelDoc2)iSwApp.ActiveDoc;
                 // A stored choice of 3 or 4 skips the dialog on later saves. Choices 1 and 2 ask
                 // again each time.
-                if (AuthorPropertyWriter.UnsetIndex > 2)
+                if (AuthorPropertyWriter.SaveAsAnswer > 2)
                 {
-                    if (AuthorPropertyWriter.UnsetIndex == 3)
+                    if (AuthorPropertyWriter.SaveAsAnswer == 3)
                     {
-                        AuthorPropertyWriter.IsInitialized = true;
+                        AuthorPropertyWriter.CarryDrawing = true;
                     }
-                    else if (AuthorPropertyWriter.UnsetIndex == 4)
+                    else if (AuthorPropertyWriter.SaveAsAnswer == 4)
                     {
-                        AuthorPropertyWriter.IsInitialized = false;
+                        AuthorPropertyWriter.CarryDrawing = false;
                         return 0;
                     }
                 }
@@ -116,24 +116,24 @@ namespace ZalneVel
                     dialog.Dispose();
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
-                        AuthorPropertyWriter.UnsetIndex = 1;
-                        AuthorPropertyWriter.IsInitialized = true;
+                        AuthorPropertyWriter.SaveAsAnswer = 1;
+                        AuthorPropertyWriter.CarryDrawing = true;
                     }
                     else if (result == System.Windows.Forms.DialogResult.Cancel)
                     {
-                        AuthorPropertyWriter.UnsetIndex = 2;
-                        AuthorPropertyWriter.IsInitialized = false;
+                        AuthorPropertyWriter.SaveAsAnswer = 2;
+                        AuthorPropertyWriter.CarryDrawing = false;
                         return 0;
                     }
                     else if (result == System.Windows.Forms.DialogResult.Yes)
                     {
-                        AuthorPropertyWriter.UnsetIndex = 3;
-                        AuthorPropertyWriter.IsInitialized = true;
+                        AuthorPropertyWriter.SaveAsAnswer = 3;
+                        AuthorPropertyWriter.CarryDrawing = true;
                     }
                     else if (result == System.Windows.Forms.DialogResult.No)
                     {
-                        AuthorPropertyWriter.UnsetIndex = 4;
-                        AuthorPropertyWriter.IsInitialized = false;
+                        AuthorPropertyWriter.SaveAsAnswer = 4;
+                        AuthorPropertyWriter.CarryDrawing = false;
                         return 0;
                     }
                 }
@@ -160,7 +160,7 @@ namespace ZalneVel
         public int doc_FileSavePostNotify(int saveType, string FileName)
         {
             // This runs only when FileSaveAsNotify chose to handle the drawing for this save.
-            if (!AuthorPropertyWriter.IsInitialized)
+            if (!AuthorPropertyWriter.CarryDrawing)
             {
                 return 0;
             }
@@ -177,13 +177,13 @@ namespace ZalneVel
                 }
                 // Saves of some other file fire here too. Only the save whose target matches the
                 // name stored in FileSaveAsNotify goes on.
-                if (!AuthorPropertyWriter.ArePathsEqual(FileName, AuthorPropertyWriter.BlankTextThird))
+                if (!AuthorPropertyWriter.ArePathsEqual(FileName, AuthorPropertyWriter.NewFileName))
                 {
                     return 0;
                 }
                 // The drawing extension follows the old file's extension: resource 6430 for files
                 // ending in resource 6552, and resource 6158 for all others.
-                bool isOtherType = AuthorPropertyWriter.BlankTextSecond.EndsWith((string)StringResources.GetString(6552));
+                bool isOtherType = AuthorPropertyWriter.OldFilePath.EndsWith((string)StringResources.GetString(6552));
                 string NewExtention = (string)StringResources.GetString(6158);
                 if (isOtherType)
                 {
@@ -192,7 +192,7 @@ namespace ZalneVel
                 // Both names keep their own folder and base name and take the drawing extension.
                 // Old "C:\a\X.ext" with new "C:\b\Y.ext" gives "C:\a\X" and "C:\b\Y" plus that
                 // extension.
-                string OldFileName = AuthorPropertyWriter.BlankTextSecond.Remove(AuthorPropertyWriter.BlankTextSecond.LastIndexOf('.')) + NewExtention;
+                string OldFileName = AuthorPropertyWriter.OldFilePath.Remove(AuthorPropertyWriter.OldFilePath.LastIndexOf('.')) + NewExtention;
                 string NewFileName = FileName.Remove(FileName.LastIndexOf('.')) + NewExtention;
                 if (!File.Exists(OldFileName))
                 {
@@ -230,7 +230,7 @@ namespace ZalneVel
                         // reference is moved from the old assembly path to the new one.
                         docExtension.SaveAs(NewFileName, 0, 1, null, ref pError, ref pWarnings);
                         SwAddin513.iswapp2.CloseDoc(this.originalParentDoc.GetPathName());
-                        iSwApp.ReplaceReferencedDocument(NewFileName, AuthorPropertyWriter.BlankTextSecond, AuthorPropertyWriter.BlankTextThird);
+                        iSwApp.ReplaceReferencedDocument(NewFileName, AuthorPropertyWriter.OldFilePath, AuthorPropertyWriter.NewFileName);
                         this.originalParentDoc = null;
                     }
                     else
@@ -245,7 +245,7 @@ namespace ZalneVel
                     File.Copy(OldFileName, NewFileName, true);
                     if (File.Exists(NewFileName))
                     {
-                        iSwApp.ReplaceReferencedDocument(NewFileName, AuthorPropertyWriter.BlankTextSecond, AuthorPropertyWriter.BlankTextThird);
+                        iSwApp.ReplaceReferencedDocument(NewFileName, AuthorPropertyWriter.OldFilePath, AuthorPropertyWriter.NewFileName);
                     }
                     else
                     {

@@ -60,7 +60,7 @@ namespace ZalneVel
 
         /// <summary>
         /// Records the document's current path before a save-as. FileSaveAsNotify and
-        /// doc_FileSavePostNotify read SourcePath and CachedEmptyText from here, so this must have
+        /// doc_FileSavePostNotify read OldFilePath and OldFileName from here, so this must have
         /// run first in the same save-as.
         /// </summary>
         public int doc_FileSaveAsNotify2(string FileName)
@@ -81,22 +81,22 @@ namespace ZalneVel
 
                 // Cleared so a name left over from an earlier save cannot match in
                 // doc_FileSavePostNotify before FileSaveAsNotify sets it again.
-                DocumentPropertyUpdater.FallbackEmptyText = "";
+                DocumentPropertyUpdater.NewFileName = "";
 
                 if (isNewFile)
                 {
-                    DocumentPropertyUpdater.SourcePath = "";
-                    DocumentPropertyUpdater.CachedEmptyText = "";
+                    DocumentPropertyUpdater.OldFilePath = "";
+                    DocumentPropertyUpdater.OldFileName = "";
                 }
                 else
                 {
-                    DocumentPropertyUpdater.SourcePath = FileName;
-                    DocumentPropertyUpdater.CachedEmptyText = FileName;
+                    DocumentPropertyUpdater.OldFilePath = FileName;
+                    DocumentPropertyUpdater.OldFileName = FileName;
 
-                    if (DocumentPropertyUpdater.CachedEmptyText.IndexOf('\\') != -1)
+                    if (DocumentPropertyUpdater.OldFileName.IndexOf('\\') != -1)
                     {
                         // Keeps only the file part, e.g. "dir\asm.x" becomes "asm.x".
-                        DocumentPropertyUpdater.CachedEmptyText = DocumentPropertyUpdater.CachedEmptyText.Substring(DocumentPropertyUpdater.CachedEmptyText.LastIndexOf('\\') + 1);
+                        DocumentPropertyUpdater.OldFileName = DocumentPropertyUpdater.OldFileName.Substring(DocumentPropertyUpdater.OldFileName.LastIndexOf('\\') + 1);
                     }
                 }
             }
@@ -113,18 +113,18 @@ namespace ZalneVel
             ModelDoc2 thisModel;
             string newFile;
 
-            DocumentPropertyUpdater.FallbackEmptyText = FileName;
+            DocumentPropertyUpdater.NewFileName = FileName;
 
-            if (DocumentPropertyUpdater.FallbackEmptyText.IndexOf('\\') != -1)
+            if (DocumentPropertyUpdater.NewFileName.IndexOf('\\') != -1)
             {
-                DocumentPropertyUpdater.FallbackEmptyText = DocumentPropertyUpdater.FallbackEmptyText.Substring(DocumentPropertyUpdater.FallbackEmptyText.LastIndexOf('\\') + 1);
+                DocumentPropertyUpdater.NewFileName = DocumentPropertyUpdater.NewFileName.Substring(DocumentPropertyUpdater.NewFileName.LastIndexOf('\\') + 1);
             }
 
             try
             {
-                // An empty CachedEmptyText means the document had no file on disk yet, so there is
+                // An empty OldFileName means the document had no file on disk yet, so there is
                 // nothing to copy.
-                if (DocumentPropertyUpdater.CachedEmptyText.Length == 0)
+                if (DocumentPropertyUpdater.OldFileName.Length == 0)
                 {
                     if (AppSettings.GetShowPropertyManager())
                     {
@@ -137,32 +137,32 @@ namespace ZalneVel
                 // Old path with its last extension swapped for resource 1066, e.g. "dir\asm.x"
                 // gives "dir\asm" plus that text. With no '.' Remove throws, the empty catch takes
                 // it, and the method returns 0.
-                newFile = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + GetResourceString(1066);
+                newFile = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + GetResourceString(1066);
                 if (!File.Exists(newFile))
                 {
-                    // Clearing IsInitialized makes doc_FileSavePostNotify return early.
-                    DocumentPropertyUpdater.IsInitialized = false;
+                    // Clearing CarryDrawing makes doc_FileSavePostNotify return early.
+                    DocumentPropertyUpdater.CarryDrawing = false;
                     return 0;
                 }
 
-                if (!DocumentPropertyUpdater.FallbackEmptyText.ToLower().EndsWith(GetResourceString(1048)))
+                if (!DocumentPropertyUpdater.NewFileName.ToLower().EndsWith(GetResourceString(1048)))
                 {
                     return 0;
                 }
 
                 thisModel = (ModelDoc2)iSwApp.ActiveDoc;
 
-                // UnsetIndex 3 and 4 are remembered answers that skip the dialog. After 1 (OK) or
+                // SaveAsAnswer 3 and 4 are remembered answers that skip the dialog. After 1 (OK) or
                 // 2 (Cancel) the dialog is shown again on the next save-as.
-                if (DocumentPropertyUpdater.UnsetIndex > 2)
+                if (DocumentPropertyUpdater.SaveAsAnswer > 2)
                 {
-                    if (DocumentPropertyUpdater.UnsetIndex == 3)
+                    if (DocumentPropertyUpdater.SaveAsAnswer == 3)
                     {
-                        DocumentPropertyUpdater.IsInitialized = true;
+                        DocumentPropertyUpdater.CarryDrawing = true;
                     }
-                    else if (DocumentPropertyUpdater.UnsetIndex == 4)
+                    else if (DocumentPropertyUpdater.SaveAsAnswer == 4)
                     {
-                        DocumentPropertyUpdater.IsInitialized = false;
+                        DocumentPropertyUpdater.CarryDrawing = false;
                         return 0;
                     }
                 }
@@ -174,24 +174,24 @@ namespace ZalneVel
 
                     if (MsgResult == DialogResult.OK)
                     {
-                        DocumentPropertyUpdater.UnsetIndex = 1;
-                        DocumentPropertyUpdater.IsInitialized = true;
+                        DocumentPropertyUpdater.SaveAsAnswer = 1;
+                        DocumentPropertyUpdater.CarryDrawing = true;
                     }
                     else if (MsgResult == DialogResult.Cancel)
                     {
-                        DocumentPropertyUpdater.UnsetIndex = 2;
-                        DocumentPropertyUpdater.IsInitialized = false;
+                        DocumentPropertyUpdater.SaveAsAnswer = 2;
+                        DocumentPropertyUpdater.CarryDrawing = false;
                         return 0;
                     }
                     else if (MsgResult == DialogResult.Yes)
                     {
-                        DocumentPropertyUpdater.UnsetIndex = 3;
-                        DocumentPropertyUpdater.IsInitialized = true;
+                        DocumentPropertyUpdater.SaveAsAnswer = 3;
+                        DocumentPropertyUpdater.CarryDrawing = true;
                     }
                     else if (MsgResult == DialogResult.No)
                     {
-                        DocumentPropertyUpdater.UnsetIndex = 4;
-                        DocumentPropertyUpdater.IsInitialized = false;
+                        DocumentPropertyUpdater.SaveAsAnswer = 4;
+                        DocumentPropertyUpdater.CarryDrawing = false;
                         return 0;
                     }
                 }
@@ -231,9 +231,9 @@ namespace ZalneVel
             int Warnings = 0;
             ModelDocExtension thisModelEx;
 
-            // Runs only after FileSaveAsNotify set IsInitialized, either from the user's answer or
+            // Runs only after FileSaveAsNotify set CarryDrawing, either from the user's answer or
             // from a remembered one.
-            if (DocumentPropertyUpdater.IsInitialized == false)
+            if (DocumentPropertyUpdater.CarryDrawing == false)
             {
                 return 0;
             }
@@ -249,11 +249,11 @@ namespace ZalneVel
                 {
                     // Only the save whose target matches the name captured in FileSaveAsNotify is
                     // handled.
-                    if (DocumentPropertyUpdater.IsSameFileName(FileName, DocumentPropertyUpdater.FallbackEmptyText))
+                    if (DocumentPropertyUpdater.IsSameFileName(FileName, DocumentPropertyUpdater.NewFileName))
                     {
                         // When the old path ends with resource 2576, resource 2454 is used as the
                         // extension in place of resource 1066.
-                        visable = DocumentPropertyUpdater.SourcePath.EndsWith(GetResourceString(2576));
+                        visable = DocumentPropertyUpdater.OldFilePath.EndsWith(GetResourceString(2576));
 
                         extension = GetResourceString(1066);
                         if (visable)
@@ -261,7 +261,7 @@ namespace ZalneVel
                             extension = GetResourceString(2454);
                         }
 
-                        oldFile = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + extension;
+                        oldFile = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + extension;
                         newFile = FileName.Remove(FileName.LastIndexOf('.')) + extension;
 
                         if (!File.Exists(oldFile))
@@ -305,7 +305,7 @@ namespace ZalneVel
                                 SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
                                 // Points the new file's reference from the old assembly path to
                                 // the new assembly name.
-                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
                                 newDoc = null;
                             }
                         }
@@ -318,7 +318,7 @@ namespace ZalneVel
 
                             if (File.Exists(newFile))
                             {
-                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
                             }
                             else
                             {

@@ -37,19 +37,19 @@ namespace ZalneVel
 				{
 					notFound = false;
 				}
-				AuthorPropertyWriter.BlankTextThird = "";
+				AuthorPropertyWriter.NewFileName = "";
 				if (notFound)
 				{
-					AuthorPropertyWriter.BlankTextSecond = "";
-					AuthorPropertyWriter.BlankTextFirst = "";
+					AuthorPropertyWriter.OldFilePath = "";
+					AuthorPropertyWriter.OldFileName = "";
 				}
 				else
 				{
-					AuthorPropertyWriter.BlankTextSecond = FileName;
-					AuthorPropertyWriter.BlankTextFirst = FileName;
-					if (AuthorPropertyWriter.BlankTextFirst.IndexOf('\\') != -1)
+					AuthorPropertyWriter.OldFilePath = FileName;
+					AuthorPropertyWriter.OldFileName = FileName;
+					if (AuthorPropertyWriter.OldFileName.IndexOf('\\') != -1)
 					{
-						AuthorPropertyWriter.BlankTextFirst = AuthorPropertyWriter.BlankTextFirst.Substring(AuthorPropertyWriter.BlankTextFirst.LastIndexOf('\\') + 1);
+						AuthorPropertyWriter.OldFileName = AuthorPropertyWriter.OldFileName.Substring(AuthorPropertyWriter.OldFileName.LastIndexOf('\\') + 1);
 					}
 				}
 			}
@@ -62,16 +62,16 @@ namespace ZalneVel
 		public int doc_FileSaveAsNotify(string FileName)
 		{
 			// Keeps only the file name of the new target; a name with no backslash stays as given.
-			AuthorPropertyWriter.BlankTextThird = FileName;
-			if (AuthorPropertyWriter.BlankTextThird.IndexOf('\\') != -1)
+			AuthorPropertyWriter.NewFileName = FileName;
+			if (AuthorPropertyWriter.NewFileName.IndexOf('\\') != -1)
 			{
-				AuthorPropertyWriter.BlankTextThird = AuthorPropertyWriter.BlankTextThird.Substring(AuthorPropertyWriter.BlankTextThird.LastIndexOf('\\') + 1);
+				AuthorPropertyWriter.NewFileName = AuthorPropertyWriter.NewFileName.Substring(AuthorPropertyWriter.NewFileName.LastIndexOf('\\') + 1);
 			}
 			try
 			{
 				// An empty old name means the part had never been saved, so there is no companion
 				// drawing to carry over.
-				if (AuthorPropertyWriter.BlankTextFirst.Length == 0)
+				if (AuthorPropertyWriter.OldFileName.Length == 0)
 				{
 					if (AppSettingsHelper.GetBoolSettingFour())
 					{
@@ -83,30 +83,30 @@ namespace ZalneVel
 				// Companion drawing path: old part path with its extension replaced. A name
 				// without a dot makes LastIndexOf return -1 and Remove throw, which the catch
 				// swallows.
-				string text = AuthorPropertyWriter.BlankTextSecond.Remove(AuthorPropertyWriter.BlankTextSecond.LastIndexOf('.')) + GetResourceValue(6158);
+				string text = AuthorPropertyWriter.OldFilePath.Remove(AuthorPropertyWriter.OldFilePath.LastIndexOf('.')) + GetResourceValue(6158);
 				if (!File.Exists(text))
 				{
-					AuthorPropertyWriter.IsInitialized = false;
+					AuthorPropertyWriter.CarryDrawing = false;
 					return 0;
 				}
-				if (!AuthorPropertyWriter.BlankTextThird.ToLower().EndsWith(GetResourceValue(6122)))
+				if (!AuthorPropertyWriter.NewFileName.ToLower().EndsWith(GetResourceValue(6122)))
 				{
 					// Only part files continue; the resource suffix compared against the
 					// lowercased target name is expected to be lowercase.
 					return 0;
 				}
 				ModelDoc2 modelDoc = (ModelDoc2)iSwApp.ActiveDoc;
-				// UnsetIndex 3 or 4 reuses an earlier Yes or No without showing the dialog again;
+				// SaveAsAnswer 3 or 4 reuses an earlier Yes or No without showing the dialog again;
 				// 1, 2 or unset asks each time.
-				if (AuthorPropertyWriter.UnsetIndex > 2)
+				if (AuthorPropertyWriter.SaveAsAnswer > 2)
 				{
-					if (AuthorPropertyWriter.UnsetIndex == 3)
+					if (AuthorPropertyWriter.SaveAsAnswer == 3)
 					{
-						AuthorPropertyWriter.IsInitialized = true;
+						AuthorPropertyWriter.CarryDrawing = true;
 					}
-					else if (AuthorPropertyWriter.UnsetIndex == 4)
+					else if (AuthorPropertyWriter.SaveAsAnswer == 4)
 					{
-						AuthorPropertyWriter.IsInitialized = false;
+						AuthorPropertyWriter.CarryDrawing = false;
 						return 0;
 					}
 				}
@@ -117,24 +117,24 @@ namespace ZalneVel
 					optionsForm.Dispose();
 					if (dialogResult == DialogResult.OK)
 					{
-						AuthorPropertyWriter.UnsetIndex = 1;
-						AuthorPropertyWriter.IsInitialized = true;
+						AuthorPropertyWriter.SaveAsAnswer = 1;
+						AuthorPropertyWriter.CarryDrawing = true;
 					}
 					else if (dialogResult == DialogResult.Cancel)
 					{
-						AuthorPropertyWriter.UnsetIndex = 2;
-						AuthorPropertyWriter.IsInitialized = false;
+						AuthorPropertyWriter.SaveAsAnswer = 2;
+						AuthorPropertyWriter.CarryDrawing = false;
 						return 0;
 					}
 					else if (dialogResult == DialogResult.Yes)
 					{
-						AuthorPropertyWriter.UnsetIndex = 3;
-						AuthorPropertyWriter.IsInitialized = true;
+						AuthorPropertyWriter.SaveAsAnswer = 3;
+						AuthorPropertyWriter.CarryDrawing = true;
 					}
 					else if (dialogResult == DialogResult.No)
 					{
-						AuthorPropertyWriter.UnsetIndex = 4;
-						AuthorPropertyWriter.IsInitialized = false;
+						AuthorPropertyWriter.SaveAsAnswer = 4;
+						AuthorPropertyWriter.CarryDrawing = false;
 						return 0;
 					}
 				}
@@ -161,7 +161,7 @@ namespace ZalneVel
 		public int doc_FileSavePostNotify(int saveType, string FileName)
 		{
 			// Acts only when the pre-save handler decided the drawing should follow the part.
-			if (!AuthorPropertyWriter.IsInitialized)
+			if (!AuthorPropertyWriter.CarryDrawing)
 			{
 				return 0;
 			}
@@ -178,17 +178,17 @@ namespace ZalneVel
 				}
 				// Ignores saves whose name differs from the one recorded in the save-as
 				// notification.
-				if (!AuthorPropertyWriter.ArePathsEqual(FileName, AuthorPropertyWriter.BlankTextThird))
+				if (!AuthorPropertyWriter.ArePathsEqual(FileName, AuthorPropertyWriter.NewFileName))
 				{
 					return 0;
 				}
-				bool useAlternateExtension = AuthorPropertyWriter.BlankTextSecond.EndsWith(GetResourceValue(6412));
+				bool useAlternateExtension = AuthorPropertyWriter.OldFilePath.EndsWith(GetResourceValue(6412));
 				string extension = GetResourceValue(6158);
 				if (useAlternateExtension)
 				{
 					extension = GetResourceValue(6430);
 				}
-				string sourcePath = AuthorPropertyWriter.BlankTextSecond.Remove(AuthorPropertyWriter.BlankTextSecond.LastIndexOf('.')) + extension;
+				string sourcePath = AuthorPropertyWriter.OldFilePath.Remove(AuthorPropertyWriter.OldFilePath.LastIndexOf('.')) + extension;
 				string targetPath = FileName.Remove(FileName.LastIndexOf('.')) + extension;
 				if (!File.Exists(sourcePath))
 				{
@@ -222,7 +222,7 @@ namespace ZalneVel
 						docExtension.SaveAs(targetPath, 0, 1, null, ref errors, ref warnings);
 						SwAddin513.iswapp2.CloseDoc(exportDoc.GetPathName());
 						// Repoints the new drawing from the old part file to the new part name.
-						iSwApp.ReplaceReferencedDocument(targetPath, AuthorPropertyWriter.BlankTextSecond, AuthorPropertyWriter.BlankTextThird);
+						iSwApp.ReplaceReferencedDocument(targetPath, AuthorPropertyWriter.OldFilePath, AuthorPropertyWriter.NewFileName);
 						exportDoc = null;
 					}
 					else
@@ -236,7 +236,7 @@ namespace ZalneVel
 					File.Copy(sourcePath, targetPath, true);
 					if (File.Exists(targetPath))
 					{
-						iSwApp.ReplaceReferencedDocument(targetPath, AuthorPropertyWriter.BlankTextSecond, AuthorPropertyWriter.BlankTextThird);
+						iSwApp.ReplaceReferencedDocument(targetPath, AuthorPropertyWriter.OldFilePath, AuthorPropertyWriter.NewFileName);
 					}
 					else
 					{

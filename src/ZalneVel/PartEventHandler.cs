@@ -58,17 +58,17 @@ namespace ZalneVel
                 bool found = FileName.IndexOf('\\') != -1 && File.Exists(FileName);
                 // This is cleared here and set to the new file name in the save-as step. A stale
                 // name from an earlier save must not match in the post-save step.
-                DocumentPropertyUpdater.FallbackEmptyText = "";
+                DocumentPropertyUpdater.NewFileName = "";
                 if (found)
                 {
-                    DocumentPropertyUpdater.SourcePath = FileName;
+                    DocumentPropertyUpdater.OldFilePath = FileName;
 
-                    DocumentPropertyUpdater.CachedEmptyText = FileName.Substring(FileName.LastIndexOf('\\') + 1);
+                    DocumentPropertyUpdater.OldFileName = FileName.Substring(FileName.LastIndexOf('\\') + 1);
                 }
                 else
                 {
-                    DocumentPropertyUpdater.SourcePath = "";
-                    DocumentPropertyUpdater.CachedEmptyText = "";
+                    DocumentPropertyUpdater.OldFilePath = "";
+                    DocumentPropertyUpdater.OldFileName = "";
                 }
             }
             catch { }
@@ -78,14 +78,14 @@ namespace ZalneVel
         {
             if (FileName.IndexOf('\\') != -1)
             {
-                DocumentPropertyUpdater.FallbackEmptyText = FileName;
-                DocumentPropertyUpdater.FallbackEmptyText = DocumentPropertyUpdater.FallbackEmptyText.Substring(DocumentPropertyUpdater.FallbackEmptyText.LastIndexOf('\\') + 1);
+                DocumentPropertyUpdater.NewFileName = FileName;
+                DocumentPropertyUpdater.NewFileName = DocumentPropertyUpdater.NewFileName.Substring(DocumentPropertyUpdater.NewFileName.LastIndexOf('\\') + 1);
 
             }
             else
             {
 
-                DocumentPropertyUpdater.FallbackEmptyText = FileName;
+                DocumentPropertyUpdater.NewFileName = FileName;
 
             }
 
@@ -94,19 +94,19 @@ namespace ZalneVel
 
                 // Empty means the part had no file on disk, so there is no same-named drawing to
                 // carry over.
-                if (DocumentPropertyUpdater.CachedEmptyText.Length > 0)
+                if (DocumentPropertyUpdater.OldFileName.Length > 0)
                 {
                     // The drawing is found by swapping the part's extension, e.g. "C:\p\A.SLDPRT"
                     // gives "C:\p\A.slddrw".
-                    string sourceFile = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + ".slddrw";
+                    string sourceFile = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + ".slddrw";
 
                     if (!File.Exists(sourceFile))
                     {
-                        DocumentPropertyUpdater.IsInitialized = false;
+                        DocumentPropertyUpdater.CarryDrawing = false;
                         return 0;
                     }
 
-                    if (!DocumentPropertyUpdater.FallbackEmptyText.ToLower().EndsWith(".sldprt"))
+                    if (!DocumentPropertyUpdater.NewFileName.ToLower().EndsWith(".sldprt"))
                     {
                         return 0;
                     }
@@ -115,15 +115,15 @@ namespace ZalneVel
 
                     // 3 and 4 are remembered answers and skip the dialog. 1 and 2 apply to this
                     // save only, so the dialog shows again next time.
-                    if (DocumentPropertyUpdater.UnsetIndex > 2)
+                    if (DocumentPropertyUpdater.SaveAsAnswer > 2)
                     {
-                        if (DocumentPropertyUpdater.UnsetIndex == 3)
+                        if (DocumentPropertyUpdater.SaveAsAnswer == 3)
                         {
-                            DocumentPropertyUpdater.IsInitialized = true;
+                            DocumentPropertyUpdater.CarryDrawing = true;
                         }
-                        else if (DocumentPropertyUpdater.UnsetIndex == 4)
+                        else if (DocumentPropertyUpdater.SaveAsAnswer == 4)
                         {
-                            DocumentPropertyUpdater.IsInitialized = false;
+                            DocumentPropertyUpdater.CarryDrawing = false;
                             return 0;
                         }
                     }
@@ -137,24 +137,24 @@ namespace ZalneVel
                         dialog.Dispose();
                         if (span == System.Windows.Forms.DialogResult.OK)
                         {
-                            DocumentPropertyUpdater.UnsetIndex = 1;
-                            DocumentPropertyUpdater.IsInitialized = true;
+                            DocumentPropertyUpdater.SaveAsAnswer = 1;
+                            DocumentPropertyUpdater.CarryDrawing = true;
                         }
                         else if (span == System.Windows.Forms.DialogResult.Cancel)
                         {
-                            DocumentPropertyUpdater.UnsetIndex = 2;
-                            DocumentPropertyUpdater.IsInitialized = false;
+                            DocumentPropertyUpdater.SaveAsAnswer = 2;
+                            DocumentPropertyUpdater.CarryDrawing = false;
                             return 0;
                         }
                         else if (span == System.Windows.Forms.DialogResult.Yes)
                         {
-                            DocumentPropertyUpdater.UnsetIndex = 3;
-                            DocumentPropertyUpdater.IsInitialized = true;
+                            DocumentPropertyUpdater.SaveAsAnswer = 3;
+                            DocumentPropertyUpdater.CarryDrawing = true;
                         }
                         else if (span == System.Windows.Forms.DialogResult.No)
                         {
-                            DocumentPropertyUpdater.UnsetIndex = 4;
-                            DocumentPropertyUpdater.IsInitialized = false;
+                            DocumentPropertyUpdater.SaveAsAnswer = 4;
+                            DocumentPropertyUpdater.CarryDrawing = false;
                             return 0;
                         }
                     }
@@ -196,7 +196,7 @@ namespace ZalneVel
 
         public int doc_FileSavePostNotify(int saveType, string FileName)
         {
-            if (!DocumentPropertyUpdater.IsInitialized)
+            if (!DocumentPropertyUpdater.CarryDrawing)
             {
                 return 0;
             }
@@ -214,17 +214,17 @@ namespace ZalneVel
                 {
                     // Only the name captured in the save-as step is handled. Other saves of a part
                     // pass through.
-                    if (DocumentPropertyUpdater.IsSameFileName(FileName, DocumentPropertyUpdater.FallbackEmptyText))
+                    if (DocumentPropertyUpdater.IsSameFileName(FileName, DocumentPropertyUpdater.NewFileName))
                     {
                         string extension = ".slddrw";
                         // The new drawing's extension follows the case of the source part's
                         // extension.
-                        if (DocumentPropertyUpdater.SourcePath.EndsWith(".SLDPRT"))
+                        if (DocumentPropertyUpdater.OldFilePath.EndsWith(".SLDPRT"))
                         {
                             extension = ".SLDDRW";
                         }
 
-                        string text = DocumentPropertyUpdater.SourcePath.Remove(DocumentPropertyUpdater.SourcePath.LastIndexOf('.')) + extension;
+                        string text = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + extension;
                         string target = FileName.Remove(FileName.LastIndexOf('.')) + extension;
 
                         if (!File.Exists(text))
@@ -266,7 +266,7 @@ namespace ZalneVel
                                 // After SaveAs the handle points to the new drawing, so that is
                                 // the one closed. Its references are then repointed on disk.
                                 SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
-                                iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
                                 swModel = null;
                             }
                             else
@@ -281,7 +281,7 @@ namespace ZalneVel
                             File.Copy(text, target, true);
                             if (File.Exists(target))
                             {
-                                iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.SourcePath, DocumentPropertyUpdater.FallbackEmptyText);
+                                iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
                             }
                             else
                             {
