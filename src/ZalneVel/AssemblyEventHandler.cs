@@ -22,7 +22,7 @@ namespace ZalneVel
         public AssemblyDoc doc;
         public SwAddin513 swAddin;
 
-        ModelDoc2 newDoc;
+        ModelDoc2 drawing;
 
         public AssemblyEventHandler(ModelDoc2 modDoc, SwAddin513 addin) : base(modDoc, addin)
         {
@@ -198,7 +198,7 @@ namespace ZalneVel
 
                 // Closed and cleared so doc_FileSavePostNotify does not reuse a document from an
                 // earlier save.
-                CloseDrawing(ref newDoc);
+                CloseDrawing(ref drawing);
 
                 // With this setting on, nothing is opened here, and doc_FileSavePostNotify copies
                 // the file on disk instead.
@@ -210,7 +210,7 @@ namespace ZalneVel
                 int Errors = 0;
                 int Warnings = 0;
 
-                newDoc = iSwApp.OpenDoc6(newFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                drawing = iSwApp.OpenDoc6(newFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                 // Switches back to the assembly so it stays the active document for the rest of
                 // the save.
                 iSwApp.ActivateDoc2(thisModel.GetTitle(), false, ref Errors);
@@ -225,7 +225,7 @@ namespace ZalneVel
             string newFile;
             string oldFile;
             string extension;
-            bool visable;
+            bool useAlternateExtension;
             bool copyFile;
             int Errors = 0;
             int Warnings = 0;
@@ -253,10 +253,10 @@ namespace ZalneVel
                     {
                         // When the old path ends with resource 2576, resource 2454 is used as the
                         // extension in place of resource 1066.
-                        visable = DocumentPropertyUpdater.OldFilePath.EndsWith(GetResourceString(2576));
+                        useAlternateExtension = DocumentPropertyUpdater.OldFilePath.EndsWith(GetResourceString(2576));
 
                         extension = GetResourceString(1066);
-                        if (visable)
+                        if (useAlternateExtension)
                         {
                             extension = GetResourceString(2454);
                         }
@@ -274,7 +274,7 @@ namespace ZalneVel
                         if (File.Exists(newFile))
                         {
                             MessageBox.Show(GetResourceString(2472) + Environment.NewLine + newFile, GetResourceString(2506));
-                            CloseDrawing(ref newDoc);
+                            CloseDrawing(ref drawing);
                             return 0;
                         }
 
@@ -284,29 +284,29 @@ namespace ZalneVel
                         {
                             // The path check ignores case, so a document for a different file is
                             // closed and dropped.
-                            if (newDoc != null && newDoc.GetPathName().ToLower() != oldFile.ToLower())
+                            if (drawing != null && drawing.GetPathName().ToLower() != oldFile.ToLower())
                             {
-                                CloseDrawing(ref newDoc);
+                                CloseDrawing(ref drawing);
                             }
 
-                            if (newDoc == null)
+                            if (drawing == null)
                             {
-                                newDoc = iSwApp.OpenDoc6(oldFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                                drawing = iSwApp.OpenDoc6(oldFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                             }
 
-                            if (newDoc == null)
+                            if (drawing == null)
                             {
                                 copyFile = true;
                             }
                             else
                             {
-                                thisModelEx = newDoc.Extension;
+                                thisModelEx = drawing.Extension;
                                 thisModelEx.SaveAs(newFile, (int)swSaveAsVersion_e.swSaveAsCurrentVersion, (int)swSaveAsOptions_e.swSaveAsOptions_Silent, null, ref Errors, ref Warnings);
-                                SwAddin513.iswapp2.CloseDoc(newDoc.GetPathName());
+                                SwAddin513.iswapp2.CloseDoc(drawing.GetPathName());
                                 // Points the new file's reference from the old assembly path to
                                 // the new assembly name.
                                 iSwApp.ReplaceReferencedDocument(newFile, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
-                                newDoc = null;
+                                drawing = null;
                             }
                         }
 

@@ -14,7 +14,7 @@ namespace ZalneVel
     public class PartEventHandler : DocumentEventHandler
     {
         PartDoc swPart;
-        ModelDoc2 swModel;
+        ModelDoc2 drawing;
 
         public PartEventHandler(ModelDoc2 modDoc, SwAddin513 addin) : base(modDoc, addin)
         {
@@ -132,26 +132,26 @@ namespace ZalneVel
                         // OK and Yes carry the drawing over, Cancel and No skip it. Yes and No are
                         // remembered. Any other result leaves the flags unchanged.
                         ConfirmDialog dialog = new ConfirmDialog();
-                        DialogResult span;
-                        span = dialog.ShowDialog();
+                        DialogResult answer;
+                        answer = dialog.ShowDialog();
                         dialog.Dispose();
-                        if (span == System.Windows.Forms.DialogResult.OK)
+                        if (answer == System.Windows.Forms.DialogResult.OK)
                         {
                             DocumentPropertyUpdater.SaveAsAnswer = 1;
                             DocumentPropertyUpdater.CarryDrawing = true;
                         }
-                        else if (span == System.Windows.Forms.DialogResult.Cancel)
+                        else if (answer == System.Windows.Forms.DialogResult.Cancel)
                         {
                             DocumentPropertyUpdater.SaveAsAnswer = 2;
                             DocumentPropertyUpdater.CarryDrawing = false;
                             return 0;
                         }
-                        else if (span == System.Windows.Forms.DialogResult.Yes)
+                        else if (answer == System.Windows.Forms.DialogResult.Yes)
                         {
                             DocumentPropertyUpdater.SaveAsAnswer = 3;
                             DocumentPropertyUpdater.CarryDrawing = true;
                         }
-                        else if (span == System.Windows.Forms.DialogResult.No)
+                        else if (answer == System.Windows.Forms.DialogResult.No)
                         {
                             DocumentPropertyUpdater.SaveAsAnswer = 4;
                             DocumentPropertyUpdater.CarryDrawing = false;
@@ -160,7 +160,7 @@ namespace ZalneVel
                     }
 
                     // A drawing still open from an earlier save-as is closed before it is dropped.
-                    CloseDrawing(ref swModel);
+                    CloseDrawing(ref drawing);
 
                     // With this setting the drawing is not opened here. The post-save step then
                     // copies the file instead.
@@ -175,7 +175,7 @@ namespace ZalneVel
 
                     // The drawing is opened silently now, so the post-save step can reuse this
                     // handle. The part is then reactivated by title so the save continues on it.
-                    swModel = iSwApp.OpenDoc6(sourceFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                    drawing = iSwApp.OpenDoc6(sourceFile, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                     iSwApp.ActivateDoc2(activeDoc.GetTitle(), false, ref Errors);
                 }
                 else
@@ -224,10 +224,10 @@ namespace ZalneVel
                             extension = ".SLDDRW";
                         }
 
-                        string text = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + extension;
+                        string oldDrawing = DocumentPropertyUpdater.OldFilePath.Remove(DocumentPropertyUpdater.OldFilePath.LastIndexOf('.')) + extension;
                         string target = FileName.Remove(FileName.LastIndexOf('.')) + extension;
 
-                        if (!File.Exists(text))
+                        if (!File.Exists(oldDrawing))
                         {
                             return 0;
                         }
@@ -237,7 +237,7 @@ namespace ZalneVel
                         if (File.Exists(target))
                         {
                             MessageBox.Show("找不到是否有无同名的零件：" + Environment.NewLine + target, "保存图纸");
-                            CloseDrawing(ref swModel);
+                            CloseDrawing(ref drawing);
                             return 0;
                         }
 
@@ -249,25 +249,25 @@ namespace ZalneVel
 
                             // A handle left from another file is closed and discarded, and the right
                             // drawing is opened instead.
-                            if (swModel != null && swModel.GetPathName().ToLower() != text.ToLower())
+                            if (drawing != null && drawing.GetPathName().ToLower() != oldDrawing.ToLower())
                             {
-                                CloseDrawing(ref swModel);
+                                CloseDrawing(ref drawing);
                             }
 
-                            if (swModel == null)
+                            if (drawing == null)
                             {
-                                swModel = iSwApp.OpenDoc6(text, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
+                                drawing = iSwApp.OpenDoc6(oldDrawing, (int)swDocumentTypes_e.swDocDRAWING, (int)swOpenDocOptions_e.swOpenDocOptions_Silent, "", ref Errors, ref Warnings);
                             }
 
-                            if (swModel != null)
+                            if (drawing != null)
                             {
-                                ModelDocExtension modelExtension = swModel.Extension;
+                                ModelDocExtension modelExtension = drawing.Extension;
                                 modelExtension.SaveAs(target, (int)swSaveAsVersion_e.swSaveAsCurrentVersion, (int)swSaveAsOptions_e.swSaveAsOptions_Silent, null, ref Errors, ref Warnings);
                                 // After SaveAs the handle points to the new drawing, so that is
                                 // the one closed. Its references are then repointed on disk.
-                                SwAddin513.iswapp2.CloseDoc(swModel.GetPathName());
+                                SwAddin513.iswapp2.CloseDoc(drawing.GetPathName());
                                 iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
-                                swModel = null;
+                                drawing = null;
                             }
                             else
                             {
@@ -278,7 +278,7 @@ namespace ZalneVel
 
                         if (copyOnly)
                         {
-                            File.Copy(text, target, true);
+                            File.Copy(oldDrawing, target, true);
                             if (File.Exists(target))
                             {
                                 iSwApp.ReplaceReferencedDocument(target, DocumentPropertyUpdater.OldFilePath, DocumentPropertyUpdater.NewFileName);
