@@ -46,11 +46,11 @@ namespace ZalneVel
         public Hashtable openDocs = null;  //打开的模型文档
         public SldWorks SwEventPtr = null; //SolidWorks应用程序事件
         public UserPMPage ppage;
-        private List<int> items;
-        private List<int> supportedItems;
-        private List<int> errorItems;
+        private List<int> userIds;
+        private List<int> commandIndexes;
+        private List<int> spacerPositions;
         private int UserCadVersion;
-        private Dictionary<string, int> BFIndex;
+        private Dictionary<string, int> groupOpenTimes;
         private int lastFormId;
         #endregion
 
@@ -142,7 +142,7 @@ namespace ZalneVel
             // -1 marks the version as not yet read. lastFormId = -1 means no form has been opened
             // yet.
             UserCadVersion = -1;
-            BFIndex = new Dictionary<string, int>();
+            groupOpenTimes = new Dictionary<string, int>();
             lastFormId = -1;
         }
         #endregion
@@ -428,10 +428,10 @@ namespace ZalneVel
         /// example, {201,-1,202} matches {-1,202,201}, but {201,202} does not match {201,202,-1}.
         /// Both inputs are copied, so the caller's arrays are not reordered.
         /// </summary>
-        private bool BFRestore(int[] items, int[] items2)
+        private bool SameIds(int[] stored, int[] current)
         {
-            List<int> a = new List<int>(items2);
-            List<int> b = new List<int>(items);
+            List<int> a = new List<int>(current);
+            List<int> b = new List<int>(stored);
             a.Sort();
             b.Sort();
 
@@ -478,7 +478,7 @@ namespace ZalneVel
             // below restarts at 201 with the same skip rules, so an ID computed here is the same
             // one given to that line's AddCommandItem2.
             int userId = 201;
-            items = new List<int>();
+            userIds = new List<int>();
             List<string> lines = TextHelpers.ReadLines(configPath, System.Text.Encoding.UTF8, false);
             foreach (string line in lines)
             {
@@ -491,11 +491,11 @@ namespace ZalneVel
                 {
                     continue;
                 }
-                // A line holding only "-" is a spacer. It is recorded as -1 in items but consumes
+                // A line holding only "-" is a spacer. It is recorded as -1 in userIds but consumes
                 // no user ID.
                 if (text == "-")
                 {
-                    items.Add(-1);
+                    userIds.Add(-1);
                     continue;
                 }
                 // The split is done on the untrimmed line, and only lines with at least four
@@ -506,7 +506,7 @@ namespace ZalneVel
                 {
                     continue;
                 }
-                items.Add(userId);
+                userIds.Add(userId);
                 userId++;
             }
             #endregion
@@ -528,7 +528,7 @@ namespace ZalneVel
                 {
                     ignorePrevious = true;
                 }
-                else if (!BFRestore((int[])registryData, items.ToArray()))
+                else if (!SameIds((int[])registryData, userIds.ToArray()))
                 {
                     ignorePrevious = true;
                 }
@@ -599,8 +599,8 @@ namespace ZalneVel
 
             // Each command goes into both the menu and the toolbar.
             int menuToolbarOption = (int)(swCommandItemType_e.swMenuItem | swCommandItemType_e.swToolbarItem);
-            supportedItems = new List<int>();
-            errorItems = new List<int>();
+            commandIndexes = new List<int>();
+            spacerPositions = new List<int>();
             userId = 201;
             foreach (string line in lines)
             {
@@ -616,10 +616,10 @@ namespace ZalneVel
                 if (text == "-")
                 {
                     cmdGroup.AddSpacer2(-1, -1);
-                    // This records the position in supportedItems where the spacer falls, meaning
+                    // This records the position in commandIndexes where the spacer falls, meaning
                     // the number of commands added before it. For example, with two commands and
                     // then "-", it stores 2.
-                    errorItems.Add(supportedItems.Count);
+                    spacerPositions.Add(commandIndexes.Count);
                     continue;
                 }
                 string[] parts = line.Split('=');
@@ -647,9 +647,9 @@ namespace ZalneVel
                     toolTip = parts[5].Trim();
                 }
                 int cmdId = cmdGroup.AddCommandItem2(name, -1, hint, toolTip, imageIndex, callback, enableMethod, userId, menuToolbarOption);
-                // The stores the ID returned by the host, which is not the userId, in the order
+                // This stores the ID returned by the host, which is not the userId, in the order
                 // the lines were read.
-                supportedItems.Add(cmdId);
+                commandIndexes.Add(cmdId);
                 userId++;
             }
 
@@ -722,7 +722,7 @@ namespace ZalneVel
                         Logger.Error("读取文件时间失败:" + ex.Message);
                     }
                 }
-                addCommandMgrTab(cmdGroup, supportedItems.ToArray(), errorItems.ToArray(), ignorePrevious);
+                addCommandMgrTab(cmdGroup, commandIndexes.ToArray(), spacerPositions.ToArray(), ignorePrevious);
             }
 
             if (AppSettings.bAddZalneVelBar)
@@ -843,22 +843,22 @@ namespace ZalneVel
         /// </summary>
         private int GetOpenTime(string key)
         {
-            if (BFIndex.ContainsKey(key))
+            if (groupOpenTimes.ContainsKey(key))
             {
-                return BFIndex[key];
+                return groupOpenTimes[key];
             }
             return 0;
         }
 
         private void SetOpenTime(string key, int time)
         {
-            if (BFIndex.ContainsKey(key))
+            if (groupOpenTimes.ContainsKey(key))
             {
-                BFIndex[key] = time;
+                groupOpenTimes[key] = time;
             }
             else
             {
-                BFIndex.Add(key, time);
+                groupOpenTimes.Add(key, time);
             }
         }
 
@@ -941,7 +941,7 @@ namespace ZalneVel
             // Passing null for the group and true for the last argument asks addCommandMgrTab to
             // rebuild from the IDs saved during the last AddCommandMgr. Both lists must already
             // exist, so this works only after AddCommandMgr has run.
-            addCommandMgrTab(null, supportedItems.ToArray(), errorItems.ToArray(), true);
+            addCommandMgrTab(null, commandIndexes.ToArray(), spacerPositions.ToArray(), true);
         }
 
         public void KYGongNeng302()
