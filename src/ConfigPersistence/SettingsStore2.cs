@@ -63,9 +63,9 @@ namespace ConfigPersistence
                         {
                             settingsCache.Add(name, node.InnerText);
                         }
-                        else if (CanRetry())
+                        else if (GetDebugEnabled())
                         {
-                            // A repeated element name is reported only when CanRetry allows it.
+                            // A repeated element name is reported only when debugging is enabled.
                             // The loop goes on either way.
                             System.Windows.Forms.MessageBox.Show((GetResourceString(6730)));
                         }
@@ -974,9 +974,9 @@ namespace ConfigPersistence
             return ResourceLookup.StringResources.GetString(id);
         }
 
-        internal static bool CanRetry()
+        internal static bool GetDebugEnabled()
         {
-            return SettingsStore.AppSettingsHelper.GetFlag8();
+            return SettingsStore.AppSettingsHelper.GetDebugEnabled();
         }
 
         internal static bool IsDisabled()

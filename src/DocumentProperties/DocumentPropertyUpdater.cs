@@ -61,7 +61,7 @@ namespace DocumentProperties
             // write succeeded.
             StoreProperty(manager, GetAuthorName(), value);
 
-            if (IsAutoAddEnabled())
+            if (IsDebugEnabled())
             {
                 ShowMessage(ConcatFour(((IModelDoc2)model).GetPathName(), GetNewLine(), GetResourceString(1016), value));
             }
@@ -215,7 +215,7 @@ namespace DocumentProperties
         {
             return SaveProperty(manager, name, value);
         }
-        internal static bool IsAutoAddEnabled() //获取是否弹出调试信息
+        internal static bool IsDebugEnabled() //获取是否弹出调试信息
         {
             return ConfigStore.AppSettings.GetDebugEnabled();
         }

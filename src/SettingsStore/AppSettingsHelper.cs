@@ -51,9 +51,9 @@ namespace SettingsStore
             return (string) ReadSettingText(GetStringResource(8146));
         }
 
-        internal static void SetTextSettingOne(object o)
+        internal static void SetTextSettingOne(object value)
         {
-            WriteSettingText(GetStringResource(8146), o.ToString(), true);
+            WriteSettingText(GetStringResource(8146), value.ToString(), true);
         }
 
         internal static string GetTextSettingTwo()
@@ -61,9 +61,9 @@ namespace SettingsStore
             return (string) ReadSettingText(GetStringResource(8170));
         }
 
-        internal static void SetTextSettingTwo(object o)
+        internal static void SetTextSettingTwo(object value)
         {
-            WriteSettingText(GetStringResource(8170), o.ToString(), true);
+            WriteSettingText(GetStringResource(8170), value.ToString(), true);
         }
 
         /// <summary>
@@ -72,21 +72,21 @@ namespace SettingsStore
         /// </summary>
         internal static bool GetBoolSettingThree()
         {
-            string wname = (string) ReadSettingText(GetStringResource(8192));
-            return StringEquals(ToLowerText(wname), GetStringResource(6872));
+            string stored = (string) ReadSettingText(GetStringResource(8192));
+            return StringEquals(ToLowerText(stored), GetStringResource(6872));
         }
 
-        internal static void SetBoolSettingThree(bool o)
+        internal static void SetBoolSettingThree(bool value)
         {
-            WriteSettingText(GetStringResource(8192), o.ToString(), true);
+            WriteSettingText(GetStringResource(8192), value.ToString(), true);
         }
 
         internal static bool bAfterUpdate
         {
             get
             {
-                string wname = (string) ReadSettingText(GetStringResource(8218));
-                return StringEquals(ToLowerText(wname), GetStringResource(6872));
+                string stored = (string) ReadSettingText(GetStringResource(8218));
+                return StringEquals(ToLowerText(stored), GetStringResource(6872));
             }
             set
             {
@@ -96,13 +96,13 @@ namespace SettingsStore
 
         internal static bool GetBoolSettingFour()
         {
-            string wname = (string) ReadSettingText(GetStringResource(8246));
-            return StringEquals(ToLowerText(wname), GetStringResource(6872));
+            string stored = (string) ReadSettingText(GetStringResource(8246));
+            return StringEquals(ToLowerText(stored), GetStringResource(6872));
         }
 
-        internal static void SetBoolSettingFour(bool o)
+        internal static void SetBoolSettingFour(bool value)
         {
-            WriteSettingText(GetStringResource(8246), o, true);
+            WriteSettingText(GetStringResource(8246), value, true);
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace SettingsStore
             return result;
         }
 
-        internal static void SetTextSettingFive(object o)
+        internal static void SetTextSettingFive(object value)
         {
-            WriteSettingText(GetStringResource(8276), o, true);
+            WriteSettingText(GetStringResource(8276), value, true);
         }
 
         /// <summary>
@@ -138,9 +138,9 @@ namespace SettingsStore
             return result;
         }
 
-        internal static void SetTextSettingSix(object o)
+        internal static void SetTextSettingSix(object value)
         {
-            WriteSettingText(GetStringResource(8330), o, true);
+            WriteSettingText(GetStringResource(8330), value, true);
         }
 
         /// <summary>
@@ -160,61 +160,61 @@ namespace SettingsStore
         }
 
         /// <summary>
-        /// Reads the single character at index o. If the index is past the end of the row, it
+        /// Reads the single character at the given index. If the index is past the end of the row, it
         /// reports the problem and returns the same value that the flag getters treat as on, so a
         /// missing position reads as set.
         /// </summary>
-        private static string GetFlagChar(int o)
+        private static string GetFlagChar(int index)
         {
-            if (o >= GetStringLength(GetLongestLine()))
+            if (index >= GetStringLength(GetFlagString()))
             {
                 ShowMessage(GetStringResource(8424));
                 return (string) GetStringResource(5050);
             }
-            return (string) SubstringOf(GetLongestLine(), o, 1);
+            return (string) SubstringOf(GetFlagString(), index, 1);
         }
 
         /// <summary>
         /// True writes the same character that the flag getters compare against, and false writes a
         /// different one. Each call rewrites the whole row through ReplaceFlagChar.
         /// </summary>
-        private static void ApplyFlagBit(int o, bool t)
+        private static void ApplyFlagBit(int index, bool on)
         {
-            if (t)
+            if (on)
             {
-                WrapText(o, GetStringResource(5050));
+                WriteFlagChar(index, GetStringResource(5050));
             }
             else
             {
-                WrapText(o, GetStringResource(100));
+                WriteFlagChar(index, GetStringResource(100));
             }
         }
 
         /// <summary>
-        /// Rebuilds the row as the text before index o, then t, then the text after o, and stores
-        /// it. For example, the row "1010" with o = 2 and t = "x" becomes "10" + "x" + "0" =
-        /// "10x0". Only a single character is accepted. Anything else is reported and nothing is
-        /// written.
+        /// Rebuilds the row as the text before index, then flag, then the text after index, and
+        /// stores it. For example, the row "1010" with index = 2 and flag = "x" becomes
+        /// "10" + "x" + "0" = "10x0". Only a single character is accepted. Anything else is
+        /// reported and nothing is written.
         /// </summary>
-        private static void ReplaceFlagChar(int o, object t)
+        private static void ReplaceFlagChar(int index, object flag)
         {
-            if (GetStringLength(t) != 1)
+            if (GetStringLength(flag) != 1)
             {
                 ShowMessage(GetStringResource(8424));
                 return;
             }
-            string text = (string) GetLongestLine();
-            string text2 = "";
-            if (o > 0)
+            string row = (string) GetFlagString();
+            string newRow = "";
+            if (index > 0)
             {
-                text2 = (string) RemoveTail(text, o);
+                newRow = (string) RemoveTail(row, index);
             }
-            text2 = (string) ConcatStrings(text2, t);
-            if (o < GetStringLength(text))
+            newRow = (string) ConcatStrings(newRow, flag);
+            if (index < GetStringLength(row))
             {
-                text2 = (string) ConcatStrings(text2, SubstringFrom(text, o + 1));
+                newRow = (string) ConcatStrings(newRow, SubstringFrom(row, index + 1));
             }
-            WriteSettingText(GetStringResource(8406), text2, true);
+            WriteSettingText(GetStringResource(8406), newRow, true);
         }
 
         /// <summary>
@@ -226,9 +226,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(0), GetStringResource(5050));
         }
 
-        internal static void SetFlag0(bool o)
+        internal static void SetFlag0(bool value)
         {
-            SetFlagBit(0, o);
+            SetFlagBit(0, value);
         }
 
         internal static bool GetFlag1()
@@ -236,9 +236,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(1), GetStringResource(5050));
         }
 
-        internal static void SetFlag1(bool o)
+        internal static void SetFlag1(bool value)
         {
-            SetFlagBit(1, o);
+            SetFlagBit(1, value);
         }
 
         internal static bool GetFlag2()
@@ -246,9 +246,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(2), GetStringResource(5050));
         }
 
-        internal static void SetFlag2(bool o)
+        internal static void SetFlag2(bool value)
         {
-            SetFlagBit(2, o);
+            SetFlagBit(2, value);
         }
 
         internal static bool GetFlag3()
@@ -256,9 +256,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(3), GetStringResource(5050));
         }
 
-        internal static void SetFlag3(bool o)
+        internal static void SetFlag3(bool value)
         {
-            SetFlagBit(3, o);
+            SetFlagBit(3, value);
         }
 
         internal static bool GetFlag4()
@@ -266,9 +266,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(4), GetStringResource(5050));
         }
 
-        internal static void SetFlag4(bool o)
+        internal static void SetFlag4(bool value)
         {
-            SetFlagBit(4, o);
+            SetFlagBit(4, value);
         }
 
         internal static bool GetFlag5()
@@ -276,9 +276,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(5), GetStringResource(5050));
         }
 
-        internal static void SetFlag5(bool o)
+        internal static void SetFlag5(bool value)
         {
-            SetFlagBit(5, o);
+            SetFlagBit(5, value);
         }
 
         internal static bool GetFlag6()
@@ -286,9 +286,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(6), GetStringResource(5050));
         }
 
-        internal static void SetFlag6(bool o)
+        internal static void SetFlag6(bool value)
         {
-            SetFlagBit(6, o);
+            SetFlagBit(6, value);
         }
 
         internal static bool GetFlag7()
@@ -296,19 +296,19 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(7), GetStringResource(5050));
         }
 
-        internal static void SetFlag7(bool o)
+        internal static void SetFlag7(bool value)
         {
-            SetFlagBit(7, o);
+            SetFlagBit(7, value);
         }
 
-        internal static bool GetFlag8()
+        internal static bool GetDebugEnabled()
         {
             return StringEquals(ReadFlagChar(8), GetStringResource(5050));
         }
 
-        internal static void SetFlag8(bool o)
+        internal static void SetDebugEnabled(bool value)
         {
-            SetFlagBit(8, o);
+            SetFlagBit(8, value);
         }
 
         internal static bool GetFlag9()
@@ -316,9 +316,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(9), GetStringResource(5050));
         }
 
-        internal static void SetFlag9(bool o)
+        internal static void SetFlag9(bool value)
         {
-            SetFlagBit(9, o);
+            SetFlagBit(9, value);
         }
 
         internal static bool GetFlag10()
@@ -326,9 +326,9 @@ namespace SettingsStore
             return StringEquals(ReadFlagChar(10), GetStringResource(5050));
         }
 
-        internal static void SetFlag10(bool o)
+        internal static void SetFlag10(bool value)
         {
-            SetFlagBit(10, o);
+            SetFlagBit(10, value);
         }
 
         /// <summary>
@@ -358,9 +358,9 @@ namespace SettingsStore
         /// ReplaceFlagChar accepts only one character, any value from 10 up, and any negative
         /// value, is reported and not stored.
         /// </summary>
-        internal static void WriteDecimalCount(int o)
+        internal static void WriteDecimalCount(int count)
         {
-            WrapText(11, o.ToString());
+            WriteFlagChar(11, count.ToString());
         }
 
         /// <summary>
@@ -386,11 +386,11 @@ namespace SettingsStore
         /// The new path is saved right away. If setting or saving throws, the exception is
         /// swallowed and the caller is not told.
         /// </summary>
-        internal static void SetLastSelectedPath(object o)
+        internal static void SetLastSelectedPath(object value)
         {
             try
             {
-                SetLastSelPathValue(GetSettingsDefault(), o);
+                SetLastSelPathValue(GetSettingsDefault(), value);
                 SaveSettings(GetSettingsDefault());
             }
             catch
@@ -432,7 +432,7 @@ namespace SettingsStore
 
         public AppSettingsHelper()
         {
-            InitializeSettingsCache();
+            InitializeDependencies();
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace SettingsStore
         /// </summary>
         static AppSettingsHelper()
         {
-            InitializeSettingsCache();
+            InitializeDependencies();
             settingsFilePath = "";
         }
 
@@ -450,14 +450,14 @@ namespace SettingsStore
             return Assembly.GetExecutingAssembly();
         }
 
-        internal static object GetAssemblyLocation(object o)
+        internal static object GetAssemblyLocation(object assembly)
         {
-            return ((Assembly) o).Location;
+            return ((Assembly) assembly).Location;
         }
 
-        internal static object GetDirectoryOfPath(object o)
+        internal static object GetDirectoryOfPath(object path)
         {
-            return Path.GetDirectoryName((string) o);
+            return Path.GetDirectoryName((string) path);
         }
 
         internal static bool AlwaysTrue()
@@ -470,34 +470,34 @@ namespace SettingsStore
             return false;
         }
 
-        internal static object GetSpecialFolderPath(Environment.SpecialFolder o)
+        internal static object GetSpecialFolderPath(Environment.SpecialFolder folder)
         {
-            return Environment.GetFolderPath(o);
+            return Environment.GetFolderPath(folder);
         }
 
-        internal static object GetStringResource(int o)
+        internal static object GetStringResource(int id)
         {
-            return global::ResourceLookup.StringResources.GetString(o);
+            return global::ResourceLookup.StringResources.GetString(id);
         }
 
-        internal static object ConcatStrings(object o, object t)
+        internal static object ConcatStrings(object first, object second)
         {
-            return string.Concat((string) o, (string) t);
+            return string.Concat((string) first, (string) second);
         }
 
-        internal static bool DirectoryExists(object o)
+        internal static bool DirectoryExists(object path)
         {
-            return Directory.Exists((string) o);
+            return Directory.Exists((string) path);
         }
 
-        internal static object CreateDirectoryAt(object o)
+        internal static object CreateDirectoryAt(object path)
         {
-            return Directory.CreateDirectory((string) o);
+            return Directory.CreateDirectory((string) path);
         }
 
-        internal static int GetStringLength(object o)
+        internal static int GetStringLength(object text)
         {
-            return ((string) o).Length;
+            return ((string) text).Length;
         }
 
         internal static object GetDataDirectoryValue()
@@ -505,9 +505,9 @@ namespace SettingsStore
             return GetDataDirectory();
         }
 
-        internal static bool FileExists(object o)
+        internal static bool FileExists(object path)
         {
-            return File.Exists((string) o);
+            return File.Exists((string) path);
         }
 
         internal static object GetUtf8Encoding()
@@ -515,29 +515,29 @@ namespace SettingsStore
             return Encoding.UTF8;
         }
 
-        internal static bool WriteTextFile(object o, object t, object @as)
+        internal static bool WriteTextFile(object path, object text, object encoding)
         {
-            return global::TextUtilities.TextHelpers.WriteTextWithEncoding(o, t, @as);
+            return global::TextUtilities.TextHelpers.WriteTextWithEncoding(path, text, encoding);
         }
 
-        internal static object ReadSettingText(object o)
+        internal static object ReadSettingText(object key)
         {
-            return global::ConfigPersistence.SettingsStore2.FormatValue(o);
+            return global::ConfigPersistence.SettingsStore2.FormatValue(key);
         }
 
-        internal static bool WriteSettingText(object o, object t, bool @as)
+        internal static bool WriteSettingText(object key, object value, bool save)
         {
-            return global::ConfigPersistence.SettingsStore2.StoreValue(o, t, @as);
+            return global::ConfigPersistence.SettingsStore2.StoreValue(key, value, save);
         }
 
-        internal static object ToLowerText(object o)
+        internal static object ToLowerText(object text)
         {
-            return ((string) o).ToLower();
+            return ((string) text).ToLower();
         }
 
-        internal static bool StringEquals(object o, object t)
+        internal static bool StringEquals(object first, object second)
         {
-            return (string) o == (string) t;
+            return (string) first == (string) second;
         }
 
         internal static object GetDefaultSource()
@@ -545,49 +545,49 @@ namespace SettingsStore
             return global::SettingsStore.DefaultValueProvider.GetAssemblyName();
         }
 
-        internal static object GetLongestLine()
+        internal static object GetFlagString()
         {
             return LoadFlagString();
         }
 
-        internal static void ShowMessage(object o)
+        internal static void ShowMessage(object message)
         {
-            global::ErrorReporter.Logger.Warning(o);
+            global::ErrorReporter.Logger.Warning(message);
         }
 
-        internal static object SubstringOf(object o, int t, int @as)
+        internal static object SubstringOf(object text, int startIndex, int length)
         {
-            return ((string) o).Substring(t, @as);
+            return ((string) text).Substring(startIndex, length);
         }
 
-        internal static void WrapText(int o, object t)
+        internal static void WriteFlagChar(int index, object flag)
         {
-            ReplaceFlagChar(o, t);
+            ReplaceFlagChar(index, flag);
         }
 
-        internal static object RemoveTail(object o, int t)
+        internal static object RemoveTail(object text, int startIndex)
         {
-            return ((string) o).Remove(t);
+            return ((string) text).Remove(startIndex);
         }
 
-        internal static object SubstringFrom(object o, int t)
+        internal static object SubstringFrom(object text, int startIndex)
         {
-            return ((string) o).Substring(t);
+            return ((string) text).Substring(startIndex);
         }
 
-        internal static object ReadFlagChar(int o)
+        internal static object ReadFlagChar(int index)
         {
-            return GetFlagChar(o);
+            return GetFlagChar(index);
         }
 
-        internal static void SetFlagBit(int o, bool t)
+        internal static void SetFlagBit(int index, bool on)
         {
-            ApplyFlagBit(o, t);
+            ApplyFlagBit(index, on);
         }
 
-        internal static short ParseShortValue(object o)
+        internal static short ParseShortValue(object text)
         {
-            return Convert.ToInt16((string) o);
+            return Convert.ToInt16((string) text);
         }
 
         internal static object GetSettingsDefault()
@@ -595,32 +595,32 @@ namespace SettingsStore
             return global::ZalneVel.Properties.Settings.Default;
         }
 
-        internal static object GetLastSelPathValue(object o)
+        internal static object GetLastSelPathValue(object settings)
         {
-            return ((global::ZalneVel.Properties.Settings) o).KY_LastSelPath;
+            return ((global::ZalneVel.Properties.Settings) settings).KY_LastSelPath;
         }
 
-        internal static void SetLastSelPathValue(object o, object t)
+        internal static void SetLastSelPathValue(object settings, object path)
         {
-            ((global::ZalneVel.Properties.Settings) o).KY_LastSelPath = (string) t;
+            ((global::ZalneVel.Properties.Settings) settings).KY_LastSelPath = (string) path;
         }
 
-        internal static void SaveSettings(object o)
+        internal static void SaveSettings(object settings)
         {
-            ((global::System.Configuration.SettingsBase) o).Save();
+            ((global::System.Configuration.SettingsBase) settings).Save();
         }
 
-        internal static int GetDecimalsValue(object o)
+        internal static int GetDecimalsValue(object settings)
         {
-            return ((global::ZalneVel.Properties.Settings) o).KY_iDecimals;
+            return ((global::ZalneVel.Properties.Settings) settings).KY_iDecimals;
         }
 
-        internal static bool GetShowGcdValue(object o)
+        internal static bool GetShowGcdValue(object settings)
         {
-            return ((global::ZalneVel.Properties.Settings) o).GC_ShowGCD;
+            return ((global::ZalneVel.Properties.Settings) settings).GC_ShowGCD;
         }
 
-        internal static void InitializeSettingsCache()
+        internal static void InitializeDependencies()
         {
             global::Startup.StartupInitializer.Initialize();
         }

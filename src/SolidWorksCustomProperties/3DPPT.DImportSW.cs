@@ -53,7 +53,7 @@ namespace SolidWorksCustomProperties
                               // The notice follows the write and does not depend on whether the
                               // write succeeded. It shows the path, a line break, a resource text
                               // and then the value.
-                              if (IsAutoAddEnabled())
+                              if (IsDebugEnabled())
                               {
                                     ShowMessage(ConcatStrings((document as IModelDoc2).GetPathName(), GetNewLine(), GetResourceString(6108), value));
                               }
@@ -212,9 +212,9 @@ namespace SolidWorksCustomProperties
                   return WriteCustomProperty(manager, name, value);
             }
 
-            static internal bool IsAutoAddEnabled()
+            static internal bool IsDebugEnabled()
             {
-                  return AppSettingsHelper.GetFlag8();
+                  return AppSettingsHelper.GetDebugEnabled();
             }
 
             static internal object GetNewLine()

@@ -1242,8 +1242,8 @@ namespace TextUtilities
         /// <param name="message"></param>
         internal static void ShowMessageIfEnabled(object message)
         {
-            // Shown only when AppSettingsHelper.GetFlag8 returns true; the message is prefixed
-            // with resource 356.
+            // Shown only when AppSettingsHelper.GetDebugEnabled returns true; the message is
+            // prefixed with resource 356.
             if (ShouldShowMessage())
             {
                 ShowMessage(ConcatStrings(LookupString(356), message));
@@ -2202,7 +2202,7 @@ namespace TextUtilities
 
         internal static bool ShouldShowMessage()
         {
-            return SettingsStore.AppSettingsHelper.GetFlag8();
+            return SettingsStore.AppSettingsHelper.GetDebugEnabled();
         }
 
         internal static DialogResult ShowMessage(object message)

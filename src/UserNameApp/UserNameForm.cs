@@ -91,7 +91,7 @@ namespace UserNameApp
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UserNameForm_Load(Object sender, EventArgs e)
         {
-            bool showNotice = GetBoolFlag();
+            bool showNotice = GetDebugEnabled();
             string savedUserName = (string)GetSavedUserName(GetSettings());
             // The saved value is the account name, a separator text and the entered name joined in
             // that order, so a value written under another Windows account fails this prefix test
@@ -107,7 +107,7 @@ namespace UserNameApp
                     // start is 0 and the whole saved value is shown.
                     string enteredName = ((string)SubstringFrom(savedUserName, (IndexOfChar(savedUserName, '=') + 1)));
                     SetText(UserNameBox, enteredName);
-                    // The notice appears only when the flag is set and a saved name for this
+                    // The notice appears only when debugging is enabled and a saved name for this
                     // account was found.
                     if (showNotice)
                     {
@@ -314,9 +314,9 @@ namespace UserNameApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool GetBoolFlag()
+        internal static bool GetDebugEnabled()
         {
-            return SettingsStore.AppSettingsHelper.GetFlag8();
+            return SettingsStore.AppSettingsHelper.GetDebugEnabled();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -257,7 +257,7 @@ namespace ZalneVel
             {
                 // Errors are always swallowed so that the host's save is never interrupted; they
                 // are logged only when this setting is on.
-                if (AppSettingsHelper.GetFlag8())
+                if (AppSettingsHelper.GetDebugEnabled())
                 {
                     Logger.Write((string)StringResources.GetString(6524) + ex.Message);
                 }

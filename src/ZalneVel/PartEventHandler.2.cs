@@ -246,7 +246,7 @@ namespace ZalneVel
 			}
 			catch (Exception ex)
 			{
-				if (AppSettingsHelper.GetFlag8())
+				if (AppSettingsHelper.GetDebugEnabled())
 				{
 					Logger.MuPGSqj246(GetResourceValue(6524) + ex.Message);
 				}
