@@ -10,124 +10,124 @@ namespace TextFormatting
         internal static object StaticValueC;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string NormalizeInput(object o)
+        internal static string NormalizeInput(object text)
         {
             // The replacements run only when the helper accepts the input as a digit string;
             // anything else comes back unchanged. A null input makes the cast below throw.
-            if (IsResolvable(o))
+            if (IsResolvable(text))
             {
                 // The replacements run in a fixed order, and each one sees the output of the
                 // previous one. Reordering them can change the result.
-                o = ReplaceText(o, LookupString(5050), LookupString(6962));
-                o = ReplaceText(o, LookupString(5076), LookupString(6982));
-                o = ReplaceText(o, LookupString(5102), LookupString(7002));
-                o = ReplaceText(o, LookupString(5130), LookupString(7022));
-                o = ReplaceText(o, LookupString(7042), LookupString(7048));
-                o = ReplaceText(o, LookupString(7068), LookupString(7074));
-                o = ReplaceText(o, LookupString(7094), LookupString(7100));
-                o = ReplaceText(o, LookupString(7120), LookupString(7126));
-                if (StartsWithText(o, LookupString(550)))
+                text = ReplaceText(text, LookupString(5050), LookupString(6962));
+                text = ReplaceText(text, LookupString(5076), LookupString(6982));
+                text = ReplaceText(text, LookupString(5102), LookupString(7002));
+                text = ReplaceText(text, LookupString(5130), LookupString(7022));
+                text = ReplaceText(text, LookupString(7042), LookupString(7048));
+                text = ReplaceText(text, LookupString(7068), LookupString(7074));
+                text = ReplaceText(text, LookupString(7094), LookupString(7100));
+                text = ReplaceText(text, LookupString(7120), LookupString(7126));
+                if (StartsWithText(text, LookupString(550)))
                 {
                     // Exactly one leading character is dropped, whatever the length of the matched
                     // prefix.
-                    o = SubstringFrom(o, 1);
+                    text = SubstringFrom(text, 1);
                 }
             }
-            return (string) o;
+            return (string) text;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string NormalizeKey(object o)
+        internal static string NormalizeKey(object text)
         {
             // Lower-casing comes first, so the search fragments below only need to match
             // lower-case text. ToLower uses the current culture.
-            o = ToLowerText(o);
-            o = ReplaceText(o, LookupString(6122), LookupString(7146));
-            o = ReplaceText(o, LookupString(6140), LookupString(7154));
-            o = ReplaceText(o, LookupString(6158), LookupString(7164));
-            o = ReplaceText(o, LookupString(7174), LookupString(7192));
-            o = ReplaceText(o, LookupString(7204), LookupString(7222));
-            o = ReplaceText(o, LookupString(7234), LookupString(7252));
-            o = ReplaceText(o, LookupString(7270), LookupString(7288));
-            o = ReplaceText(o, LookupString(7302), LookupString(7320));
-            return (string) o;
+            text = ToLowerText(text);
+            text = ReplaceText(text, LookupString(6122), LookupString(7146));
+            text = ReplaceText(text, LookupString(6140), LookupString(7154));
+            text = ReplaceText(text, LookupString(6158), LookupString(7164));
+            text = ReplaceText(text, LookupString(7174), LookupString(7192));
+            text = ReplaceText(text, LookupString(7204), LookupString(7222));
+            text = ReplaceText(text, LookupString(7234), LookupString(7252));
+            text = ReplaceText(text, LookupString(7270), LookupString(7288));
+            text = ReplaceText(text, LookupString(7302), LookupString(7320));
+            return (string) text;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static string BuildCombinedList(object o, bool t, bool @as, bool bs)
+        internal static string BuildCombinedList(object text, bool combined, bool perTerm, bool addTail)
         {
             // Both the ASCII comma and the full-width comma separate terms. Split never returns an
             // empty array for a non-null string. An empty input gives one empty term, so this
             // check only ever sees at least one element.
-            string[] strArray = (string[]) SplitText(o, new char[] { ',', '，' });
-            string str = "";
-            if (strArray.Length > 0)
+            string[] terms = (string[]) SplitText(text, new char[] { ',', '，' });
+            string result = "";
+            if (terms.Length > 0)
             {
                 // A combined expression over a single term is rewritten as a per-term expression
                 // instead.
-                if (t && strArray.Length == 1)
+                if (combined && terms.Length == 1)
                 {
-                    t = false;
-                    @as = true;
+                    combined = false;
+                    perTerm = true;
                 }
                 // When both flags are still set, the per-term pieces below are appended after the
                 // combined block.
-                if (t)
+                if (combined)
                 {
-                    string str2 = "";
-                    string str3 = "";
-                    for (int num = 0; num < strArray.Length; num++)
+                    string keyList = "";
+                    string rawList = "";
+                    for (int i = 0; i < terms.Length; i++)
                     {
-                        string str4 = strArray[num];
+                        string term = terms[i];
                         // Each term is added twice: in normalized form to the key list, and raw to
                         // the second list. The raw form is also the one placed in the combined
                         // block below.
-                        str2 = (string) ConcatThree(str2, NormalizeKeyValue(str4), LookupString(550));
-                        str3 = (string) ConcatFour(str3, LookupString(7332), str4, LookupString(6102));
+                        keyList = (string) ConcatThree(keyList, NormalizeKeyValue(term), LookupString(550));
+                        rawList = (string) ConcatFour(rawList, LookupString(7332), term, LookupString(6102));
                     }
                     // TrimEnd removes every trailing ';', including any that belong to the last
                     // term itself.
-                    str3 = (string) TrimEndChars(str3, new char[] { ';' });
-                    str2 = (string) TrimEndChars(str2, new char[] { ',' });
-                    string[] strArray3 = new string[6];
-                    strArray3[0] = str2;
-                    strArray3[1] = (string) LookupString(7338);
-                    strArray3[2] = str3;
-                    strArray3[3] = (string) LookupString(7344);
+                    rawList = (string) TrimEndChars(rawList, new char[] { ';' });
+                    keyList = (string) TrimEndChars(keyList, new char[] { ',' });
+                    string[] block = new string[6];
+                    block[0] = keyList;
+                    block[1] = (string) LookupString(7338);
+                    block[2] = rawList;
+                    block[3] = (string) LookupString(7344);
                     // The same raw-term list is placed in the block twice, in the second and fifth
                     // positions.
-                    strArray3[4] = str3;
-                    strArray3[5] = (string) LookupString(7352);
-                    str = (string) JoinStrings(strArray3);
+                    block[4] = rawList;
+                    block[5] = (string) LookupString(7352);
+                    result = (string) JoinStrings(block);
                 }
-                if (@as)
+                if (perTerm)
                 {
-                    for (int num2 = 0; num2 < strArray.Length; num2++)
+                    for (int i = 0; i < terms.Length; i++)
                     {
-                        string str5 = strArray[num2];
-                        string[] strArray5 = new string[7];
-                        strArray5[0] = str;
+                        string term = terms[i];
+                        string[] pieces = new string[7];
+                        pieces[0] = result;
                         // Each term adds one piece: its normalized key, then the raw term twice.
                         // Pieces are appended in input order, and duplicate terms repeat.
-                        strArray5[1] = (string) NormalizeKeyValue(str5);
-                        strArray5[2] = (string) LookupString(7358);
-                        strArray5[3] = str5;
-                        strArray5[4] = (string) LookupString(7366);
-                        strArray5[5] = str5;
-                        strArray5[6] = (string) LookupString(7352);
-                        str = (string) JoinStrings(strArray5);
+                        pieces[1] = (string) NormalizeKeyValue(term);
+                        pieces[2] = (string) LookupString(7358);
+                        pieces[3] = term;
+                        pieces[4] = (string) LookupString(7366);
+                        pieces[5] = term;
+                        pieces[6] = (string) LookupString(7352);
+                        result = (string) JoinStrings(pieces);
                     }
                 }
             }
-            if (bs)
+            if (addTail)
             {
                 // This fragment is appended before the final trim, so any trailing '|' it carries
                 // is also removed.
-                str = (string) ConcatTwo(str, LookupString(7376));
+                result = (string) ConcatTwo(result, LookupString(7376));
             }
             // Every trailing '|' is stripped, including separators left after the last piece.
-            str = (string) TrimEndChars(str, new char[] { '|' });
-            return str;
+            result = (string) TrimEndChars(result, new char[] { '|' });
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -147,81 +147,81 @@ namespace TextFormatting
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool IsResolvable(object o)
+        internal static bool IsResolvable(object text)
         {
-            return TextUtilities.TextHelpers.IsDigitString(o);
+            return TextUtilities.TextHelpers.IsDigitString(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object LookupString(int o)
+        internal static object LookupString(int id)
         {
-            return ResourceLookup.StringResources.GetString(o);
+            return ResourceLookup.StringResources.GetString(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReplaceText(object o, object t, object @as)
+        internal static object ReplaceText(object text, object oldValue, object newValue)
         {
-            return ((string) o).Replace((string) t, (string) @as);
+            return ((string) text).Replace((string) oldValue, (string) newValue);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool StartsWithText(object o, object t)
+        internal static bool StartsWithText(object text, object prefix)
         {
-            return ((string) o).StartsWith((string) t);
+            return ((string) text).StartsWith((string) prefix);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object SubstringFrom(object o, int t)
+        internal static object SubstringFrom(object text, int startIndex)
         {
-            return ((string) o).Substring(t);
+            return ((string) text).Substring(startIndex);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ToLowerText(object o)
+        internal static object ToLowerText(object text)
         {
-            return ((string) o).ToLower();
+            return ((string) text).ToLower();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object SplitText(object o, object t)
+        internal static object SplitText(object text, object separators)
         {
-            return ((string) o).Split((char[]) t);
+            return ((string) text).Split((char[]) separators);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object NormalizeKeyValue(object o)
+        internal static object NormalizeKeyValue(object text)
         {
-            return NormalizeKey(o);
+            return NormalizeKey(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatThree(object o, object t, object @as)
+        internal static object ConcatThree(object first, object second, object third)
         {
-            return string.Concat((string) o, (string) t, (string) @as);
+            return string.Concat((string) first, (string) second, (string) third);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatFour(object o, object t, object @as, object bs)
+        internal static object ConcatFour(object first, object second, object third, object fourth)
         {
-            return string.Concat((string) o, (string) t, (string) @as, (string) bs);
+            return string.Concat((string) first, (string) second, (string) third, (string) fourth);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object TrimEndChars(object o, object t)
+        internal static object TrimEndChars(object text, object trimChars)
         {
-            return ((string) o).TrimEnd((char[]) t);
+            return ((string) text).TrimEnd((char[]) trimChars);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object JoinStrings(object o)
+        internal static object JoinStrings(object parts)
         {
-            return string.Concat((string[]) o);
+            return string.Concat((string[]) parts);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ConcatTwo(object o, object t)
+        internal static object ConcatTwo(object first, object second)
         {
-            return string.Concat((string) o, (string) t);
+            return string.Concat((string) first, (string) second);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

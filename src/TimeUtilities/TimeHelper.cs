@@ -49,9 +49,9 @@ namespace TimeUtilities
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetStringResource(int o)
+        internal static object GetStringResource(int id)
         {
-            return StringResources.GetString(o);
+            return StringResources.GetString(id);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -63,9 +63,9 @@ namespace TimeUtilities
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CombineValues(object o, object t)
+        internal static object CombineValues(object text, object value)
         {
-            return TextHelpers.ReplaceTokens1(o, t);
+            return TextHelpers.ReplaceTokens1(text, value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
