@@ -128,7 +128,7 @@ namespace StatusLogging
 			for (int i = 0; i < lines.Length; i++)
 			{
 				string text = lines[i];
-				AppendLine2(stringBuilder, text);
+				AppendLine(stringBuilder, text);
 			}
 			SendToHelperWindow(stringBuilder.ToString());
 		}
@@ -469,7 +469,7 @@ namespace StatusLogging
 			UpdateHelperWindow(text);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object AppendLine2(object builder, object text)
+		internal static object AppendLine(object builder, object text)
 		{
 			return ((StringBuilder)builder).AppendLine((string)text);
 		}

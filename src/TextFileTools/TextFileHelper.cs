@@ -94,7 +94,7 @@ namespace TextFileTools
         {
             // The round trip through both encodings replaces characters either encoding cannot
             // hold with that encoding's fallback character.
-            Byte[] sourceBytes = (Byte[])GetEncodingBytes(sourceEncoding, ToCharArray2(text));
+            Byte[] sourceBytes = (Byte[])GetEncodingBytes(sourceEncoding, ToCharArray(text));
             Byte[] targetBytes = (Byte[])ConvertEncodingBytes(sourceEncoding, targetEncoding, sourceBytes);
             return (String)DecodeBytes(targetEncoding, targetBytes);
         }
@@ -332,7 +332,7 @@ namespace TextFileTools
 
         internal static int GetDisplayWidth(object text)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             int width = 0;
             for (int i = 0; i < chars.Length; i++)
             {
@@ -431,7 +431,7 @@ namespace TextFileTools
 
         internal string[] SplitTextByWidth(string text, int maxWidth)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             int width = 0;
             string result = "";
             for (int i = 0; i < chars.Length; i++)
@@ -566,7 +566,7 @@ namespace TextFileTools
 
         internal static string FilterLetterCharacters(object text)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             List<char> kept = new List<char>();
             for (int i = 0; i < chars.Length; i++)
             {
@@ -672,7 +672,7 @@ namespace TextFileTools
 
         internal static bool ContainsWideCharacter(object text)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             for (int i = 0; i < chars.Length; i++)
             {
                 // Only characters above 255 count as wide here, so 255 itself is not.
@@ -969,8 +969,8 @@ namespace TextFileTools
                     // and that prefix must change together.
                     valueText = (string)SubstringFrom(valueText, 2);
                 }
-                char[] newChars = (char[])ToCharArray2(valueText);
-                char[] resultChars = (char[])ToCharArray2(text);
+                char[] newChars = (char[])ToCharArray(valueText);
+                char[] resultChars = (char[])ToCharArray(text);
                 int fromEnd = 0;
                 int firstDigit = -1;
                 // Walks the digits of the text from the right and overwrites each one with the
@@ -1367,7 +1367,7 @@ namespace TextFileTools
             return ((Stream)stream).Read((byte[])buffer, offset, count);
         }
 
-        internal static object ToCharArray2(object text)
+        internal static object ToCharArray(object text)
         {
             return ((string)text).ToCharArray();
         }

@@ -125,7 +125,7 @@ namespace TextUtilities
             // The text is encoded with fromEncoding, converted, and decoded with toEncoding.
             // Characters that either encoding cannot represent go through its fallback, so the
             // result can differ from the input.
-            byte[] bytes = (byte[])GetEncodedBytes(fromEncoding, ToCharArray2(text));
+            byte[] bytes = (byte[])GetEncodedBytes(fromEncoding, ToCharArray(text));
             byte[] converted = (byte[])ConvertEncoding(fromEncoding, toEncoding, bytes);
             return (string)DecodeBytes(toEncoding, converted);
         }
@@ -148,7 +148,7 @@ namespace TextUtilities
                 // Reads with Encoding.Default, the system ANSI code page. The StreamReader still
                 // switches encoding when the file starts with a byte order mark.
                 TextReader reader = new StreamReader(stream, (Encoding)GetDefaultEncoding());
-                string text = (string)ReadToEnd2(reader);
+                string text = (string)ReadToEnd(reader);
                 CloseReader(reader);
                 DisposeReader(reader);
                 CloseStream(stream);
@@ -177,7 +177,7 @@ namespace TextUtilities
                 encoding = DefaultEncoding;
             }
             TextReader reader = new StreamReader(stream, (Encoding)encoding);
-            string text = (string)ReadToEnd2(reader);
+            string text = (string)ReadToEnd(reader);
             CloseReader(reader);
             DisposeReader(reader);
             CloseStream(stream);
@@ -320,7 +320,7 @@ namespace TextUtilities
                 }
                 // With Encoding.UTF8 the StreamWriter writes a byte order mark first.
                 TextWriter writer = new StreamWriter(stream, (Encoding)encoding);
-                WriteLine2(writer, text);
+                WriteLine(writer, text);
                 CloseWriter(writer);
                 DisposeWriter(writer);
                 CloseStream(stream);
@@ -363,7 +363,7 @@ namespace TextUtilities
                 }
                 TextWriter writer = new StreamWriter(stream, (Encoding)encoding);
                 // WriteLine ends the appended text with a newline.
-                WriteLine2(writer, text);
+                WriteLine(writer, text);
                 CloseWriter(writer);
                 DisposeWriter(writer);
                 CloseStream(stream);
@@ -400,7 +400,7 @@ namespace TextUtilities
                 FileStream stream = (FileStream)OpenFile(fileName, mode, mode == FileMode.Append ? FileAccess.Write : FileAccess.ReadWrite, FileShare.ReadWrite);
                 // A null encoding falls back to DefaultEncoding.
                 TextWriter writer = new StreamWriter(stream, encoding ?? (Encoding)DefaultEncoding);
-                WriteLine2(writer, text);
+                WriteLine(writer, text);
                 CloseWriter(writer);
                 DisposeWriter(writer);
                 CloseStream(stream);
@@ -453,7 +453,7 @@ namespace TextUtilities
         /// <returns></returns>
         internal static int GetDisplayWidth(object text)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             int textLen = 0;
             for (int charIndex = 0; charIndex < chars.Length; charIndex++)
             {
@@ -550,7 +550,7 @@ namespace TextUtilities
         /// <returns></returns>
         internal string[] SplitByWidth(string text, int width)
         {
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             int count = 0;
             string result = "";
             for (int i = 0; i < chars.Length; i++) //循环原始字符列表
@@ -814,7 +814,7 @@ namespace TextUtilities
         /// <param name="text">原始字符串</param>
         internal static string ExtractUppercaseWords(object text)
         {
-            char[] cs = (char[])ToCharArray2(text);
+            char[] cs = (char[])ToCharArray(text);
             List<char> list = new List<char>();
             for (int h = 0; h < cs.Length; h++)
             {
@@ -979,7 +979,7 @@ namespace TextUtilities
         internal static bool IsLatin1(object text)
         {
             // Returns true as soon as one character is above 255; empty text returns false.
-            char[] chars = (char[])ToCharArray2(text);
+            char[] chars = (char[])ToCharArray(text);
             for (int i = 0; i < chars.Length; i++)
             {
                 char cc = chars[i];
@@ -1281,7 +1281,7 @@ namespace TextUtilities
                 for (int i = 0; i < items.Length; i++)
                 {
                     string line = items[i];
-                    WriteLine2(writer, line);
+                    WriteLine(writer, line);
                 }
             }
             catch
@@ -1389,8 +1389,8 @@ namespace TextUtilities
                 {
                     nextText = (string)SubstringFrom(nextText, 2);
                 }
-                char[] newDigits = (char[])ToCharArray2(nextText);
-                char[] chars = (char[])ToCharArray2(text);
+                char[] newDigits = (char[])ToCharArray(nextText);
+                char[] chars = (char[])ToCharArray(text);
                 int used = 0;
                 // Digits of the new number are written into the digit positions of the original
                 // text from the right, and every other character stays where it is. If the number
@@ -1924,7 +1924,7 @@ namespace TextUtilities
             return ((Stream)stream).Read((byte[])buffer, offset, count);
         }
 
-        internal static object ToCharArray2(object text)
+        internal static object ToCharArray(object text)
         {
             return ((string)text).ToCharArray();
         }
@@ -1949,7 +1949,7 @@ namespace TextUtilities
             return Encoding.Default;
         }
 
-        internal static object ReadToEnd2(object reader)
+        internal static object ReadToEnd(object reader)
         {
             return ((TextReader)reader).ReadToEnd();
         }
@@ -1999,7 +1999,7 @@ namespace TextUtilities
             return Directory.CreateDirectory((string)path);
         }
 
-        internal static void WriteLine2(object writer, object text)
+        internal static void WriteLine(object writer, object text)
         {
             ((TextWriter)writer).WriteLine((string)text);
         }

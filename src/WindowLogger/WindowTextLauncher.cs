@@ -380,7 +380,7 @@ internal partial class WindowTextLauncher
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	internal static bool HandlesEqual(IntPtr first, nint second)
+	internal static bool HandlesEqual(IntPtr first, IntPtr second)
 	{
 		return first == second;
 	}
