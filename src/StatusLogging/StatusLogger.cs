@@ -10,7 +10,7 @@ namespace StatusLogging
 {
 	internal partial class StatusLogger
 	{
-		internal static int BaseElapsed;
+		internal static int HelperStartTime;
 		private static long lastLogTicks;
 		private static int lastLogKey;
 		private static List<string> pendingLines;
@@ -24,9 +24,9 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void UpdateHelperWindow(object text)
 		{
-			// Clearing BaseElapsed first makes the gap check in StartHelperProcess pass on every
+			// Clearing HelperStartTime first makes the gap check in StartHelperProcess pass on every
 			// call made through here.
-			BaseElapsed = 0;
+			HelperStartTime = 0;
 			IntPtr windowHandle = default(IntPtr);
 			int status = -1;
 			Process process = StartHelperProcess(ref windowHandle, ref status);
@@ -46,9 +46,9 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static Process StartHelperProcess(ref IntPtr windowHandle, ref int status)
 		{
-			int timeIndex = GetProcessId();
-			int elapsed = timeIndex - BaseElapsed;
-			// BaseElapsed is the index stored at the last successful start; a gap of one or less
+			int timeIndex = GetTimeOfDayIndex();
+			int elapsed = timeIndex - HelperStartTime;
+			// HelperStartTime is the index stored at the last successful start; a gap of one or less
 			// returns null, so callers skip the window and fall back to LogToWriter.
 			if (elapsed <= 1)
 			{
@@ -73,7 +73,7 @@ namespace StatusLogging
 				windowHandle = FindWindowEx(GetMainWindowHandle(process), IntPtr.Zero, (string)LookupString(2150), null);
 				// Stored only after the window handle was found, so a failed start leaves the
 				// previous value.
-				BaseElapsed = timeIndex;
+				HelperStartTime = timeIndex;
 			}
 			catch (Exception ex)
 			{
@@ -239,7 +239,7 @@ namespace StatusLogging
 			WriteLines(ReplaceText(ReplaceText(format, LookupString(632), value1), LookupString(642), value2), clear);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void WriteLinesToFile(object text, bool clear)
+		internal static void FlushLines(object text, bool clear)
 		{
 			try
 			{
@@ -332,7 +332,7 @@ namespace StatusLogging
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void ParseLines(object text)
+		internal static void TraceLines(object text)
 		{
 			try
 			{
@@ -361,7 +361,7 @@ namespace StatusLogging
 			// Initialize runs before the static fields are set, so the values below are what the
 			// logger starts with.
 			Initialize();
-			BaseElapsed = 0;
+			HelperStartTime = 0;
 			lastLogTicks = 0L;
 			// -1 keeps the first throttled call from matching the stored key.
 			lastLogKey = -1;
@@ -374,7 +374,7 @@ namespace StatusLogging
 			return ErrorReporter.Logger.Write(text, showMessage, writeLog, false);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static int GetProcessId()
+		internal static int GetTimeOfDayIndex()
 		{
 			return TimeUtilities.TimeHelper.GetTimeOfDayIndex();
 		}
@@ -506,7 +506,7 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void WriteLines(object text, bool clear)
 		{
-			WriteLinesToFile(text, clear);
+			FlushLines(text, clear);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static object JoinLinesAsObject(object text)

@@ -469,7 +469,7 @@ namespace ZalneVel
                 StatusLogger.AddLine("未找到菜单配置文件:");
                 StatusLogger.AddLine(configPath);
                 StatusLogger.AddLine("请检查安装目录。");
-                StatusLogger.WriteLinesToFile("加载菜单.log", true);
+                StatusLogger.FlushLines("加载菜单.log", true);
                 return;
             }
 
@@ -736,7 +736,7 @@ namespace ZalneVel
             cmdGroup.Activate();
 
             thisAssembly = null;
-            StatusLogger.WriteLinesToFile("加载菜单.log", true);
+            StatusLogger.FlushLines("加载菜单.log", true);
         }
         #endregion
 
