@@ -24,7 +24,7 @@ namespace ConfigEditor
 
         internal MainForm(int id)
         {
-            StartSession();
+            InvokeStartupHook();
             // formId is set to 1 during setup, before the caller's id replaces it at the end of
             // the constructor.
             this.formId = 1;
@@ -179,7 +179,7 @@ namespace ConfigEditor
             this.PerformLayout();
         }
 
-        internal static void StartSession()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }

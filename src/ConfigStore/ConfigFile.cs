@@ -15,7 +15,7 @@ namespace ConfigStore
         {
             // This runs before the default path is assigned. The path constructor then overwrites
             // that default.
-            TriggerFailure();
+            InvokeStartupHook();
             defaultPath = GetResourceString(6084);
         }
 
@@ -334,7 +334,7 @@ namespace ConfigStore
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void TriggerFailure()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }

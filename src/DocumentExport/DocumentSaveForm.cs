@@ -50,7 +50,7 @@ namespace DocumentExport
             }
 
             // While another document is active the timer keeps polling, until tick 20.
-            if (checkURL(ActiveDocument.GetTitle(), ExpectedTitle))
+            if (TitlesMatch(ActiveDocument.GetTitle(), ExpectedTitle))
             {
                 // DocumentPath must contain a '.', or Remove(-1) throws; for example
                 // "C:\parts\a.sldprt" becomes "C:\parts\a.SLDASM".
@@ -67,7 +67,7 @@ namespace DocumentExport
                 }
                 timer.Stop(); Close();
             }
-            else if (checkURL(ActiveDocument.GetTitle(), AlternateTitle))
+            else if (TitlesMatch(ActiveDocument.GetTitle(), AlternateTitle))
             {
                 timer.Stop(); Close();
             }
@@ -82,7 +82,7 @@ namespace DocumentExport
         /// Compares case-insensitively after dropping every backslash, slash and colon, so
         /// "C:\a\b.SLDPRT" and "c:/a/b.sldprt" both become "cab.sldprt". A null argument throws.
         /// </summary>
-        private bool checkURL(string filename, string title)
+        private bool TitlesMatch(string filename, string title)
         {
             filename = filename.ToLower();
             title = title.ToLower();

@@ -177,16 +177,16 @@ namespace DocumentProperties
 
         public DocumentPropertyUpdater()
         {
-            InitializeLibrary();
+            InvokeStartupHook();
         }
 
         /// <summary>
-        /// InitializeLibrary runs once for the type here, before the fields are set, and again for
+        /// InvokeStartupHook runs once for the type here, before the fields are set, and again for
         /// every instance that is created.
         /// </summary>
         static DocumentPropertyUpdater()
         {
-            InitializeLibrary();
+            InvokeStartupHook();
             OldFileName = "";
             OldFilePath = "";
             NewFileName = "";
@@ -267,7 +267,7 @@ namespace DocumentProperties
         {
             return (string)first == (string)second;
         }
-        internal static void InitializeLibrary()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }

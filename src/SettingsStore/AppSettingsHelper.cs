@@ -432,7 +432,7 @@ namespace SettingsStore
 
         public AppSettingsHelper()
         {
-            InitializeDependencies();
+            InvokeStartupHook();
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace SettingsStore
         /// </summary>
         static AppSettingsHelper()
         {
-            InitializeDependencies();
+            InvokeStartupHook();
             settingsFilePath = "";
         }
 
@@ -620,7 +620,7 @@ namespace SettingsStore
             return ((global::ZalneVel.Properties.Settings) settings).GC_ShowGCD;
         }
 
-        internal static void InitializeDependencies()
+        internal static void InvokeStartupHook()
         {
             global::Startup.StartupInitializer.Initialize();
         }

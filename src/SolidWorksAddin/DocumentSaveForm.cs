@@ -30,7 +30,7 @@ namespace SolidWorksAddin
 
         internal DocumentSaveForm()
         {
-            InitializeInterop();
+            InvokeStartupHook();
             ExcludedTitle = "";
             TargetTitle = "";
             PendingPath = "";
@@ -172,7 +172,7 @@ namespace SolidWorksAddin
             ResumeControlLayout(this, false);
         }
 
-        internal static void InitializeInterop() => Startup.StartupInitializer.Initialize();
+        internal static void InvokeStartupHook() => Startup.StartupInitializer.Initialize();
 
         internal static void SetTimerEnabled(Object timer, bool enabled) => ((System.Windows.Forms.Timer)timer).Enabled = enabled;
 

@@ -161,7 +161,7 @@ namespace SolidWorksCustomProperties
 
             public AuthorPropertyWriter()
             {
-                  EnsureInitialized();
+                  InvokeStartupHook();
             }
 
             /// <summary>
@@ -169,7 +169,7 @@ namespace SolidWorksCustomProperties
             /// </summary>
             static AuthorPropertyWriter()
             {
-                  EnsureInitialized();
+                  InvokeStartupHook();
                   NewFileName = "";
                   OldFileName = "";
                   OldFilePath = "";
@@ -280,7 +280,7 @@ namespace SolidWorksCustomProperties
                   return (first as string) == (second as string);
             }
 
-            static internal void EnsureInitialized()
+            static internal void InvokeStartupHook()
             {
                   Startup.StartupInitializer.Initialize();
             }

@@ -353,14 +353,14 @@ namespace StatusLogging
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public StatusLogger()
 		{
-			Initialize();
+			InvokeStartupHook();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		static StatusLogger()
 		{
-			// Initialize runs before the static fields are set, so the values below are what the
-			// logger starts with.
-			Initialize();
+			// InvokeStartupHook runs before the static fields are set, so the values below are what
+			// the logger starts with.
+			InvokeStartupHook();
 			HelperStartTime = 0;
 			lastLogTicks = 0L;
 			// -1 keeps the first throttled call from matching the stored key.
@@ -559,7 +559,7 @@ namespace StatusLogging
 			ErrorReporter.Logger.Write(text, showMessage, writeLog, addTime);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void Initialize()
+		internal static void InvokeStartupHook()
 		{
 			Startup.StartupInitializer.Initialize();
 		}

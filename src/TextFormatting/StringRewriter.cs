@@ -133,14 +133,14 @@ namespace TextFormatting
         [MethodImpl(MethodImplOptions.NoInlining)]
         public StringRewriter()
         {
-            InitializeDependencies();
+            InvokeStartupHook();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         static StringRewriter()
         {
             // Dependencies are initialized before the lookups that fill the static fields.
-            InitializeDependencies();
+            InvokeStartupHook();
             StaticValueA = LookupString(7418);
             StaticValueB = LookupString(7508);
             StaticValueC = LookupString(7638);
@@ -225,7 +225,7 @@ namespace TextFormatting
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeDependencies()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }

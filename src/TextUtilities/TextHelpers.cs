@@ -22,7 +22,7 @@ namespace TextUtilities
         internal TextHelpers()
         {
             // Repeats the startup call of the static constructor on every construction.
-            InitializeSubsystem();
+            InvokeStartupHook();
         }
 
         #region
@@ -1861,13 +1861,13 @@ namespace TextUtilities
 
         static TextHelpers()
         {
-            // InitializeSubsystem runs before DefaultEncoding is set.
-            InitializeSubsystem();
+            // InvokeStartupHook runs before DefaultEncoding is set.
+            InvokeStartupHook();
             DefaultEncoding = GetUtf8Encoding();
             lookupCache = null;
         }
 
-        internal static void InitializeSubsystem()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }

@@ -43,7 +43,7 @@ namespace TimeUtilities
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TimeHelper()
         {
-            InitializeDependencies();
+            InvokeStartupHook();
         }
 
 
@@ -82,7 +82,7 @@ namespace TimeUtilities
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeDependencies()
+        internal static void InvokeStartupHook()
         {
             StartupInitializer.Initialize();
         }

@@ -284,7 +284,7 @@ namespace UserNameApp
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void InitializeRuntime()
+        internal static void InvokeStartupHook()
         {
             Startup.StartupInitializer.Initialize();
         }
@@ -406,7 +406,7 @@ namespace UserNameApp
         {
             // This runs before InitializeComponent, which reads every caption and name through
             // LookupText.
-            InitializeRuntime();
+            InvokeStartupHook();
             InitializeComponent();
         }
 

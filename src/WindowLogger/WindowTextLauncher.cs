@@ -262,13 +262,13 @@ internal partial class WindowTextLauncher
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public WindowTextLauncher()
 	{
-		InitializeHelpers();
+		InvokeStartupHook();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	static WindowTextLauncher()
 	{
-		InitializeHelpers();
+		InvokeStartupHook();
 		lastLaunchTicks = 0L;
 		// -1 as the starting id makes the first throttled call always launch. Even with id -1 it
 		// launches, because elapsed time counted from tick 0 is huge.
@@ -434,7 +434,7 @@ internal partial class WindowTextLauncher
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	internal static void InitializeHelpers()
+	internal static void InvokeStartupHook()
 	{
 		Startup.StartupInitializer.Initialize();
 	}
