@@ -865,7 +865,7 @@ namespace TextFileTools
             // null path throws here, before any file is opened.
             if (GetStringLength(path) == 0)
             {
-                path = ConcatStrings(GetContextValue(), LookupString(408));
+                path = ConcatStrings(GetAssemblyDirectory(), LookupString(408));
             }
             FileMode mode = FileMode.Append;
             if (!FileExists(path))
@@ -1614,7 +1614,7 @@ namespace TextFileTools
             return MessageBox.Show((string)message);
         }
 
-        internal static object GetContextValue()
+        internal static object GetAssemblyDirectory()
         {
             return ConfigStore.AppSettings.GetAssemblyDirectory();
         }

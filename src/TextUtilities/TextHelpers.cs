@@ -1261,7 +1261,7 @@ namespace TextUtilities
             // An empty file name means the app directory followed by resource 378.
             if (GetLength(fileName) == 0)
             {
-                fileName = ConcatStrings(GetEnvironmentName(), LookupString(378));
+                fileName = ConcatStrings(GetAppDirectory(), LookupString(378));
             }
             FileMode mode = FileMode.Append;
             if (!PathExists(fileName))
@@ -2210,7 +2210,7 @@ namespace TextUtilities
             return MessageBox.Show((string)message);
         }
 
-        internal static object GetEnvironmentName()
+        internal static object GetAppDirectory()
         {
             return SettingsStore.AppSettingsHelper.GetAppDirectory();
         }
