@@ -186,7 +186,7 @@ namespace ZalneVel
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
